@@ -1,6 +1,54 @@
 using System.Runtime.CompilerServices;
 using UnityEngine;
 public partial class gameSystem {
+    KATAMUKI _sys_katamuki = new KATAMUKI();
+    KATAMUKI _sys_now_katamuki = new KATAMUKI();
+    int back_enable_flg;
+    long backKeyChk;
+    long backKeyTrg;
+    int check_dim_key_csr_x;
+    int check_dim_key_csr_y;
+    int check_key_dim_min_x;
+    int check_key_dim_sx;
+    int check_key_dim_sy;
+    int[][] check_key_dim_tbl = new int[10][];
+    int dim_key_flg;
+    int flick_end_flg;
+    int[] flick_start_x = new int[4];
+    int[] flick_start_y = new int[4];
+    int[] flick_time = new int[4];
+    GameLib gameLibWork = new GameLib();
+    GameWork gameWork = new GameWork();
+    int icade_btn_num;
+    int icade_btn_on_cnt;
+    int icade_cur_loop_typ;
+    int icade_cur_snd_ok;
+    long icade_joy_mem;
+    int icade_page_over;
+    int icade_page_over_x;
+    int icade_page_over_y;
+    int key_ctrl_move_flg;
+    int key_reset_buff_idx;
+    int key_up_down_flg;
+    long menuKeyTrg;
+    int old_ev_time;
+    long old_key;
+    int[] old_mv_x2 = new int[3];
+    int[] old_mv_y2 = new int[3];
+    int sensor_data_in;
+    int sys_key_flg;
+    int sys_key_wait;
+    int sys_menu_csr_add_x;
+    int sys_menu_csr_add_x_old;
+    int sys_menu_csr_add_y;
+    int sys_menu_csr_add_y_old;
+    int sys_menu_csr_select;
+    int sys_menu_csr_select_idx;
+    int sys_move_key_timer;
+    int sys_touch_now_idx;
+    int[] sys_touch_off_cnt = new int[2];
+    int[,,] sys_touch_on_buff = new int[2, SYS_TOUCH_MAX, 3];
+    int tag_typ_flg;
 public void sys_katamui_sensor_ctrl (){
 int nowx;
 int ofsx;
@@ -178,7 +226,7 @@ divcnt = 8;
 min_dis = this.get_distance(dx, dy, this.sys_button_set_move[key_idx, dir_idx, 0], this.sys_button_set_move[key_idx, dir_idx, 1]);
 // Inside the dead zone the previous direction is reported for this frame only. old_key is cleared,
 // so a second frame there gives no direction.
-if(this.japan)
+if(japan)
 {
 if(min_dis < KEY_DIR_8)
 {
@@ -558,7 +606,7 @@ if(this.touch_pos_x[0] != -1)
 {
 tx = this.touch_pos_x[0];
 ty = this.touch_pos_y[0];
-if(tx - this.screen_ofx > st_x && tx - this.screen_ofx < st_x + st_wh && ty > st_y && ty < st_y + st_ht)
+if(tx - screen_ofx > st_x && tx - screen_ofx < st_x + st_wh && ty > st_y && ty < st_y + st_ht)
 {
 if(this.flick_time[flick_idx] == 0)
 {

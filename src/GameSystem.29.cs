@@ -3,6 +3,7 @@ using U = UtilFunc;
 
 public partial class gameSystem
 {
+	int[,] btl_boss_voi_start_tbl;
 	private void dam_draw(gameSystem.GameLib app)
 	{
 		int posX = 0;
@@ -154,11 +155,11 @@ public partial class gameSystem
 										}
 										if ((int)this.cobj_ani_type[app.scr_hensu[269 + (int)app.req_dam_tbl[i][0]]] == 6)
 										{
-											gameSystem.btl_animation_req(app.scr_hensu[269 + (int)app.req_dam_tbl[i][0]], 7, 0.05f, 1);
+											this.btl_animation_req(app.scr_hensu[269 + (int)app.req_dam_tbl[i][0]], 7, 0.05f, 1);
 										}
 										else
 										{
-											gameSystem.btl_animation_req(app.scr_hensu[269 + (int)app.req_dam_tbl[i][0]], 4, 0.05f, 1);
+											this.btl_animation_req(app.scr_hensu[269 + (int)app.req_dam_tbl[i][0]], 4, 0.05f, 1);
 											// The two move requests differ only in the extra 0.2
 											// on z and in their trailing arguments.
 											this.btl_chr_trans_req_set(app, (int)app.req_dam_tbl[i][0], new UnityEngine.Vector3(app.btl_chr_pos_dat[(int)app.req_dam_tbl[i][0], 0], app.btl_chr_pos_dat[(int)app.req_dam_tbl[i][0], 1], app.btl_chr_pos_dat[(int)app.req_dam_tbl[i][0], 2] + this.shared_data.btl_chr_pos[(int)app.req_dam_tbl[i][0]] * 0.5f + 0.2f), this.btl_cam_dat[11, 6], 1, 0);
@@ -175,7 +176,7 @@ public partial class gameSystem
 									}
 									else
 									{
-										gameSystem.btl_emy_animation_req((int)(app.req_dam_tbl[i][0] - this.shared_data.btl_ply_max), 6, 0.05f, 1);
+										this.btl_emy_animation_req((int)(app.req_dam_tbl[i][0] - this.shared_data.btl_ply_max), 6, 0.05f, 1);
 										if (app.btl_voi_boss_idx != -1 && (app.btl_voi_boss_no == -1 || (int)app.btl_emy_no[(int)(app.req_dam_tbl[i][0] - this.shared_data.btl_ply_max)] == (int)app.btl_voi_boss_no))
 										{
 											this.voice_req(this.btl_boss_voi_start_tbl[2, (int)app.btl_voi_boss_idx] + (int)app.btl_voi_road_idx2 + this.srnd(app) % 3);
@@ -391,7 +392,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		this.set_draw_ofs((float)this.screen_ofx, 0f);
+		this.set_draw_ofs((float)screen_ofx, 0f);
 	}
 
 	private void hako_break_chk(gameSystem.GameLib app, int idx)
@@ -400,7 +401,7 @@ public partial class gameSystem
 		// monsters numbered 144 or above open, and only once.
 		if (idx >= this.shared_data.btl_ply_max && (app.monster_dat_tbl[idx - this.shared_data.btl_ply_max][5] & 256) != 0 && !app.takara_op_end && app.btl_emy_no[idx - this.shared_data.btl_ply_max] >= 144)
 		{
-			gameSystem.btl_emy_animation_req(5, 7, 0f, 0);
+			this.btl_emy_animation_req(5, 7, 0f, 0);
 			// Object slots for enemies start at 8. The Play call is skipped when the slot is
 			// empty, but the end-animation request still runs.
 			if (GSYS.cobj_data_obj[8 + idx - this.shared_data.btl_ply_max] != null)
@@ -408,7 +409,7 @@ public partial class gameSystem
 				GSYS.cobj_data_obj[8 + idx - this.shared_data.btl_ply_max].animation.Play("wait00");
 			}
 			this.obj_ani_end_set(app, 8 + idx - this.shared_data.btl_ply_max, "act01");
-			gameSystem.btl_emy_animation_req(idx - this.shared_data.btl_ply_max, 7, 0f, 0);
+			this.btl_emy_animation_req(idx - this.shared_data.btl_ply_max, 7, 0f, 0);
 			// Enemy slot 5 and fighter btl_ply_max + 5 are the fixed targets of the chest-opening
 			// sequence.
 			this.btl_chr_alpha_req_set(app, this.shared_data.btl_ply_max + 5, 0, 5, 10);

@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public partial class gameSystem{
+	short[][] ini_ply_data;
+	short[][] ini_zoku_data;
+	static string[][] opt_dat_str;
 
   void btl_end_fbx_mov(GameLib app){
 
@@ -661,6 +664,10 @@ public partial class gameSystem{
 	return ret;
   }
 
+  /* The keys are already made once a frame by key_ctrl (_key_make); nothing more to do here. */
+  void key_make(GameLib app){
+  }
+
   void key_proc(GameLib app){
 
 	app.key_stat = 1;
@@ -729,7 +736,7 @@ public partial class gameSystem{
 	long sb = ( (long)x1-(long)x2 )*( (long)x1-(long)x2 ) + (   (long)y1-(long)y2  )*( (long)y1-(long)y2  ) ;
 	// Equal points return 0 early so the division below never sees a zero length.
 	if(sb == 0 ) return 0;
-	sb = get_sqrt( app,sb);
+	sb = get_sqrt(sb);
 	// Sine of the angle, scaled to 65535. The long arithmetic keeps the squared terms and this
 	// product from overflowing int.
 	int tsin_int =(int)( ( (long)y2-y1 )*65535/sb );
@@ -799,5 +806,57 @@ public partial class gameSystem{
   void sel_ctrl_init(GameLib app, int vec, int sel, int max) {
 	sel_ctrl_sub_init(app, vec, sel, max, 1, 0);
 
+  }
+
+  void sel_ctrl_sub_init(GameLib app, int vec, int sel, int max, int xlen, int loop_mode) {
+	app.selVec = vec;
+	app.selNum = sel;
+	app.selMax = max;
+	app.selXlen = xlen;
+	app.selLoopMode = loop_mode;
+  }
+
+  /* Moves selNum with the keys (1 up, 8 down, 128 left, 64 right) and returns it.
+     selVec 0: a row, 1: a column, 2: a grid of selXlen columns; the cursor wraps around. */
+  int sel_ctrl(GameLib app) {
+	int old = app.selNum;
+	int x = (app.selVec == 2) ? app.selXlen : 1;
+	int step = 0;
+	if (app.selMax <= 0) return app.selNum;
+	if (app.selVec != 1 && (app.joyCnt & 128L) != 0) step = -1;
+	else if (app.selVec != 1 && (app.joyCnt & 64L) != 0) step = 1;
+	else if (app.selVec != 0 && (app.joyCnt & 1L) != 0) step = -x;
+	else if (app.selVec != 0 && (app.joyCnt & 8L) != 0) step = x;
+	if (step == 1 || step == -1) {
+		if (app.selVec == 2 && app.selLoopMode == 0) {
+			// Left and right stay in the row.
+			int top = app.selNum / x * x;
+			int len = System.Math.Min(x, app.selMax - top);
+			app.selNum = top + (app.selNum - top + step + len) % len;
+		} else {
+			app.selNum = (app.selNum + step + app.selMax) % app.selMax;
+		}
+	} else if (step != 0) {
+		int n = app.selNum + step;
+		if (n < 0) {
+			n = (app.selMax - 1) / x * x + app.selNum % x;
+			if (n >= app.selMax) n -= x;
+		} else if (n >= app.selMax) {
+			n = app.selNum % x;
+		}
+		app.selNum = n;
+	}
+	if (old != app.selNum) snd_req_sub(app, 15, 1);
+	return app.selNum;
+  }
+
+  /* xorshift random number from the seeds alphaKCanvas sets; never negative. */
+  int srnd(GameLib app) {
+	long t = (app.srnd_x ^ (app.srnd_x << 11)) & 0xffffffffL;
+	app.srnd_x = app.srnd_y;
+	app.srnd_y = app.srnd_z;
+	app.srnd_z = app.srnd_w;
+	app.srnd_w = ((app.srnd_w ^ (app.srnd_w >> 19)) ^ (t ^ (t >> 8))) & 0xffffffffL;
+	return (int)(app.srnd_w & 0x7fffffff);
   }
 }

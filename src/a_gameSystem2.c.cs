@@ -1,4 +1,9 @@
 public partial class gameSystem {
+    int[][] chr_soubi_wep_tbl;
+    string[] e_hako_name_tbl;
+    string[] hako_name_tbl;
+    int[] KyukaTbl;
+    int[][] MyukaTbl;
     private void tag_area_draw_sub(gameSystem.GameLib app) {
         // Entries of -1 are empty and are skipped.
         for (int tagIdx = 0; tagIdx < app.tag_set_idx_max; tagIdx++) {
@@ -60,7 +65,7 @@ public partial class gameSystem {
                 this.g3d_col_set_chr(app, this.shared_data.btl_ply_max + 5, app.btl_chr_col[idx, 0] * color_par, app.btl_chr_col[idx, 1] * color_par, app.btl_chr_col[idx, 2] * color_par, app.btl_chr_alpha_now[idx], 0);
             }
         }
-        this.set_draw_ofs(this.screen_ofx, 0);
+        this.set_draw_ofs(screen_ofx, 0);
     }
 
     private void stat_emy_hp_draw(gameSystem.GameLib app, int num, int num_max, int zoku, int x, int y, int idx) {
@@ -98,6 +103,9 @@ public partial class gameSystem {
     }
 
     private void gb_3d_light(gameSystem.GameLib app, int intensity) {
+    }
+
+    private void set_glLight(int on) {
     }
 
     private void gb_3d_init(gameSystem.GameLib app, int mode) {
@@ -533,7 +541,7 @@ public partial class gameSystem {
         int chk = 0;
         if ((tag < this.shared_data.btl_ply_max) && ((app.btl_chr_flg[tag] & 17432576) == 0)) {
             chk = 1;
-        } else if ((this.shared_data.btl_chr_pos[tag] == 0) || (app.scr_hensu[514 + app.scr_hensu[269 + this.shared_data.btl_act_que_tbl[0]]] >= 0) && (this.item_dat_tbl[app.scr_hensu[514 + app.scr_hensu[269 + this.shared_data.btl_act_que_tbl[0]]]][1] == 1) && ((app.btl_chr_flg2[this.shared_data.btl_act_que_tbl[0]] & 1073741824) == 0)) {
+        } else if ((this.shared_data.btl_chr_pos[tag] == 0) || (app.scr_hensu[514 + app.scr_hensu[269 + this.shared_data.btl_act_que_tbl[0]]] >= 0) && (item_dat_tbl[app.scr_hensu[514 + app.scr_hensu[269 + this.shared_data.btl_act_que_tbl[0]]]][1] == 1) && ((app.btl_chr_flg2[this.shared_data.btl_act_que_tbl[0]] & 1073741824) == 0)) {
             chk = 1;
         } else if ((this.shared_data.btl_chr_area[tag] >= 7) && (this.area_chr_chk(app, this.shared_data.btl_chr_area[tag] - 3, 0) == 0)) {
             chk = 1;
@@ -585,8 +593,8 @@ public partial class gameSystem {
         }
         // Strip scale is the pixel span / 3, given as a percent. The +0.009 keeps float error from
         // truncating a whole percent; span 30 gives 1000.
-        this.draw_ptn_sub(app, 229, -this.screen_ofx + x - KEY_DIR_10, y, (int) (((KEY_DIR_10 + this.screen_ofx) / (float) 3 + 0.009) * 100), 100, 0);
-        this.draw_ptn_sub(app, 230, x + 916, y, (int) ((((this.screen_width - 916) - KEY_DIR_10) / (float) 3 + 0.009) * 100), 100, 0);
+        this.draw_ptn_sub(app, 229, -screen_ofx + x - KEY_DIR_10, y, (int) (((KEY_DIR_10 + screen_ofx) / (float) 3 + 0.009) * 100), 100, 0);
+        this.draw_ptn_sub(app, 230, x + 916, y, (int) ((((screen_width - 916) - KEY_DIR_10) / (float) 3 + 0.009) * 100), 100, 0);
         this.draw_ptn(app, 228, x, y);
         {
             this.__setColor(app, ((0xff << 16) | (0xff << 8)) | 0xff);

@@ -2,6 +2,13 @@ using System;
 using UnityEngine;
 public partial class gameSystem
 {
+    byte[] cobj_ani_type = new byte[64];
+    long game_q_save_flg;
+    long game_q_save_wait;
+    int[][] map_hit_tbl;
+    int[][] map_png_tbl;
+    float view_x;
+    float view_y;
     ///////////////////////////////////////////////////////////////////////
     //     Ｍａｉｎ
 
@@ -83,7 +90,7 @@ public partial class gameSystem
                     hit = hit_chk2(
                         app,
                         app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx],
-                        (short)(0),
+                        (sbyte)(0),
                         (short)(0)
                         );
 

@@ -2,6 +2,18 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	static string[] e_item_nam_tbl;
+	static string[] e_skill_name_tbl;
+	static string[] e_zoku_name_tbl;
+	static string[] item_nam_tbl;
+	static bool japan;
+	static short[,] kakin_item_para;
+	static short[] ply_next_lv;
+	static short[] ply_next_skill_lv;
+	static int screen_ofx;
+	static int screen_width;
+	static string[] skill_name_tbl;
+	static string[] zoku_name_tbl;
 	private int cock_wrt(gameSystem.GameLib app, int flg)
 	{
 		int result = 0;

@@ -3,6 +3,19 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    short[] bup00_ptn;
+    short[] bup01_ptn;
+    short[] bup02_ptn;
+    short[] bup03_ptn;
+    short[] bup04_ptn;
+    short[] bup05_ptn;
+    short[] bup06_ptn;
+    short[] bup07_ptn;
+    short[] bup08_ptn;
+    short[] bup09_ptn;
+    short[] bup10_ptn;
+    short[] bup11_ptn;
+    short[][] bup_num_tbl;
     // Token: 0x060005C2 RID: 1474 RVA: 0x000B1B70 File Offset: 0x000AFD70
     private void ctl_img_free(gameSystem.GameLib app)
     {
@@ -156,7 +169,7 @@ public partial class gameSystem
             else
             {
                 // Centred on x 480 using the loaded image's width.
-                app.bupPosX[pos] = (short)(480 - this.Iget_image_width(4) / 2);
+                app.bupPosX[pos] = (short)(480 - this.tex_getWidth(4) / 2);
                 app.bupPosY[pos] = 0;
             }
             // Bit 512 stays set while any slot holds a portrait.

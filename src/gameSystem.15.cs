@@ -1,5 +1,11 @@
 public partial class gameSystem
 {
+    short[][] item_heal_hmp_add_tbl;
+    short[] item_heal_hp_add_tbl;
+    short[] item_heal_mp_add_tbl;
+    short[] item_skill_gage_add_tbl;
+    sbyte menu_stat_img_set_flg;
+    int touch_mode;
     /// <summary>
     /// Runs once per frame for the in-game menu. The branches are exclusive and tested in priority
     /// order: close countdown or flick, item targeting, skill targeting, open sub-menu, then the

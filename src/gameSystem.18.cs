@@ -1,5 +1,6 @@
 public partial class gameSystem
 {
+    short[][] skill_data_tbl;
     /// <summary>
     /// Resolves the chosen skill (row skillIdxSta of skill_data_tbl) against one target slot idx.
     /// Slots below btl_ply_max are party members; the rest are enemies, whose enemy slot is idx -
@@ -73,7 +74,7 @@ public partial class gameSystem
                     if ((idx == shared_data.btl_act_que_tbl[0]) && (app.reflect_cnt != 0) && (app.reflect_cnt >= app.reflect_cnt_keep))
                     {
                         z = app.reflect_cnt_keep;
-                        app.reflect_cnt_keep = app.reflect_cnt_keep + 5;
+                        app.reflect_cnt_keep += 5;
                     }
                     // Column 8 codes KEY_DIR_29 and 135 bypass ace_shade_chk. Every other skill
                     // needs that check to return 0, or it becomes a miss.

@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	short[][][] eve_field_map_tbl;
+	short[] item_type_tbl;
+	short[] soubi_type_tbl;
     void ref_ere_del(GameLib app, int idx)
     {
         // Only bits 0x6000 and 0x4000 are cleared for this character; all other flag bits are

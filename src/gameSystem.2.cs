@@ -1,6 +1,29 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	int check_dim_key_csr_num;
+	int check_dim_key_csr_num_chg_wait;
+	int check_key_dim_min_idx;
+	int check_key_dim_min_y;
+	int check_key_dim_x;
+	int check_key_dim_x_max;
+	int check_key_dim_y;
+	int check_key_dim_y_max;
+	bool code_escape_on;
+	bool code_menu_on;
+	int icade_btn_num_trg;
+	bool[] icade_button_selected = new bool[12];
+	short[] icade_button_type = new short[12];
+	short icade_button_type_now;
+	sbyte[] icade_joy_act = new sbyte[12];
+	sbyte[] icade_joy_act_chk = new sbyte[12];
+	sbyte[] icade_joy_data_idx = new sbyte[12];
+	long[][] icade_joy_tbl;
+	int icade_not_flip_flg;
+	int icade_opt_chg_btn;
+	int icade_opt_chg_num;
+	int sys_key_req_num;
+	int sys_key_req_tag;
 	/// <summary>
 	/// Rebuilds check_key_dim_tbl[x][y] by walking the buttons in reading order. A new row starts
 	/// whenever the next button's y/4 is greater than the previous one's, and each finished row is

@@ -1,4 +1,7 @@
 public partial class gameSystem {
+	short[][] map_item_max_tbl;
+	static short[] menu_bup_start_tbl;
+	short[] quest_narabi_tbl;
 
 	/// <summary>
 	/// csr[0] is the selected index and csr[1] the first index shown. retu is the column count and
@@ -834,7 +837,7 @@ public partial class gameSystem {
 					{
 						px -= 36;
 					}
-					this.draw_ptn_sub(app, (int)(this.menu_bup_start_tbl[party_idx] + 1), px + 2, py + 2, 75, 75, 0);
+					this.draw_ptn_sub(app, (int)(menu_bup_start_tbl[party_idx] + 1), px + 2, py + 2, 75, 75, 0);
 				}
 			}
 			for (int i = 0; i < loop_max; i++)
@@ -964,7 +967,7 @@ public partial class gameSystem {
 			{
 				if (mode != 1 && mode != 12 && mode != 7 && mode != 8)
 				{
-					this.draw_ptn(app, (int)this.menu_bup_start_tbl[bup_idx], x, y);
+					this.draw_ptn(app, (int)menu_bup_start_tbl[bup_idx], x, y);
 					this.draw_ptn_sub(app, 134, x + 4, y + 72, 50, 50, 0);
 					this.draw_kazu_img(app, level, 1, x + 40, y + 68, 0, 1);
 					this.setFont(0, 24);
@@ -1244,7 +1247,7 @@ public partial class gameSystem {
 		{
 			// An item is listed when owned, when it matches the slot's type mask, and when it
 			// carries the character's bit. A soubi_chr of -1 skips the character check.
-			if (app.scr_flg[590 + i] > 0 && (this.item_dat_tbl[i][0] & type_mask) != 0 && (soubi_chr == -1 || (this.item_dat_tbl[i][3] & 1 << soubi_chr) != 0))
+			if (app.scr_flg[590 + i] > 0 && (item_dat_tbl[i][0] & type_mask) != 0 && (soubi_chr == -1 || (item_dat_tbl[i][3] & 1 << soubi_chr) != 0))
 			{
 				short[] list = app.have_item_list;
 				short count = app.have_item_list_max;

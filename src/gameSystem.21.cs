@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	string[] anime_name_tbl;
+	float[,] btl_chr_pos_dat_sub;
+	float[,] btl_chr_tag_rot_dat;
     void soubi_list_set_sub(GameLib app, int soubi_chr, int mode)
 	{
 		// アイテムリスト作成
@@ -227,7 +230,7 @@ public partial class gameSystem
 		}
 	}
 
-    int get_have_item_num(GameLib app, short item_no, int flg)
+    int get_have_item_num(GameLib app, int item_no, int flg)
 	{
 		if (item_no < 0)
 		{

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	short[][] btl_mon_tap_aera_ofs_tbl;
+	Color[] cam_flush_col = new Color[3];
+	short[] cam_flush_num = new short[3];
+	short[] cam_flush_tim = new short[3];
 	/// <summary>
 	/// Draws and advances one battle frame. Order matters: characters are queued into a 3D batch,
 	/// flushed, then 2D counters, bars and flashes are drawn on top. Many phase timers are also
@@ -318,14 +322,14 @@ public partial class gameSystem
 							}
 							if ((int)shared_data.non_draw_count[num][1] != 0)
 							{
-								shared_data.non_draw_count[num][1] = (short)(shared_data.non_draw_count[num][1] - 1);
+								shared_data.non_draw_count[num][1] = (sbyte)(shared_data.non_draw_count[num][1] - 1);
 							}
 						}
 					}
 				}
 				if (!drawn && (int)shared_data.non_draw_count[num][0] != 0)
 				{
-					shared_data.non_draw_count[num][0] = (short)(shared_data.non_draw_count[num][0] - 1);
+					shared_data.non_draw_count[num][0] = (sbyte)(shared_data.non_draw_count[num][0] - 1);
 				}
 			}
 			else

@@ -7,6 +7,10 @@ public partial class gameSystem
 
 /*----------------------------------------------------------------------< end >-*/
 {
+	string[] e_map_str;
+	short[][] map_mon_png_tbl;
+	short[][] map_monster_group_tbl;
+	string[] map_str;
  
 	void encounter_chk(GameLib app){
 

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	int[,] sub_quest_mon_cnt;
 
 	private void btl_death_set(GameLib app,int idx,int mode){
 		int gold=0,exp=0,mons_skill_point=0, i;
@@ -207,7 +208,7 @@ public partial class gameSystem
 					app.btl_get_skill_point_bonus+=(short)(app.over_kill_num[idx]-1);
 				// Credited at 150% with truncation, so 15 becomes 22.
 				app.btl_get_skill_point+=(short)(mons_skill_point*150/100);
-				app.btl_get_skill_point_bonus+=(int)((mons_skill_point)*(skill_point_bonus-1));
+				app.btl_get_skill_point_bonus+=(short)((mons_skill_point)*(skill_point_bonus-1));
 
 				// getItem holds 12 entries. The count is rechecked before every later roll because
 				// an earlier roll may have filled the last slot.

@@ -3,6 +3,17 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    int[][] chr_stat_hosei;
+    int[][] chr_up_rank;
+    string[] e_monster_name_tbl;
+    int[][] equ_up_stat_tbl;
+    short[][] icade_key_code_tbl;
+    int[] lvup_par_tbl;
+    int[] map_monster_lv_tbl;
+    short[][] monster_dat_tbl2;
+    short[][] monster_group_tbl;
+    string[] monster_name_tbl;
+    short[][] monster_skill_tbl;
     private bool key_code_event_now_chk(int code)
     {
         bool flg = false;
@@ -176,7 +187,7 @@ public partial class gameSystem
         // 35 at column 3, row 2, so sx 72 and sy 48.
         int sx = idx % app.map_cel_line_x * app.map_cel_size;
         int sy = idx / app.map_cel_line_x * app.map_cel_size;
-        drawAtPointMapBuff_Write_id(shared_data.map_write_texture, x, y, sx, sy, app.map_cel_size, app.map_cel_size, 1);
+        drawAtPointMapBuff_Write(shared_data.map_write_texture, x, y, sx, sy, app.map_cel_size, app.map_cel_size, 1);
     }
     private short lv_base_data_get(GameLib app, int get_stat, int idx, int lv)
     {

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    static string[] chr_name_tbl;
+    static string[] e_chr_name_tbl;
+    short[][] efe_snd_req_tbl;
     /// <summary>
     /// Draws the bottom band and the target label for the pending skill. Single targets show a
     /// name, and group targets show a side prefix plus the group. Unknown target codes draw only

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    short[] item_heal_hp_add_tbl2;
+    short[][] special_skill_lv;
     private void btl_attack_dat_set(gameSystem.GameLib app)
     {
         // chr_no is the character number in this battle slot, which is not the slot itself.
@@ -99,7 +101,7 @@ public partial class gameSystem
         {
             face_ptn[3] = 267;
         }
-        this.draw_ptn(app, 283, -this.screen_ofx, 0);
+        this.draw_ptn(app, 283, -screen_ofx, 0);
         i = 0;
         while (i < (int)app.btl_chr_max - (int)app.btl_chr_death)
         {
@@ -107,11 +109,11 @@ public partial class gameSystem
             j = 0;
             // Slot 0, the acting character, sits at the left edge. Later slots start at x=50 and
             // are 32 apart, so slot 3 is at 114.
-            draw_x = 50 + (i - 1) * 32 + -this.screen_ofx;
+            draw_x = 50 + (i - 1) * 32 + -screen_ofx;
             draw_y = 5;
             if (i == 0)
             {
-                draw_x = -this.screen_ofx;
+                draw_x = -screen_ofx;
                 draw_y = 5;
             }
             if ((int)shared_data.btl_act_que_tbl[i] != (int)app.keep_act_que_tbl[i, 0])
@@ -195,7 +197,7 @@ public partial class gameSystem
         // The marker shows for 9 of every 18 frames.
         if (j != 0 && (app.btl_pha != 6 || (int)this.skill_data_tbl[(int)app.skillIdxSta][11] != -2) && app.sysTim % 18 < 9)
         {
-            this.draw_ptn(app, 286, 50 + (j - 1) * 32 - 5 + -this.screen_ofx, 0);
+            this.draw_ptn(app, 286, 50 + (j - 1) * 32 - 5 + -screen_ofx, 0);
         }
         if ((int)app.btl_tag_set_tbl[0] != -1)
         {
@@ -213,22 +215,22 @@ public partial class gameSystem
                     // is drawn.
                     while (i < j - 1)
                     {
-                        this.draw_ptn(app, 259, 50 + i * 32 + -this.screen_ofx, 22);
+                        this.draw_ptn(app, 259, 50 + i * 32 + -screen_ofx, 22);
                         i++;
                     }
                     if (j != 0)
                     {
-                        this.draw_ptn(app, 260, 50 + (j - 1) * 32 + -this.screen_ofx, 22);
+                        this.draw_ptn(app, 260, 50 + (j - 1) * 32 + -screen_ofx, 22);
                     }
                     if (blink < 6)
                     {
                         if ((int)app.btl_tag_set_tbl[0] == (int)shared_data.btl_act_que_tbl[0])
                         {
-                            this.draw_ptn(app, 284, 0 + -this.screen_ofx, 5);
+                            this.draw_ptn(app, 284, 0 + -screen_ofx, 5);
                         }
                         else
                         {
-                            this.draw_ptn_sub(app, 284, 50 + (j - 1) * 32 + -this.screen_ofx, 5, 65, 65, 0);
+                            this.draw_ptn_sub(app, 284, 50 + (j - 1) * 32 + -screen_ofx, 5, 65, 65, 0);
                         }
                     }
                 }
@@ -257,7 +259,7 @@ public partial class gameSystem
                     i = 0;
                     while (i < j - 1)
                     {
-                        this.draw_ptn(app, 259, 50 + i * 32 + -this.screen_ofx, 22);
+                        this.draw_ptn(app, 259, 50 + i * 32 + -screen_ofx, 22);
                         i++;
                     }
                 }
@@ -281,18 +283,18 @@ public partial class gameSystem
                         {
                             if (blink < 6)
                             {
-                                this.draw_ptn(app, 284, 0 + -this.screen_ofx, 5);
+                                this.draw_ptn(app, 284, 0 + -screen_ofx, 5);
                             }
                         }
                         else
                         {
                             if (!app.ev_atk_flg)
                             {
-                                this.draw_ptn(app, 260, 50 + (i - 1) * 32 + -this.screen_ofx, 22);
+                                this.draw_ptn(app, 260, 50 + (i - 1) * 32 + -screen_ofx, 22);
                             }
                             if (blink < 6)
                             {
-                                this.draw_ptn_sub(app, 284, 50 + (i - 1) * 32 + -this.screen_ofx, 5, 65, 65, 0);
+                                this.draw_ptn_sub(app, 284, 50 + (i - 1) * 32 + -screen_ofx, 5, 65, 65, 0);
                             }
                         }
                     }
@@ -648,14 +650,14 @@ public partial class gameSystem
         // Spends the stored points on successive levels, starting cnt levels above the saved one.
         // The cap is checked before and after each gain, and at the cap the leftover points are
         // cleared.
-        while ((int)app.scr_hensu[426 + chr + h_zoku * 8] >= (int)this.ply_next_skill_lv[(int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt])
+        while ((int)app.scr_hensu[426 + chr + h_zoku * 8] >= (int)ply_next_skill_lv[(int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt])
         {
             if ((int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1 >= 99 || this.lv_up_cap_chk(app, chr, (int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1, mode) != 0)
             {
                 app.scr_hensu[426 + chr + h_zoku * 8] = 0;
                 break;
             }
-            app.scr_hensu[426 + chr + h_zoku * 8] -= this.ply_next_skill_lv[(int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt];
+            app.scr_hensu[426 + chr + h_zoku * 8] -= ply_next_skill_lv[(int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt];
             cnt++;
             if ((int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1 >= 99 || this.lv_up_cap_chk(app, chr, (int)app.scr_hensu[896 + chr + h_zoku * 8] + cnt + 1, mode) != 0)
             {
@@ -746,7 +748,7 @@ public partial class gameSystem
                     break;
                 }
                 app.lvup_cnt[0][i]++;
-                this.sint_add(app, app.scr_hensu, 746 + chr * 2, (int)this.ply_next_lv[(int)app.scr_hensu[738 + chr] + (int)app.lvup_cnt[0][i]]);
+                this.sint_add(app, app.scr_hensu, 746 + chr * 2, (int)ply_next_lv[(int)app.scr_hensu[738 + chr] + (int)app.lvup_cnt[0][i]]);
                 lv_up++;
             }
         }

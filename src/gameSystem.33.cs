@@ -4,6 +4,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	int[][] stat_tbl;
+	int[] top_msg_col_tbl;
 	/// <summary>
 	/// Draws stat arrows and status icons above each enemy. Mode 0 draws living enemies. Any other
 	/// mode draws enemies whose stat_icon_draw_time is nonzero and lowers that timer by one each

@@ -4,6 +4,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	string[] e_tougijyou_emy_grp_name;
+	int[][] rnd_sel_tbl;
+	int[] tbl_make_base;
+	int[] tbl_make_makFlg;
+	string[] tougijyou_emy_grp_name;
 	/// <summary>
 	/// Runs one step of the event script. While a message is pending (scr_msg_idx set or
 	/// scr_msg_wait nonzero), it reveals text and handles waits and choices, and returns 1.

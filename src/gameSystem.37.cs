@@ -1,10 +1,13 @@
 using UnityEngine;
 
 public partial class gameSystem {
+	int[] chr_name_col;
+	string[,] e_shop_sel_msg_tbl;
+	string[,] shop_sel_msg_tbl;
 
 	private void scr_name_draw(gameSystem.GameLib app) {
 		int num = 466;
-		int num2 = 0 - this.screen_ofx;
+		int num2 = 0 - screen_ofx;
 		int num3 = 410;
 		// A code of 99 hides the name plate entirely.
 		if (app.name_win_cod == 99) {
@@ -116,25 +119,25 @@ public partial class gameSystem {
 				}
 			};
 			if (app.scr_msg_shop_msg_flg != 0) {
-				this.fillRectGradationRGB(-this.screen_ofx, 0, this.screen_width, 458, 127, 0, 70, 70, 0);
+				this.fillRectGradationRGB(-screen_ofx, 0, screen_width, 458, 127, 0, 70, 70, 0);
 				if (app.scr_hensu[303] != 2) {
-					this.draw_ptn(app, 290, 420 + this.screen_ofx, 0);
+					this.draw_ptn(app, 290, 420 + screen_ofx, 0);
 					this.setFont(0, 24);
 					this.__setColor(app, 16777215);
 					if (app.scr_hensu[303] == 3) {
 						if (gameSystem.japan) {
-							this._drawString("コイン所持数", 670 + this.screen_ofx, 10);
+							this._drawString("コイン所持数", 670 + screen_ofx, 10);
 						} else {
-							this._drawString("战斗币         ", 670 + this.screen_ofx, 10);
+							this._drawString("战斗币         ", 670 + screen_ofx, 10);
 						}
-						this.draw_kazu_str(app, (int)app.scr_hensu[255], 1, 940 + this.screen_ofx, 10);
+						this.draw_kazu_str(app, (int)app.scr_hensu[255], 1, 940 + screen_ofx, 10);
 					} else {
 						if (gameSystem.japan) {
-							this._drawString("GOLD", 876 + this.screen_ofx, 10);
+							this._drawString("GOLD", 876 + screen_ofx, 10);
 						} else {
-							this._drawString("金币  ", 876 + this.screen_ofx, 10);
+							this._drawString("金币  ", 876 + screen_ofx, 10);
 						}
-						this.draw_kazu_str(app, this.sint_get(app, app.scr_hensu, 308), 1, 842 + this.screen_ofx, 10);
+						this.draw_kazu_str(app, this.sint_get(app, app.scr_hensu, 308), 1, 842 + screen_ofx, 10);
 					}
 					this.setFont(0, 36);
 				}

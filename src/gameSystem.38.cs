@@ -1,6 +1,10 @@
 using System;
 using System.Text;
 public partial class gameSystem{
+    int[] item_base_tbl;
+    int[] map_escape_ex_idx_tbl;
+    short[][] map_escape_ex_tbl;
+    short[][] map_escape_tbl;
 //文字コード列に従った文字描画
        int _code_drawString(gameSystem.GameLib app,String menustr,int start,int len
                             ,int x,int y
@@ -870,8 +874,8 @@ public partial class gameSystem{
                                 }
                                 if (app.scr_hensu[291 + view_no] != (short)app.msg_num[0]) {
                                     chr = app.msg_num[0];
-                                    map_stop_set(app, app.gchr_x[chr], app.gchr_y[chr]);
-                                    scroll_base_pos_get(app, app.gchr_x[chr], app.gchr_y[chr]);
+                                    gctrl_map_stop_set(app, app.gchr_x[chr], app.gchr_y[chr]);
+                                    gctrl_scroll_base_pos_get(app, app.gchr_x[chr], app.gchr_y[chr]);
                                     app.v2_scr_x[view_no] = app.scr_x;
                                     app.v2_scr_y[view_no] = app.scr_y;
                                     app.v2_mini_scr_x[view_no] = app.mini_scr_x;

@@ -2,6 +2,10 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
+	float[,] btl_cam_dat;
+	int[] col_tbl;
+	int[] img_load_type = new int[256];
+	int ios_flg;
 
     private void fillRectHalfAng(gameSystem.GameLib app, int x, int y, int z, int wh, int ht, int color, int ang) {
 		// alpha_mode 0 maps to flag 1 and 1 maps to flag 2; any other value maps to flag 3. The
@@ -585,7 +589,7 @@ public partial class gameSystem {
 		this.sdcard_path = Binding.sdcard_path;
 		this.mem_path = Binding.mem_path;
 		Binding.exe_plugin_end();
-		this.g2d_init(this.screen_width, this.screen_height);
+		this.g2d_init(screen_width, screen_height);
 		this.ios_flg = 0;
 		this.news_window_init();
 	}
@@ -675,10 +679,10 @@ public partial class gameSystem {
 		// including screen_ofx. It is turned back on afterwards.
 		this.clip_enable_flg = false;
 		this.__setColor(app, 0);
-		this._fillRect(-this.screen_ofx - 10, -10, this.screen_width + KEY_DIR_8, 10);
-		this._fillRect(-this.screen_ofx - 10, 640, this.screen_width + KEY_DIR_8, 10);
-		this._fillRect(-this.screen_ofx - 10, 0, 11, 640);
-		this._fillRect(960 + this.screen_ofx, 0, 10, 640);
+		this._fillRect(-screen_ofx - 10, -10, screen_width + KEY_DIR_8, 10);
+		this._fillRect(-screen_ofx - 10, 640, screen_width + KEY_DIR_8, 10);
+		this._fillRect(-screen_ofx - 10, 0, 11, 640);
+		this._fillRect(960 + screen_ofx, 0, 10, 640);
 		this.clip_enable_flg = true;
 	}
 

@@ -1,4 +1,5 @@
 public partial class gameSystem {
+	int[] flg_eve_sys_set_cancel_tbl;
 	private void sub_obj_make_ctrl(gameSystem.GameLib app)
 	{
 		app.obj_chr_cnt = app.makObjCnt;
@@ -214,7 +215,7 @@ public partial class gameSystem {
 							case 0:
 								// Rounds the screen width up to whole 60-unit cells. For example,
 								// a width of 500 gives (559 / 60) * 60 = 540, measured from scr_x.
-								app.chr_mov_dis = (short)(app.scr_x + (short)((this.screen_width + 59) / 60) * 60 - app.gchr_x[app.chr_mov_num]);
+								app.chr_mov_dis = (short)(app.scr_x + (short)((screen_width + 59) / 60) * 60 - app.gchr_x[app.chr_mov_num]);
 								break;
 							case 1:
 								app.chr_mov_dis = (short)(app.gchr_y[app.chr_mov_num] - app.scr_y + 60);
@@ -223,7 +224,7 @@ public partial class gameSystem {
 								app.chr_mov_dis = (short)(app.gchr_x[app.chr_mov_num] - app.scr_x + 60);
 								break;
 							case 3:
-								app.chr_mov_dis = (short)(app.scr_y + (short)((this.screen_height + 59) / 60) * 60 - app.gchr_y[app.chr_mov_num]);
+								app.chr_mov_dis = (short)(app.scr_y + (short)((screen_height + 59) / 60) * 60 - app.gchr_y[app.chr_mov_num]);
 								break;
 						}
 						app.map_rewrite_flg = 1;

@@ -2,6 +2,15 @@ using System;
 
 public partial class gameSystem
 {
+    string[] e_tougijyou_cup_tbl;
+    string[] e_tougijyou_jyouken_list;
+    string[] e_tougijyou_level_tbl;
+    string[] e_tougijyou_syouhin_list;
+    string[] tougijyou_cup_tbl;
+    int[,] tougijyou_info_tbl;
+    string[] tougijyou_jyouken_list;
+    string[] tougijyou_level_tbl;
+    string[] tougijyou_syouhin_list;
     //------------------------------------------------------------
     //  闘技場
     //------------------------------------------------------------

@@ -2,6 +2,14 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	string[] ask_str;
+	bool clip_enable_flg;
+	string[] e_ask_str;
+	int[] kumo2_col_tbl;
+	int[,,] kumo2_ctrl_tbl;
+	short[][] top_obj_make_area_tbl;
+	int[,] top_obj_make_tbl;
+	int[,] world_snow_area_tbl;
 	void kakin_menu_draw(gameSystem.GameLib app)
 	{
 		int		i, j;
@@ -794,7 +802,7 @@ public partial class gameSystem
 		int		main_img, main_w;
 		
 		main_img = 2;
-		main_w = Iget_image_width (main_img) * 2;
+		main_w = tex_getWidth (main_img) * 2;
 		ys = KEY_DIR_18;
 		// title_bg_cnt counts in 1/65535 px. 32767 per frame is about half a pixel, and 1638 is
 		// about 1/40 px.
@@ -854,7 +862,7 @@ public partial class gameSystem
 		} else {
 			draw_ptn (app, 296, 480 - get_ptn_width (app, 296) / 2, 0 + ys);
 		}
-		_drawImageNum (app, 3, 480 - Iget_image_width (3) / 2, 604);
+		_drawImageNum (app, 3, 480 - tex_getWidth (3) / 2, 604);
 	}
 	
 	int tag_sel_chk (gameSystem.GameLib app, int tag)

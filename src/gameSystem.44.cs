@@ -8,6 +8,11 @@ using System.Security.Cryptography;
 ///     ゲームシステム
 /// </summary>
 public partial class gameSystem {
+	int data_download_end_flg;
+	short data_download_progress_add;
+	string[][] map_ptn_file_tbl;
+	int[][] map_zoom_limit_tbl;
+	static int screen_height;
 	
 	/// <summary>
 	/// セーブ
@@ -1018,6 +1023,84 @@ public partial class gameSystem {
 	private int file_free_size(GameLib app)
 	{
 		return 1;
+	}
+
+	/// <summary>
+	/// The record store: record idx is the file "rec{idx}" under mem_path (0 system save, 1 slot
+	/// summaries, 2..5 slots and the suspend save, 6 points). Missing records are made empty.
+	/// </summary>
+	private void _initRecordStore(GameLib app)
+	{
+		int[] size = { 256, 534, 6000, 6000, 6000, 6000, 40 };
+		try {
+			for (int i = 0; i < size.Length; i++) {
+				if (!File.Exists(mem_path + "rec" + i)) File.WriteAllBytes(mem_path + "rec" + i, new byte[size[i]]);
+			}
+		} catch (Exception) {
+			app.recordstore_err = 1;
+			shared_data.err_code = 3;
+		}
+	}
+
+	private int data_idx_save(GameLib app, sbyte[] buf, int idx, int start, int size)
+	{
+		byte[] data = new byte[size];
+		Buffer.BlockCopy(buf, start, data, 0, size);
+		try {
+			File.WriteAllBytes(mem_path + "rec" + idx, data);
+		} catch (Exception) {
+			return -1;
+		}
+		return size;
+	}
+
+	private int data_idx_load(GameLib app, sbyte[] buf, int idx, int size)
+	{
+		byte[] data;
+		Array.Clear(buf, 0, size);
+		try {
+			data = File.ReadAllBytes(mem_path + "rec" + idx);
+		} catch (Exception) {
+			return -1;
+		}
+		size = Math.Min(size, data.Length);
+		Buffer.BlockCopy(data, 0, buf, 0, size);
+		return size;
+	}
+
+	private int data_idx_save_short(GameLib app, short[] buf, int idx, int start, int count)
+	{
+		sbyte[] work = new sbyte[count * 2];
+		data_move_short2byte(work, buf, 0, start, count);
+		return data_idx_save(app, work, idx, 0, count * 2);
+	}
+
+	private int data_idx_load_short(GameLib app, short[] buf, int idx, int size)
+	{
+		sbyte[] work = new sbyte[size];
+		int ret = data_idx_load(app, work, idx, size);
+		data_move_byte2short(buf, work, 0, 0, size / 2);
+		return ret;
+	}
+
+	private void data_move_byte2byte(sbyte[] dst, sbyte[] src, int dst_idx, int src_idx, int cnt)
+	{
+		Array.Copy(src, src_idx, dst, dst_idx, cnt);
+	}
+
+	private void data_move_short2byte(sbyte[] dst, short[] src, int dst_idx, int src_idx, int cnt)
+	{
+		for (int i = 0; i < cnt; i++) {
+			dst[dst_idx + i * 2] = (sbyte)(src[src_idx + i] & 0xff);
+			dst[dst_idx + i * 2 + 1] = (sbyte)(src[src_idx + i] >> 8);
+		}
+	}
+
+	private void data_move_byte2short(short[] dst, sbyte[] src, int dst_idx, int src_idx, int cnt)
+	{
+		for (int i = 0; i < cnt; i++) {
+			dst[dst_idx + i] = (short)((src[src_idx + i * 2] & 0xff) | (src[src_idx + i * 2 + 1] << 8));
+		}
 	}
 	
 	private void _paint_err(GameLib app)

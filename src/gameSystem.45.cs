@@ -2,6 +2,19 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
+	string[] e_icade_opt_btn_str;
+	string[] e_icade_opt_str;
+	string[] icade_opt_btn_str;
+	sbyte[] icade_opt_idx_cnt;
+	string[] icade_opt_str;
+	sbyte[] icade_opt_syssave_idx;
+	sbyte[] icade_opt_typ_tbl;
+	int kumo_stop;
+	string[][] map_atr_file_table;
+	short[][] map_file_chg_tbl;
+	int[] map_pla_cnt_tbl;
+	sbyte mini_map_wait;
+	short[] worp_data_get_tbl;
 
 	private void icade_config_ctrl(GameLib app) {
 
@@ -15,8 +28,8 @@ public partial class gameSystem {
 
 		// 設定画面タイトル
 		__setColor(app, 16777215);
-		if (japan)		drawString_sub(app, "ゲームパッド設定", this.screen_width / 2, gameSystem.KEY_DIR_12, 1);
-		else		drawString_sub(app, "平板电脑设置           ", this.screen_width / 2, gameSystem.KEY_DIR_12, 1);
+		if (japan)		drawString_sub(app, "ゲームパッド設定", screen_width / 2, gameSystem.KEY_DIR_12, 1);
+		else		drawString_sub(app, "平板电脑设置           ", screen_width / 2, gameSystem.KEY_DIR_12, 1);
 
 		// 設定Ｗｉｎｄｏｗ描画
 		sx = 176;
@@ -90,9 +103,9 @@ public partial class gameSystem {
 			cur = this.shared_data.sys_save[icade_opt_syssave_idx[i]];
 			__setColor(app, 16580352);
 			if (japan) {
-				drawString(icade_opt_str[i], dir, ksy, -1, 1);
+				drawString_sub(app, icade_opt_str[i], dir, ksy, 0);
 			}else{
-				drawString(e_icade_opt_str[i], dir, ksy, -1, 1);
+				drawString_sub(app, e_icade_opt_str[i], dir, ksy, 0);
 			}
 			for(j=0;j<icade_opt_idx_cnt[i];j++){
 				par = 100;
@@ -392,7 +405,7 @@ public partial class gameSystem {
 				if (wi < x) wi = x;
 			}
 
-			j = (this.screen_width - wi) / 2;
+			j = (screen_width - wi) / 2;
 			__setColor(app, 0xffffff);
 		}else {
 			dialog_game_draw(app, 1);			// 各デモを表示
@@ -633,7 +646,7 @@ public partial class gameSystem {
 		app.map_worp_cnt      = 0;
 
 		if(dimp > 0){
-			app.map_worp_cnt = (int)app.any_buff[0];
+			app.map_worp_cnt = app.any_buff[0];
 			if(app.map_worp_cnt <= 100){
 				dat_idx = 1;
 				for(i=0;i<app.map_worp_cnt;i++){
@@ -694,6 +707,14 @@ public partial class gameSystem {
 				app.map_dat_height[x][y] = (sbyte)i;
 			}
 		}
+	}
+
+	// The enemy and overlay layers of a map come with the field map issue.
+	private void map_emy_tbl_get(GameLib app, int map_no, int pla_no) {
+		throw new System.NotImplementedException("written by the field map issue (issue 4)");
+	}
+	private void map_ex_ptn_tbl_get(GameLib app, int map_no, int pla_no) {
+		throw new System.NotImplementedException("written by the field map issue (issue 4)");
 	}
 
 	// マップ情報を変換テーブルに入れる

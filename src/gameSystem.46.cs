@@ -23,6 +23,13 @@ using ASprInfo = SpriteUtil.ASprInfo;
 
 public partial class gameSystem
 {
+    int[][][][] map_ani_ofs_tbl;
+    int[] map_kabuse_start_tbl;
+    int[] map_null_parts_idx_tbl;
+    int[][] map_over_ptn_tbl;
+    int[] mark_alpha_tbl;
+    int mini_map_posi;
+    int mini_map_posi_w;
     void gctrl_scroll_map(GameLib app, int xpos, int ypos, int sofsx, int sofsy, int ssizex, int ssizey, int mode)
     {
   int a = 0, b = 0, f, g = 0, h = 0, i;

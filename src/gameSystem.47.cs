@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem 
 {
+    int[][] dam_cen_tbl;
+    int[] dam_ptn_tbl;
     private void gctrl_char_view_change( GameLib app, int num )
     {
         gctrl_map_stop_set( app, app.gchr_x[num], app.gchr_y[num] );

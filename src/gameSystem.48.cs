@@ -4,6 +4,12 @@ using UnityEngine;
 /// ゲーム側固有設定
 /// </summary>
 public partial class gameSystem {
+    short[][] chr_ptn_idx_tbl;
+    int[][] chr_ptn_tbl;
+    short[] item_drp_efe;
+    short[] item_get_tbl;
+    int[][] item_mst_tbl;
+    int[] itemDspSpdX_tbl;
 
   /**
    * 書き込み予約設定

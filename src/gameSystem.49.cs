@@ -1,5 +1,6 @@
 public partial class gameSystem
 {
+	int[][] saikoro_ptn_chg_tbl;
 	/// <summary>
 	/// Returns 1 when the character does nothing this frame. Otherwise it returns the result of the
 	/// move or act step, which the talk and key branches can overwrite.
@@ -378,7 +379,7 @@ public partial class gameSystem
 							app.player_walk_end_flg_bk = app.player_walk_end_flg;
 							app.worpPosX = app.move_pos_x[moveNo][(int)app.move_pos_idx[moveNo]];
 							app.worpPosY = app.move_pos_y[moveNo][(int)app.move_pos_idx[moveNo]];
-							app.worpMuki = (int)app.gchr_muki[num];
+							app.worpMuki = (sbyte)app.gchr_muki[num];
 							app.worpMap = (int)app.mapNum;
 							app.local_map_jmp = 2;
 							app.scr_hensu[6] = 6;
@@ -424,7 +425,7 @@ public partial class gameSystem
 								app.gchr_move_muki[num] = (app.gchr_muki[num] = (sbyte)((deg + 45) / 90 & 3));
 								if (num == app.plyIdx)
 								{
-									app.worpMuki = (int)app.gchr_move_muki[num];
+									app.worpMuki = (sbyte)app.gchr_move_muki[num];
 								}
 								app.gchr_talk_flg[num] = -1;
 								if (num < 2)
@@ -438,7 +439,7 @@ public partial class gameSystem
 							app.gchr_move_muki[num] = (app.gchr_muki[num] = app.move_muki[moveNo][(int)app.move_pos_idx[moveNo]]);
 							if (num == app.plyIdx)
 							{
-								app.worpMuki = (int)app.gchr_move_muki[num];
+								app.worpMuki = (sbyte)app.gchr_move_muki[num];
 								if (app.gchr_talk_id != -1)
 								{
 									app.gchr_talk_flg[(int)app.gchr_talk_id] = -1;
@@ -453,7 +454,7 @@ public partial class gameSystem
 					}
 					if (jumped != 0 && num == app.ply_sub_num)
 					{
-						app.worpMukiSub = (int)app.gchr_move_muki[num];
+						app.worpMukiSub = (short)app.gchr_move_muki[num];
 						app.worpPosXSub = (int)app.gchr_x[num];
 						app.worpPosYSub = (int)app.gchr_y[num];
 					}

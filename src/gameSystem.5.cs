@@ -2,6 +2,7 @@ using UnityEngine;
 using System.IO;
 
 public partial class gameSystem {
+	float[,] btl_mon_pos_dat;
     // ------------------------------------------------------------------------------------------------ 
     // 連続アニメーション関数
     // 

@@ -1,4 +1,6 @@
 public partial class gameSystem{
+	int move_time_cnter;
+	int move_time_cnter_w;
 	private int gctrl_gchr_move( GameLib app, int num,sbyte code,short movesize,
 											int flg,int speed,int chrSiz){
 		int i_ret = 0;

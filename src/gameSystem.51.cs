@@ -1,5 +1,8 @@
 public partial class gameSystem
 {
+	int[][] move_point_tbl2;
+	int[][][] nuru_chk_tbl;
+	int[] ply_act_kyori_tbl;
 	int chr_nuru_move_chk(GameLib app, int num, int vec, int speed)
 	{
 		if (app.gchr_char_type[num] != 0 || (app.gchr_flg[num] & SYS_KEY_BUTTON_MOVE_END) != 0 || app.worpWalkOld > 0)

@@ -1,4 +1,4 @@
-public class gameSystem {
+public partial class gameSystem {
     public const int KEY_DIR_0 = 12;
     public const int KEY_DIR_1 = 13;
     public const int KEY_DIR_3 = 15;
@@ -6,8 +6,80 @@ public class gameSystem {
     public const int KEY_DIR_6 = 18;
     public const int KEY_DIR_20 = 32;
     public const int KEY_DIR_28 = 40;
+    const long _KEY_DIR_0 = 4096L;
+    const long _KEY_DIR_1 = 8192L;
+    const long _KEY_DIR_14 = 67108864L;
+    const long _KEY_DIR_15 = 134217728L;
+    const long _KEY_DIR_17 = 536870912L;
+    const long _KEY_DIR_2 = 16384L;
+    const long _KEY_DIR_3 = 32768L;
+    const long _KEY_DIR_4 = 65536L;
+    const long _KEY_DIR_5 = 131072L;
+    const long _KEY_DIR_8 = 1048576L;
+    const long _KEY_DIR_9 = 2097152L;
+    const long _KEY_DIR_MENU = 70368744177664L;
+    const long _KEY_DIR_MOVE = 562949953421312L;
+    const long _KEY_DIR_SC_DN = 35184372088832L;
+    const long _KEY_DIR_SC_UP = 17592186044416L;
+    const long _KEY_DIR_SELECT = 1024L;
+    const long _KEY_DIR_SOFT1 = 256L;
+    const long BFIXED = 4096L;
+    const long DEF_KEY_MOVE = 201L;
+    const int E_DIR_4DIR = 640;   // UNKNOWN value (suggested; E_DIR_4DIR + E_DIR_8DIR must be 1024, values distinct)
+    const int E_DIR_8DIR = 384;   // UNKNOWN value (suggested)
+    const int FONT_TEX_NO = 199;
+    const int KEY_ALL_WORK_IDX = 120;
+    const int KEY_DIR_10 = 22;
+    const int KEY_DIR_11 = 23;
+    const int KEY_DIR_12 = 24;
+    const int KEY_DIR_13 = 25;
+    const int KEY_DIR_14 = 26;
+    const int KEY_DIR_15 = 27;
+    const int KEY_DIR_16 = 28;
+    const int KEY_DIR_17 = 29;
+    const int KEY_DIR_18 = 30;
+    const int KEY_DIR_19 = 31;
+    const int KEY_DIR_21 = 33;
+    const int KEY_DIR_22 = 34;
+    const int KEY_DIR_23 = 35;
+    const int KEY_DIR_24 = 36;
+    const int KEY_DIR_25 = 37;
+    const int KEY_DIR_26 = 38;
+    const int KEY_DIR_27 = 39;
+    const int KEY_DIR_29 = 41;
+    const int KEY_DIR_30 = 42;
+    const int KEY_DIR_31 = 43;
+    const int KEY_DIR_5 = 17;
+    const int KEY_DIR_7 = 19;
+    const int KEY_DIR_8 = 20;
+    const int KEY_DIR_9 = 21;
+    const int KEY_DIR_ALL = 55;
+    const int KEY_DIR_ANA_ALL = 50;
+    const int KEY_DIR_ANA_ALL2 = 51;
+    const int KEY_DIR_ANA_ALL3 = 52;
+    const int KEY_DIR_ANA_ALL4 = 53;
+    const int KEY_DIR_ASTER = 47;
+    const int KEY_DIR_MAX = 56;
+    const int KEY_DIR_MENU = 46;
+    const int KEY_DIR_MOVE = 49;
+    const int KEY_DIR_SC_DN = 45;
+    const int KEY_DIR_SC_UP = 44;
+    const int KEY_DIR_SHARP = 48;
+    const long KEY_LADDER = 16L;   // UNKNOWN value (suggested; small key index < 120, not 10 or 12)
+    const long KEY_MANUVA = 17L;   // UNKNOWN value (suggested)
+    const long KEY_PAUSE = 32L;   // UNKNOWN value (suggested slide cap)
+    const int KEY_SENSOR_INIT = 54;
+    const float PI = 3.1415927f;
+    const int search_fixpi = 12867;
+    const int SYS_KEY_BUTTON_MOVE = 768;
+    const int SYS_KEY_BUTTON_MOVE_END = 1024;
+    const int SYS_KEY_BUTTON_OFF = 512;
+    const int SYS_KEY_BUTTON_ON = 256;
+    const int SYS_TOUCH_MAX = 32;   // UNKNOWN value (suggested ring size; must be > 0)
+    const int TOUCH_CTRL_MAX = 10;   // UNKNOWN value (suggested)
+    const int USER_KEY_BUTTON_MAX = 64;
 
-    private gameSystem.SHARED_DATA shared_data;
+    private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();
 
     private int[][] ply_act_ach_tbl;
 

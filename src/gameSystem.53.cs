@@ -1,5 +1,9 @@
 public partial class gameSystem
 {
+    int[][] chr_ver_chk_tbl;
+    int[][] jmp_chk_hosei_tbl;
+    short[][] move_point_tbl;
+    int warp_chk_flg;
     private int mov_hit_chk(gameSystem.GameLib app, int num, short x, short y, sbyte vec, int mod)
     {
         int idx, chkX, chkY, oldX, oldY, pointCnt, mapX, mapY, sizeX, sizeY, ignoreHgt, atr, hgtDiff, hitIdx;

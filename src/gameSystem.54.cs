@@ -1,4 +1,6 @@
 public partial class gameSystem{
+    short[][][] mag_bom_tbl;
+    int[][] map_flo_max_tbl;
     /// <summary>
     /// Searches for a throw landing point from holder oya's grid-snapped position, advancing along
     /// muki and testing two leading corners of num against tiles, heights and characters. It

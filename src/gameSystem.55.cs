@@ -1,5 +1,9 @@
 public partial class gameSystem
 {
+	short[][] flo_thk_tbl;
+	int[][] mst_think_tbl;
+	short[] sikake_pos;
+	int[] sikake_wit;
 	/// <summary>
 	/// Slots are parallel scr_hensu columns 20 words apart: id 1474, x 1434, y 1454, image 1494,
 	/// direction 1514, with the count at 1430. A known id is restored; an unknown one is appended.

@@ -1,4 +1,12 @@
 public partial class gameSystem {
+    int game_synch_timer;
+    int game_synch_timer_old;
+    float[] layer_zoom = new float[3];
+    int mag_trg_cnt;
+    int mag_trg_flg;
+    int old_select_out_flg;
+    int player_old_mov;
+    int zoom_normal_flg;
     /// <summary>
     /// Runs once per frame for the controlled member. Returns 10 after a member switch; every other
     /// return gives 0.

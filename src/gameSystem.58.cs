@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	string[] bos_war_item_name_tbl;
+	int[][] fall_area_tbl;
+	short[][] fall_worp_tbl;
 	private int player_main_sub(GameLib app, int num)
 	{
 		int ret = 0;

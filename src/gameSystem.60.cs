@@ -2,6 +2,7 @@ using System.Text;
 using UnityEngine;
 
 public partial class gameSystem {
+	int code_trophy_num;
 
 	/// <summary>
 	/// Advances the story script one step. While a message is open or waiting, it decodes message
@@ -726,7 +727,7 @@ public partial class gameSystem {
 							{
 								this.sint_set(app, app.scr_hensu, 308, gold);
 								app.scr_flg[2] = 1;
-								if (this.japan)
+								if (japan)
 								{
 									app.code_put_work_str[1] = "手に入れた！";
 								}
@@ -738,7 +739,7 @@ public partial class gameSystem {
 							else
 							{
 								app.scr_flg[2] = 2;
-								if (this.japan)
+								if (japan)
 								{
 									app.code_put_work_str[1] = "入っていましたが、これ以上持てません。";
 								}
@@ -747,7 +748,7 @@ public partial class gameSystem {
 									app.code_put_work_str[1] = "入手，但持有量太多了带不走。                   ";
 								}
 							}
-							if (this.japan)
+							if (japan)
 							{
 								app.code_put_work_str[0] = string.Empty + itemCount + " GOLD";
 							}
@@ -768,13 +769,13 @@ public partial class gameSystem {
 						{
 							itemNo = (int)(this.item_base_tbl[itemType] + itemIdx);
 							this.item_chk(app, itemNo, 2);
-							if (this.japan)
+							if (japan)
 							{
-								app.code_put_work_str[0] = this.item_nam_tbl[itemNo];
+								app.code_put_work_str[0] = item_nam_tbl[itemNo];
 							}
 							else
 							{
-								app.code_put_work_str[0] = this.e_item_nam_tbl[itemNo];
+								app.code_put_work_str[0] = e_item_nam_tbl[itemNo];
 							}
 							app.code_put_work[0] = itemCount;
 						}

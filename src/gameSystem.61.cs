@@ -1,4 +1,13 @@
 public partial class gameSystem {
+	int cobweb_ctrl_cnt;
+	COBWEB_CTRL[] cobweb_ctrl_work = System.Array.ConvertAll(new COBWEB_CTRL[32], r => new COBWEB_CTRL());
+	COBWEB_TBL[] cobweb_data_tbl;
+	COBWEB_TCB cobweb_mag_lock;
+	sbyte[] cobweb_tcb_buff;
+	long[][] spc_key_buff = new long[8][];
+	int spc_key_ed;
+	int spc_key_st;
+	long[][] vect_spd_tbl;
 
 	private void scr_msg_wait_ctrl(GameLib app) {
 		int ret;

@@ -2,6 +2,21 @@ using System;
 
 public partial class gameSystem
 {
+    short[] cobweb_yure_tbl;
+    sbyte cock_draw_alpha;
+    int delegate_idx;
+    sbyte[] file_cash_buff;
+    int[] file_cash_buff_size = new int[1];
+    GCHR_PTN_CTRL[] gchr_ptn_ctrl_work = new GCHR_PTN_CTRL[] { new GCHR_PTN_CTRL() };
+    short[][] home_map_pos_tbl;
+    short[][][] map_floor_num_sp_data;
+    short[][] map_floor_num_sp_tbl;
+    short[][] map_floor_num_tbl;
+    int map_name_pos_y;
+    string[] map_png_name_tbl;
+    Delegate[][] menu_func_tbl = new Delegate[10][];
+    short[][] mini_map_png_data_tbl;
+    short[] mini_map_png_size_tbl;
     /// <summary>
     /// Draws every cobweb region tile by tile in 60-pixel cells; tiles without a tcb or with ptn -1
     /// are skipped.
@@ -443,8 +458,8 @@ public partial class gameSystem
                     short sizeIdx = this.mini_map_png_data_tbl[i][1];
                     app.mini_map_png_px = this.mini_map_png_data_tbl[i][2];
                     app.mini_map_png_py = this.mini_map_png_data_tbl[i][3];
-                    app.mini_map_png_w = (short)(Iget_image_width(this.shared_data.all_img[1]) * 1);
-                    app.mini_map_png_h = (short)(Iget_image_height(this.shared_data.all_img[1]) * 1);
+                    app.mini_map_png_w = (short)(tex_getWidth(this.shared_data.all_img[1]) * 1);
+                    app.mini_map_png_h = (short)(tex_getHeight(this.shared_data.all_img[1]) * 1);
                     app.mini_map_png_siz = this.mini_map_png_size_tbl[(int)sizeIdx];
                     app.mini_map_png_act = 1;
                     break;
@@ -465,8 +480,8 @@ public partial class gameSystem
 
     private void mini_map_png_draw(gameSystem.GameLib app)
     {
-        int wx = (this.screen_width - (int)app.mini_map_png_w) / 2;
-        int wy = (this.screen_height - (int)app.mini_map_png_h) / 2;
+        int wx = (screen_width - (int)app.mini_map_png_w) / 2;
+        int wy = (screen_height - (int)app.mini_map_png_h) / 2;
         // Draw order is picture, then position markers, then frame.
         SprReq(this.shared_data.all_img[1], wx, wy, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0);
         this.mini_map_pos_draw(app, wx, wy);
@@ -891,7 +906,7 @@ public partial class gameSystem
             // 20 pixels of padding are added around the text width.
             int width = get_str_width(text) + 20;
             int height = 28;
-            int wx = (this.screen_width - width) / 2;
+            int wx = (screen_width - width) / 2;
             // The band follows cock_draw_alpha, and map_name_pos_y records its bottom edge for
             // later layout.
             int posY = this.cock_draw_alpha - 100;
@@ -1158,6 +1173,8 @@ public partial class gameSystem
             }
         }
     }
+
+    public delegate void Delegate(GameLib app);
 
     private void menu_init()
     {

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem{
+    static short[][] face_pos_tbl;
 
     /// <summary>
     /// Draws a portrait and its face overlays at x, y with the given alpha.
@@ -128,20 +129,20 @@ public partial class gameSystem{
             // testing the same nonzero count, so the count must not change between the two calls
             // or the clip stack goes unbalanced.
             this.setClipPush();
-            this.setClip(-this.screen_ofx, 0xd + 0x77 * app.menu_act_time * -1 + 0x1c, this.screen_width, 0x280 - (0xd + 0x77 * app.menu_act_time * -1 + 0x1c));
+            this.setClip(-screen_ofx, 0xd + 0x77 * app.menu_act_time * -1 + 0x1c, screen_width, 0x280 - (0xd + 0x77 * app.menu_act_time * -1 + 0x1c));
         }
         else if (app.menu_act_time > 0)
         {
             // Closing mirrors opening using 5 minus the count. At 5 the top is 41 (height 599); at
             // 1 it is 517, so the region shrinks downward.
             this.setClipPush();
-            this.setClip(-this.screen_ofx, 0xd + 0x77 * (5 - app.menu_act_time) + 0x1c, this.screen_width, 0x280 - (0xd + 0x77 * (5 - app.menu_act_time) + 0x1c));
+            this.setClip(-screen_ofx, 0xd + 0x77 * (5 - app.menu_act_time) + 0x1c, screen_width, 0x280 - (0xd + 0x77 * (5 - app.menu_act_time) + 0x1c));
         }
         // The background stays drawn while sliding or while the menu is open. Once the close flag
         // is set and the slide-out reaches 0, nothing is drawn.
         if (app.menu_act_time != 0 || app.title_menu_end_flg == 0)
         {
-            this.fillRectGradationRGB(-this.screen_ofx, 0x28, this.screen_width, 600, 0x7f, 0, 70, 70, 0);
+            this.fillRectGradationRGB(-screen_ofx, 0x28, screen_width, 600, 0x7f, 0, 70, 70, 0);
         }
     }
 
@@ -163,8 +164,8 @@ public partial class gameSystem{
             // The side strip is scaled to the margin width divided by 3, as a percentage; the
             // 0.009 keeps float error from truncating one step low. With screen_ofx 80: (22 + 80)
             // / 3 = 34, so the scale is 3400.
-            this.draw_ptn_sub(app, 0xe2, -this.screen_ofx, 0xd + num, (int)(((((float)(0x16 + this.screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
-            this.draw_ptn_sub(app, 0xe3, 0x3aa, 0xd + num, (int)(((((float)(this.screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
+            this.draw_ptn_sub(app, 0xe2, -screen_ofx, 0xd + num, (int)(((((float)(0x16 + screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
+            this.draw_ptn_sub(app, 0xe3, 0x3aa, 0xd + num, (int)(((((float)(screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
             this.draw_ptn(app, 0xe1, 0x16, 0xd + num);
             this.draw_ptn(app, 0x92, 0x17e, 0xd + num);
             num_d += num;
@@ -172,16 +173,16 @@ public partial class gameSystem{
         else if (app.menu_act_time > 0)
         {
             num = 0x77 * (5 - app.menu_act_time);
-            this.draw_ptn_sub(app, 0xe2, -this.screen_ofx, 0xd + num, (int)(((((float)(0x16 + this.screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
-            this.draw_ptn_sub(app, 0xe3, 0x3aa, 0xd + num, (int)(((((float)(this.screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
+            this.draw_ptn_sub(app, 0xe2, -screen_ofx, 0xd + num, (int)(((((float)(0x16 + screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
+            this.draw_ptn_sub(app, 0xe3, 0x3aa, 0xd + num, (int)(((((float)(screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
             this.draw_ptn(app, 0xe1, 0x16, 0xd + num);
             this.draw_ptn(app, 0x92, 0x17e, 0xd + num);
             num_d += num;
         }
         else if (app.title_menu_end_flg == 0)
         {
-            this.draw_ptn_sub(app, 0xe2, -this.screen_ofx, 0xd, (int)(((((float)(0x16 + this.screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
-            this.draw_ptn_sub(app, 0xe3, 0x3aa, 0xd, (int)(((((float)(this.screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
+            this.draw_ptn_sub(app, 0xe2, -screen_ofx, 0xd, (int)(((((float)(0x16 + screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
+            this.draw_ptn_sub(app, 0xe3, 0x3aa, 0xd, (int)(((((float)(screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
             this.draw_ptn(app, 0xe1, 0x16, 0xd);
             this.draw_ptn(app, 0x92, 0x17e, 0xd);
         }
@@ -659,8 +660,8 @@ public partial class gameSystem{
         this.snd_on_off_chk(app);
         int num = 0x16;
         int num2 = 0x1c4;
-        this.draw_ptn_sub(app, 0xe5, (-this.screen_ofx + num) - 0x16, num2, (int)(((((float)(0x16 + this.screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
-        this.draw_ptn_sub(app, 230, num + 0x394, num2, (int)(((((float)(this.screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
+        this.draw_ptn_sub(app, 0xe5, (-screen_ofx + num) - 0x16, num2, (int)(((((float)(0x16 + screen_ofx)) / 3f) + 0.009) * 100.0), 100, 0);
+        this.draw_ptn_sub(app, 230, num + 0x394, num2, (int)(((((float)(screen_width - 0x3aa)) / 3f) + 0.009) * 100.0), 100, 0);
         this.draw_ptn(app, 0xe4, num, num2);
         // Gold and time are shown only when the slot under the cursor is occupied ([0] nonzero).
         if (app.sav_tmp_dat[app.menu_csr][0] != 0)
@@ -780,7 +781,7 @@ public partial class gameSystem{
             // The arrow bobs 0-4 pixels, moving one step every 4 sysTim ticks.
             this.draw_ptn(app, 0xc4, 790, 0x148 + ((app.sysTim / 4) % 5));
             // Registers a full-screen touch area for the dialog.
-            this.sys_key_req(0xc, -this.screen_ofx, 0, this.screen_width, 640, 1, 2);
+            this.sys_key_req(0xc, -screen_ofx, 0, screen_width, 640, 1, 2);
         }
         else
         {
@@ -797,7 +798,7 @@ public partial class gameSystem{
             }
             this._drawStringWidthCenter(str4, 480, 0x10c + app.fonty);
             this.draw_ptn(app, 0xc4, 790, 0x148 + ((app.sysTim / 4) % 5));
-            this.sys_key_req(0xc, -this.screen_ofx, 0, this.screen_width, 640, 1, 2);
+            this.sys_key_req(0xc, -screen_ofx, 0, screen_width, 640, 1, 2);
         }
     }
 
@@ -1036,7 +1037,7 @@ public partial class gameSystem{
                 app.title_jump = 0;
                 app.title_menu_end_flg = 0;
             }
-            else if (((num4 == 0) && (app.sys_menu_pha == 0x15)) && ((app.genCnt == 0) && (((this.shared_data.joyTrg & 0x100L) != 0L) || ((this.shared_data.sys_save[0x1d] == 0) && (this.flick_chk(50, -this.screen_ofx, 0, this.screen_width, 180, -this.screen_ofx, 0, this.screen_width, 100) == 3)))))
+            else if (((num4 == 0) && (app.sys_menu_pha == 0x15)) && ((app.genCnt == 0) && (((this.shared_data.joyTrg & 0x100L) != 0L) || ((this.shared_data.sys_save[0x1d] == 0) && (this.flick_chk(50, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3)))))
             {
                 // Closing is triggered by a 0x100 trigger or, while sys_save[0x1d] is 0, a
                 // flick_chk result of 3. This starts the 5-frame slide-out; the restore above

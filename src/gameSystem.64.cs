@@ -2,6 +2,14 @@ using System;
 using UnityEngine;
 public partial class gameSystem
 {
+	static string[][] e_opt_dat_str;
+	string[] e_opt_idx_str;
+	short[] opt_dat_idx;
+	short[] opt_idx_cnt;
+	string[] opt_idx_str;
+	short[] opt_pos_x;
+	short[] sys_sav_tbl;
+	string ver_str;
 	private void menu_load_draw(gameSystem.GameLib app)
 	{
 		this.snd_on_off_chk(app);
@@ -10,9 +18,9 @@ public partial class gameSystem
 		// The scale percentage is the gap width / 3. Adding 0.009, which becomes 0.9 after *100,
 		// keeps float error from losing a unit when truncating. For example, screen_ofx 38 gives
 		// 60 / 3 = 20, so 2000.
-		this.draw_ptn_sub(app, 229, -(float)this.screen_ofx + (float)num - 22f, (float)y, (float)(int)(((float)(22 + this.screen_ofx) / 3f + 0.00899999961f) * 100.0), 100, 0);
-		this.draw_ptn_sub(app, 230, (float)num + 916f, (float)y, (float)(int)(((float)(this.screen_width - 938) / 3f + 0.00899999961f) * 100.0), 100, 0);
-		this.draw_ptn(app, 228, (float)num, (float)y);
+		this.draw_ptn_sub(app, 229, -screen_ofx + num - 22, y, (int)(((float)(22 + screen_ofx) / 3f + 0.00899999961f) * 100.0), 100, 0);
+		this.draw_ptn_sub(app, 230, num + 916, y, (int)(((float)(screen_width - 938) / 3f + 0.00899999961f) * 100.0), 100, 0);
+		this.draw_ptn(app, 228, num, y);
 		// Slot details are drawn only when the slot's first entry is nonzero.
 		if (app.sav_tmp_dat[(int)app.menu_csr][0] != 0)
 		{
@@ -507,12 +515,12 @@ public partial class gameSystem
 				this.sel_ctrl_sub_init(app, 1, app.selSys, 5, 1, 1);
 				this.vib_time_set(app, 99);
 				this.txt_spd_chg(app);
-				app.scr_flg[140] = (int)this.shared_data.sys_save[25];
+				app.scr_flg[140] = this.shared_data.sys_save[25];
 				app.title_jump = 0;
 				this.data_idx_save(app, this.shared_data.sys_save, 0, 0, 256);
 				app.title_menu_end_flg = 0;
 			}
-			else if ((app.selSubMnu == 0 && (this.shared_data.joyTrg & 256L) != 0L) || (this.shared_data.sys_save[29] == 0 && this.flick_chk(50, -(float)this.screen_ofx, 0, (float)this.screen_width, 180, -(float)this.screen_ofx, 0, (float)this.screen_width, 100) == 3))
+			else if ((app.selSubMnu == 0 && (this.shared_data.joyTrg & 256L) != 0L) || (this.shared_data.sys_save[29] == 0 && this.flick_chk(50, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3))
 			{
 				this.snd_req_sub(app, 15, 1);
 				// This only starts the exit. The restore branch above runs on a later frame, once
@@ -560,11 +568,11 @@ public partial class gameSystem
 				{
 					if (num2 < 2)
 					{
-						this.sys_key_req(12 + i, -(float)this.screen_ofx, (float)(133 + i * 75), (float)this.screen_width, 64f, 1, 2);
+						this.sys_key_req(12 + i, -screen_ofx, (133 + i * 75), screen_width, 64, 1, 2);
 					}
 					else
 					{
-						this.sys_key_req(12 + i, -(float)this.screen_ofx, (float)(358 + (i - 3) * 75), (float)this.screen_width, 64f, 1, 2);
+						this.sys_key_req(12 + i, -screen_ofx, (358 + (i - 3) * 75), screen_width, 64, 1, 2);
 					}
 				}
 				else
@@ -584,7 +592,7 @@ public partial class gameSystem
 					else
 					{
 						key_w = 8256;
-						this.sys_key_req(22, 383, (float)(358 + (i - 3) * 75), 504, 64, 1, 2);
+						this.sys_key_req(22, 383, (358 + (i - 3) * 75), 504, 64, 1, 2);
 					}
 					num3 = 100;
 					if (this.shared_data.sys_save[31] != 0)
@@ -619,11 +627,11 @@ public partial class gameSystem
 				}
 				else if (num2 <= 5)
 				{
-					this.sys_key_req(12 + i, 343, (float)(358 + (i - 3) * 75), 504, 64, 1, 2);
+					this.sys_key_req(12 + i, 343, (358 + (i - 3) * 75), 504, 64, 1, 2);
 				}
 				else
 				{
-					this.sys_key_req(12 + i, 343, (float)(133 + i * 75), 504, 64, 1, 2);
+					this.sys_key_req(12 + i, 343, (133 + i * 75), 504, 64, 1, 2);
 				}
 				if (app.selOpt == num2 && this.shared_data.sys_save[31] != 0)
 				{
@@ -767,10 +775,10 @@ public partial class gameSystem
 		this.drawString_sub(app, this.ver_str + text, 10 - this.disp_size_ofs, 600, 4);
 		int ptn_width = this.get_ptn_width(app, 189);
 		int ptn_height = this.get_ptn_height(app, 189);
-		this.draw_ptn(app, 189, (float)(0 - this.disp_size_ofs), 263);
-		this.sys_key_req(44, (float)(0 - this.disp_size_ofs), 263, (float)ptn_width, (float)ptn_height, 1, 2);
-		this.draw_ptn(app, 190, (float)(874 + this.disp_size_ofs), 263);
-		this.sys_key_req(45, (float)(874 + this.disp_size_ofs), 263, (float)ptn_width, (float)ptn_height, 1, 2);
+		this.draw_ptn(app, 189, (0 - this.disp_size_ofs), 263);
+		this.sys_key_req(44, (0 - this.disp_size_ofs), 263, ptn_width, ptn_height, 1, 2);
+		this.draw_ptn(app, 190, (874 + this.disp_size_ofs), 263);
+		this.sys_key_req(45, (874 + this.disp_size_ofs), 263, ptn_width, ptn_height, 1, 2);
 		if (app.selSubMnu != 0)
 		{
 			this.window_draw3(app, 80, 160, 800, 240, 8);
@@ -816,7 +824,7 @@ public partial class gameSystem
 			this.data_idx_save(app, this.shared_data.sys_save, 0, 0, 256);
 			this.vib_time_set(app, 99);
 			this.txt_spd_chg(app);
-			app.scr_flg[140] = (int)this.shared_data.sys_save[25];
+			app.scr_flg[140] = this.shared_data.sys_save[25];
 			app.chrMakChk = true;
 			this.sel_ctrl_sub_init(app, 1, app.selSys, 5, 1, 1);
 			app.sub_cock_draw_cancel_flg = 0;
@@ -895,7 +903,7 @@ public partial class gameSystem
 				// Dragging centres the pad on the touch point. It is clamped so it stays within x
 				// 0..470 and y 128..640, measured from the origin 14, 370. For example, width 100
 				// and selEqu 400 give 514, so selEqu becomes 356.
-				app.selEqu = (int)this.shared_data.analog_gage_x_w[1] - ptn_width / 2 - num2 - this.screen_ofx + this.disp_size_ofs;
+				app.selEqu = (int)this.shared_data.analog_gage_x_w[1] - ptn_width / 2 - num2 - screen_ofx + this.disp_size_ofs;
 				app.genCnt = (int)this.shared_data.analog_gage_y_w[1] - ptn_height / 2 - num3;
 				if (num2 + app.selEqu < 0)
 				{
@@ -963,7 +971,7 @@ public partial class gameSystem
 				this.menu_option_ctrl(app);
 				return;
 			}
-			if ((this.shared_data.joyTrg & 256L) != 0L || (this.shared_data.sys_save[29] == 0 && this.flick_chk(50, -(float)this.screen_ofx, 0, (float)this.screen_width, 180, -(float)this.screen_ofx, 0, (float)this.screen_width, 100) == 3))
+			if ((this.shared_data.joyTrg & 256L) != 0L || (this.shared_data.sys_save[29] == 0 && this.flick_chk(50, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3))
 			{
 				// A flick leaves the whole menu. The back key only closes this screen.
 				if ((this.shared_data.joyTrg & 256L) == 0L)

@@ -2,6 +2,13 @@ using System;
 
 public partial class gameSystem
 {
+	static string[][] e_help;
+	static string[] e_help_head;
+	static string[][] help;
+	short[] help03_ptn;
+	static string[] help_head;
+	int[][] help_ptn_tbl;
+	static int[][] item_dat_tbl;
 	private void menu_setting_draw(gameSystem.GameLib app)
 	{
 		string[] array = new string[]
@@ -363,7 +370,7 @@ public partial class gameSystem
 			// When opened from the title, either cancel or a flick is accepted. Cancel on a help
 			// page returns to the topic list. A flick, or cancel on the list, starts a 5-frame
 			// close, and the next frame with menu_act_time 0 restores the saved phase and BGM.
-			if ((this.shared_data.joyTrg & 256L) != 0L || (this.shared_data.sys_save[29] == 0 && flick_chk(50, -this.screen_ofx, 0, this.screen_width, 180, -this.screen_ofx, 0, this.screen_width, 100) == 3))
+			if ((this.shared_data.joyTrg & 256L) != 0L || (this.shared_data.sys_save[29] == 0 && flick_chk(50, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3))
 			{
 				snd_req_sub(app, 15, 1);
 				if (app.sys_menu_pha == 0 || (this.shared_data.joyTrg & 256L) == 0L)
@@ -735,7 +742,7 @@ public partial class gameSystem
 						// In battle, items of type 25 or 26 are refused while every party member
 						// is alive. Items with effect bit 2048 are refused for the listed
 						// scr_hensu[317] values unless scr_flg[137] is set.
-						if ((this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] != 25 && this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] != 26) || living_chr_get(app, 0) != (int)this.shared_data.btl_ply_max)
+						if ((item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] != 25 && item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] != 26) || living_chr_get(app, 0) != (int)this.shared_data.btl_ply_max)
 						{
 							if ((this.item_effect_no_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] & 2048) == 0 || (app.scr_hensu[317] != 89 && app.scr_hensu[317] != 92 && app.scr_hensu[317] != 90 && app.scr_hensu[317] != 78 && app.scr_flg[137] == 0))
 							{
@@ -749,7 +756,7 @@ public partial class gameSystem
 								this.shared_data.not_flip_cnt = 1;
 								// Type 27 goes to phase 7 with a skill index taken from the effect
 								// table. Other items go straight to target selection.
-								if (this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 27)
+								if (item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 27)
 								{
 									app.area_check = 0;
 									app.btl_pha = 7;
@@ -779,19 +786,19 @@ public partial class gameSystem
 						}
 						// Field use needs both that flag and bit 16 of the item's first data
 						// field. Otherwise confirm does nothing.
-						if (app.scr_flg[num3 + num4] != 0 && (this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][0] & 16) != 0)
+						if (app.scr_flg[num3 + num4] != 0 && (item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][0] & 16) != 0)
 						{
 							snd_req_sub(app, 16, 1);
 							// These types use mode 2 with a single choice, and other usable types
 							// pick one of player_max members. Type 41 warps unless scr_hensu[1087]
 							// or scr_hensu[299] is set, in which case a dialog is shown.
-							if (this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 36 || this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 38 || this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 39 || (this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] >= 6 && this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] <= 8) || this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 52 || this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 53)
+							if (item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 36 || item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 38 || item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 39 || (item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] >= 6 && item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] <= 8) || item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 52 || item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 53)
 							{
 								app.item_use_mode = 2;
 								sel_ctrl_init(app, 1, (int)app.selUse, 1);
 								this.shared_data.mnuFlg |= 128;
 							}
-							else if (this.item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 41)
+							else if (item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] == 41)
 							{
 								if (app.scr_hensu[1087] == 0 && app.scr_hensu[299] == 0)
 								{

@@ -1,11 +1,20 @@
 public partial class gameSystem {
+	short[][] air_ship_jump_pos_tbl;
+	static string[] e_mini_map_str;
+	short[][] map_bit_tbl;
+	short[][] map_jump_pos_tbl;
+	static string[] mini_map_str;
+	short[] mini_map_town_point;
+	int[] point_col_tb;
+	short[][] ship_jump_pos_tbl;
+	int[][] world_point_tbl;
 	/// <summary>
 	/// Draws the item screen: the highlighted item's name and two description lines in the bottom
 	/// band, up to 21 icons in a 7x3 grid starting at itemIdxSta, page arrows when there are more
 	/// than 21, and, while bit 1048576 of mnuFlg is set, the warp map on top.
 	/// </summary>
 	private void menu_item_draw(gameSystem.GameLib app) {
-		this.fillRectRGB(-this.screen_ofx, 422, this.screen_width, 80, int.MinValue, 0, 1);
+		this.fillRectRGB(-screen_ofx, 422, screen_width, 80, int.MinValue, 0, 1);
 		int num = -1;
 		if (app.have_item_list_max > 0) {
 			// Counts live in scr_flg in two ranges: ids below 302 at 590+id, ids from 302 at
@@ -54,7 +63,7 @@ public partial class gameSystem {
 			int num3 = num2 = 113 + i % 7 * 110;
 			int num4;
 			int num5 = num4 = 103 + i / 7 * 110;
-			int num6 = (int)this.item_icon_tbl[(int)app.have_item_list[i2]];
+			int num6 = (int)item_icon_tbl[(int)app.have_item_list[i2]];
 			int num7 = 100;
 			int col = 100;
 			int num8 = 72;
@@ -78,11 +87,11 @@ public partial class gameSystem {
 				}
 			}
 			// Outside battle, in group 0, items whose data byte 0 lacks bit 16 are dimmed to 50.
-			if ((this.item_dat_tbl[(int)app.have_item_list[i2]][0] & 16) == 0 && app.selGrp == 0 && !app.battle_flg) {
+			if ((item_dat_tbl[(int)app.have_item_list[i2]][0] & 16) == 0 && app.selGrp == 0 && !app.battle_flg) {
 				col = 50;
 			}
 			if (app.battle_flg) {
-				if (this.item_dat_tbl[(int)app.have_item_list[i2]][2] == 25 || this.item_dat_tbl[(int)app.have_item_list[i2]][2] == 26) {
+				if (item_dat_tbl[(int)app.have_item_list[i2]][2] == 25 || item_dat_tbl[(int)app.have_item_list[i2]][2] == 26) {
 					int num10 = this.living_chr_get(app, 0);
 					if (num10 == (int)this.shared_data.btl_ply_max) {
 						col = 50;
@@ -225,7 +234,7 @@ public partial class gameSystem {
 				num14 = (short)(0f + (float)((int)app.scr_hensu[251] - 600) * app.map_scale_f2) + 160;
 				num15 = (short)(0f + (float)((int)app.scr_hensu[252] - 600) * app.map_scale_f2);
 				this.draw_ptn(app, 210, num14 - this.get_ptn_width(app, 210) / 2, num15 - this.get_ptn_height(app, 210) / 2);
-				this.fillRectGradationRGB(-this.screen_ofx, 0, this.screen_width, 30, 0, 0, 100, 0, 0);
+				this.fillRectGradationRGB(-screen_ofx, 0, screen_width, 30, 0, 0, 100, 0, 0);
 				if (gameSystem.japan) {
 					this.drawString_sub(app, "移動したい場所のマークをタップしてください。", 480, 8, 5);
 				} else {

@@ -119,47 +119,47 @@ public partial class gameSystem {
 		if (app.show_skill_flg == 0) {
 			num6 = num5;
 			// Character 3 uses the alternate portrait entry 6 when party_col_chg_chk reports true.
-			if (num5 == 3 && gameSystem.party_col_chg_chk(app, 0)) {
+			if (num5 == 3 && this.party_col_chg_chk(app, 0)) {
 				num6 = 6;
 			}
 			// While images are still loading, text is drawn in place of the portrait.
 			if (this.menu_stat_img_set_flg != 0) {
-				gameSystem.__setColor(app, 16777215);
-				gameSystem.setHutiColor(app, 0);
-				gameSystem.drawString_sub(app, "Now Loading...", 188, 300, 5);
+				this.__setColor(app, 16777215);
+				this.setHutiColor(app, 0);
+				this.drawString_sub(app, "Now Loading...", 188, 300, 5);
 			} else {
 				// Subtracting the pattern height from 640 keeps the portrait's bottom edge on y
 				// 640.
-				gameSystem.menu_bup_draw(app, 0, 640 - gameSystem.get_ptn_height(app, array[num6]), num6, 100);
+				this.menu_bup_draw(app, 0, 640 - this.get_ptn_height(app, array[num6]), num6, 100);
 			}
-			gameSystem.fillRectRGB(324, 98, 546, 160, -1308622848, 0, 1);
-			gameSystem.draw_ptn_sub(app, 188, 324, 130, (int)((float)96 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 134, 324, 110);
+			this.fillRectRGB(324, 98, 546, 160, -1308622848, 0, 1);
+			this.draw_ptn_sub(app, 188, 324, 130, (int)((float)96 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 134, 324, 110);
 			// The level is stored zero-based, so a stored 0 is shown as 1.
-			gameSystem.draw_kazu(app, app.scr_hensu[738 + num5] + 1, 1, 402, 110);
-			gameSystem.draw_ptn_sub(app, 188, 446, 130, (int)((float)206 / (float)num9 * (float)100), 100, 0);
-			gameSystem.__setColor(app, 16777215);
-			gameSystem.setHutiColor(app, 0);
-			gameSystem.setFont(0, 36);
-			gameSystem.drawString_sub(app, gameSystem.get_chr_name(app, num5), 468, 98, 4);
-			gameSystem.setFont(0, 24);
-			gameSystem.sys_stat_ico_draw_sub(app, 770, 101, app.scr_hensu[864 + num5], 0, 100);
-			gameSystem.draw_ptn_sub(app, 188, 344, 170, (int)((float)206 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 137, 346, 150);
-			gameSystem.draw_kazu(app, gameSystem.sint_get(app, app.scr_hensu, 808 + num5 * 2), 1, 534, 150);
-			gameSystem.draw_ptn_sub(app, 188, 576, 170, (int)((float)206 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 138, 576, 150);
-			gameSystem.draw_kazu(app, gameSystem.sint_get(app, app.scr_hensu, 808 + num5 * 2), 1, 534, 150);
+			this.draw_kazu(app, app.scr_hensu[738 + num5] + 1, 1, 402, 110);
+			this.draw_ptn_sub(app, 188, 446, 130, (int)((float)206 / (float)num9 * (float)100), 100, 0);
+			this.__setColor(app, 16777215);
+			this.setHutiColor(app, 0);
+			this.setFont(0, 36);
+			this.drawString_sub(app, this.get_chr_name(app, num5), 468, 98, 4);
+			this.setFont(0, 24);
+			this.sys_stat_ico_draw_sub(app, 770, 101, app.scr_hensu[864 + num5], 0, 100);
+			this.draw_ptn_sub(app, 188, 344, 170, (int)((float)206 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 137, 346, 150);
+			this.draw_kazu(app, this.sint_get(app, app.scr_hensu, 808 + num5 * 2), 1, 534, 150);
+			this.draw_ptn_sub(app, 188, 576, 170, (int)((float)206 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 138, 576, 150);
+			this.draw_kazu(app, this.sint_get(app, app.scr_hensu, 808 + num5 * 2), 1, 534, 150);
 			// A stored level of 98 or more is shown as a dash instead of the value read from 746.
 			// Stored 98 is displayed as 99.
 			if (app.scr_hensu[738 + num5] < 98) {
-				gameSystem.draw_kazu(app, gameSystem.sint_get(app, app.scr_hensu, 746 + num5 * 2), 1, 768, 150);
+				this.draw_kazu(app, this.sint_get(app, app.scr_hensu, 746 + num5 * 2), 1, 768, 150);
 			} else {
-				gameSystem.minus_draw(app, 768, 150, 6, 0, 0);
+				this.minus_draw(app, 768, 150, 6, 0, 0);
 			}
-			gameSystem.draw_ptn_sub(app, 188, 346, 210, (int)((float)176 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 135, 346, 190);
-			gameSystem.draw_kazu(app, (int)(app.scr_hensu[402 + num5] + app.scr_hensu[546 + num5] + app.scr_hensu[722 + num5]), 1, 504, 190);
+			this.draw_ptn_sub(app, 188, 346, 210, (int)((float)176 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 135, 346, 190);
+			this.draw_kazu(app, (int)(app.scr_hensu[402 + num5] + app.scr_hensu[546 + num5] + app.scr_hensu[722 + num5]), 1, 504, 190);
 			num = 0;
 			// The current value is drawn with image variant 1 when one tenth of the total exceeds
 			// it. For example, a total of 250 gives 25, so a current value of 20 is drawn as
@@ -167,92 +167,92 @@ public partial class gameSystem {
 			if ((app.scr_hensu[402 + num5] + app.scr_hensu[546 + num5] + app.scr_hensu[722 + num5]) / 10 > (int)app.scr_hensu[394 + num5]) {
 				num = 1;
 			}
-			gameSystem.draw_ptn_sub(app, 12, 449, 190, 50, 50, 0);
-			gameSystem.draw_kazu_img(app, (int)app.scr_hensu[394 + num5], 1, 434, 190, num, 0);
-			gameSystem.draw_ptn_sub(app, 188, 346, 250, (int)((float)176 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 136, 346, 230);
-			gameSystem.draw_kazu(app, (int)(app.scr_hensu[418 + num5] + app.scr_hensu[554 + num5] + app.scr_hensu[730 + num5]), 1, 504, 230);
+			this.draw_ptn_sub(app, 12, 449, 190, 50, 50, 0);
+			this.draw_kazu_img(app, (int)app.scr_hensu[394 + num5], 1, 434, 190, num, 0);
+			this.draw_ptn_sub(app, 188, 346, 250, (int)((float)176 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 136, 346, 230);
+			this.draw_kazu(app, (int)(app.scr_hensu[418 + num5] + app.scr_hensu[554 + num5] + app.scr_hensu[730 + num5]), 1, 504, 230);
 			num = 0;
 			if ((app.scr_hensu[418 + num5] + app.scr_hensu[554 + num5] + app.scr_hensu[730 + num5]) / 10 > (int)app.scr_hensu[410 + num5]) {
 				num = 1;
 			}
-			gameSystem.draw_ptn_sub(app, 12, 449, 230, 50, 50, 0);
-			gameSystem.draw_kazu_img(app, (int)app.scr_hensu[410 + num5], 1, 434, 230, num, 0);
+			this.draw_ptn_sub(app, 12, 449, 230, 50, 50, 0);
+			this.draw_kazu_img(app, (int)app.scr_hensu[410 + num5], 1, 434, 230, num, 0);
 			num = 0;
 			while (num < 4) {
 				// num / 2 picks the column and num % 2 picks the row. This puts entries 0 and 1 at
 				// x 547 and entries 2 and 3 at x 717.
-				gameSystem.draw_ptn_sub(app, 188, 547 + num / 2 * 170, 210 + num % 2 * 40, (int)((float)140 / (float)num9 * (float)100), 100, 0);
-				gameSystem.draw_ptn(app, 139 + num, 547 + num / 2 * 170, 190 + num % 2 * 40);
+				this.draw_ptn_sub(app, 188, 547 + num / 2 * 170, 210 + num % 2 * 40, (int)((float)140 / (float)num9 * (float)100), 100, 0);
+				this.draw_ptn(app, 139 + num, 547 + num / 2 * 170, 190 + num % 2 * 40);
 				num2 = (int)(app.scr_hensu[array2[num][0] + num5] + app.scr_hensu[array2[num][1] + num5] + app.scr_hensu[array2[num][2] + num5]);
 				// The sum is capped at 9999 so it fits the four-digit display.
 				if (num2 > 9999) {
 					num2 = 9999;
 				}
-				gameSystem.draw_kazu(app, num2, 1, 667 + num / 2 * 170, 190 + num % 2 * 40);
+				this.draw_kazu(app, num2, 1, 667 + num / 2 * 170, 190 + num % 2 * 40);
 				num++;
 			}
-			gameSystem.fillRectRGB(324, 279, 546, 138, -1308622848, 0, 1);
-			gameSystem.draw_ptn_sub(app, 188, 324, 311, (int)((float)116 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 143, 324, 291);
+			this.fillRectRGB(324, 279, 546, 138, -1308622848, 0, 1);
+			this.draw_ptn_sub(app, 188, 324, 311, (int)((float)116 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 143, 324, 291);
 			num = 0;
 			while (num < 3) {
 				// Three cells on a two-column grid: 0 and 1 fill the top row, and 2 goes at the
 				// left of the second row.
 				num3 = 324 + num % 2 * 260;
 				num4 = 279 + num / 2 * 50;
-				gameSystem.draw_ptn_sub(app, 188, num3 + 21, num4 + 81, (int)((float)259 / (float)num9 * (float)100), 100, 0);
-				gameSystem.draw_ptn(app, (int)array3[num][0], num3 + 20, num4 + 46);
-				gameSystem.draw_ptn(app, 208, num3 + 52 + 6, num4 + 59);
-				gameSystem.draw_kazu(app, (int)app.scr_hensu[(int)array3[num][1] + num5] + 1, 1, num3 + 155, num4 + 61);
+				this.draw_ptn_sub(app, 188, num3 + 21, num4 + 81, (int)((float)259 / (float)num9 * (float)100), 100, 0);
+				this.draw_ptn(app, (int)array3[num][0], num3 + 20, num4 + 46);
+				this.draw_ptn(app, 208, num3 + 52 + 6, num4 + 59);
+				this.draw_kazu(app, (int)app.scr_hensu[(int)array3[num][1] + num5] + 1, 1, num3 + 155, num4 + 61);
 				// ply_next_skill_lv is indexed by the stored skill level. At 98 or more, both
 				// numbers are drawn as dashes.
 				if (app.scr_hensu[(int)array3[num][1] + num5] < 98) {
-					gameSystem.draw_kazu(app, (int)this.ply_next_skill_lv[(int)app.scr_hensu[(int)array3[num][1] + num5]], 1, num3 + 266 - 6, num4 + 61);
-					gameSystem.draw_ptn_sub(app, 12, num3 + 266 - 6 - 39, num4 + 61, 50, 50, 0);
-					gameSystem.draw_kazu(app, (int)app.scr_hensu[(int)array3[num][2] + num5], 1, num3 + 266 - 6 - 52, num4 + 61);
+					this.draw_kazu(app, (int)ply_next_skill_lv[(int)app.scr_hensu[(int)array3[num][1] + num5]], 1, num3 + 266 - 6, num4 + 61);
+					this.draw_ptn_sub(app, 12, num3 + 266 - 6 - 39, num4 + 61, 50, 50, 0);
+					this.draw_kazu(app, (int)app.scr_hensu[(int)array3[num][2] + num5], 1, num3 + 266 - 6 - 52, num4 + 61);
 				} else {
-					gameSystem.minus_draw(app, num3 + 266 - 6, num4 + 61, 3, 0, 0);
-					gameSystem.draw_ptn_sub(app, 12, num3 + 266 - 6 - 39, num4 + 61, 50, 50, 0);
-					gameSystem.minus_draw(app, num3 + 266 - 6 - 52, num4 + 61, 3, 0, 0);
+					this.minus_draw(app, num3 + 266 - 6, num4 + 61, 3, 0, 0);
+					this.draw_ptn_sub(app, 12, num3 + 266 - 6 - 39, num4 + 61, 50, 50, 0);
+					this.minus_draw(app, num3 + 266 - 6 - 52, num4 + 61, 3, 0, 0);
 				}
 				num++;
 			}
-			gameSystem.draw_ptn(app, (int)array3[(int)app.scr_hensu[872 + num5 * 3]][0], 705, 284);
-			gameSystem.__setColor(app, 16777215);
+			this.draw_ptn(app, (int)array3[(int)app.scr_hensu[872 + num5 * 3]][0], 705, 284);
+			this.__setColor(app, 16777215);
 			if (gameSystem.japan) {
-				gameSystem._drawString("MainEnergi", 750, 290);
+				this._drawString("MainEnergi", 750, 290);
 			} else {
-				gameSystem._drawString("M-ENG", 750, 290);
+				this._drawString("M-ENG", 750, 290);
 			}
-			gameSystem.fillRectRGB(324, 439, 546, 187, -1308622848, 0, 1);
-			gameSystem.draw_ptn_sub(app, 188, 348, 474, (int)((float)150 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 144, 348, 453);
+			this.fillRectRGB(324, 439, 546, 187, -1308622848, 0, 1);
+			this.draw_ptn_sub(app, 188, 348, 474, (int)((float)150 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 144, 348, 453);
 			num7 = app.scr_hensu[474 + num5] + app.scr_hensu[562 + num5] + app.scr_hensu[928 + num5];
 			// Weapon ids start at 70, so wep_str_tbl is indexed from 0 by id minus 70. Ids below
 			// 70 add no weapon bonus.
 			if (app.scr_hensu[514 + num5] >= 70) {
 				num7 += this.wep_str_tbl[app.scr_hensu[514 + num5] - 70];
 			}
-			gameSystem.draw_kazu(app, num7, 1, 477, 455);
-			gameSystem.draw_ptn_sub(app, 188, 528, 474, (int)((float)150 / (float)num9 * (float)100), 100, 0);
-			gameSystem.draw_ptn(app, 145, 528, 453);
+			this.draw_kazu(app, num7, 1, 477, 455);
+			this.draw_ptn_sub(app, 188, 528, 474, (int)((float)150 / (float)num9 * (float)100), 100, 0);
+			this.draw_ptn(app, 145, 528, 453);
 			num7 = app.scr_hensu[490 + num5] + app.scr_hensu[570 + num5] + app.scr_hensu[936 + num5];
 			// Armor ids start at 190 and index amr_def_tbl by id minus 190.
 			if (app.scr_hensu[522 + num5] >= 190) {
 				num7 += this.amr_def_tbl[app.scr_hensu[522 + num5] - 190];
 			}
-			gameSystem.draw_kazu(app, num7, 1, 657, 455);
-			gameSystem.__setColor(app, 16777215);
-			gameSystem.setHutiColor(app, 0);
+			this.draw_kazu(app, num7, 1, 657, 455);
+			this.__setColor(app, 16777215);
+			this.setHutiColor(app, 0);
 			num = 0;
 			while (num < 4) {
-				gameSystem.draw_ptn_sub(app, 188, 343, 511 + num * 36, (int)((float)454 / (float)num9 * (float)100), 100, 0);
-				gameSystem.draw_ptn_sub(app, (int)array4[num], 344, 489 + num * 36, 50, 50, 0);
+				this.draw_ptn_sub(app, 188, 343, 511 + num * 36, (int)((float)454 / (float)num9 * (float)100), 100, 0);
+				this.draw_ptn_sub(app, (int)array4[num], 344, 489 + num * 36, 50, 50, 0);
 				if (gameSystem.japan) {
-					gameSystem.drawString_sub(app, array5[num], 375, 489 + num * 36, 4);
+					this.drawString_sub(app, array5[num], 375, 489 + num * 36, 4);
 				} else {
-					gameSystem.drawString_sub(app, array6[num], 375, 489 + num * 36, 4);
+					this.drawString_sub(app, array6[num], 375, 489 + num * 36, 4);
 				}
 				num2 = num;
 				// Slot 3 reuses the id range of slot 2.
@@ -261,14 +261,14 @@ public partial class gameSystem {
 				}
 				if (app.scr_hensu[(int)this.soubi_idx_tbl[num] + num5] >= array7[num2] && app.scr_hensu[(int)this.soubi_idx_tbl[num] + num5] < array7[num2 + 1]) {
 					if (gameSystem.japan) {
-						gameSystem.drawString_sub(app, gameSystem.item_nam_tbl[(int)app.scr_hensu[(int)this.soubi_idx_tbl[num] + num5]], 494, 489 + num * 36, 4);
+						this.drawString_sub(app, gameSystem.item_nam_tbl[(int)app.scr_hensu[(int)this.soubi_idx_tbl[num] + num5]], 494, 489 + num * 36, 4);
 					} else {
-						gameSystem.drawString_sub(app, gameSystem.e_item_nam_tbl[(int)app.scr_hensu[(int)this.soubi_idx_tbl[num] + num5]], 494, 489 + num * 36, 4);
+						this.drawString_sub(app, gameSystem.e_item_nam_tbl[(int)app.scr_hensu[(int)this.soubi_idx_tbl[num] + num5]], 494, 489 + num * 36, 4);
 					}
 				} else if (gameSystem.japan) {
-					gameSystem.drawString_sub(app, "\u672a\u88c5\u5099", 494, 489 + num * 36, 4);
+					this.drawString_sub(app, "\u672a\u88c5\u5099", 494, 489 + num * 36, 4);
 				} else {
-					gameSystem.drawString_sub(app, "\u65e0    ", 494, 489 + num * 36, 4);
+					this.drawString_sub(app, "\u65e0    ", 494, 489 + num * 36, 4);
 				}
 				num++;
 			}
@@ -276,34 +276,34 @@ public partial class gameSystem {
 			while (num < 2) {
 				num8 = 32;
 				num2 = 1;
-				gameSystem.__setColor(app, 16777215);
+				this.__setColor(app, 16777215);
 				// The two list buttons are highlighted only while sys_save[31] is nonzero.
 				if (num == app.selSys && this.shared_data.sys_save[31] != 0) {
 					num8 = 8256;
-					gameSystem.__setColor(app, 16776960);
-					gameSystem.setHutiColor(app, 0);
+					this.__setColor(app, 16776960);
+					this.setHutiColor(app, 0);
 					num2 |= 4;
 				}
-				gameSystem.draw_win_cur_area(app, 18, 450 + num * 100, 290, 80, num8, 12 + num);
+				this.draw_win_cur_area(app, 18, 450 + num * 100, 290, 80, num8, 12 + num);
 				if (gameSystem.japan) {
-					gameSystem.drawString_sub(app, array8[num], 163, 480 + num * 100, num2);
+					this.drawString_sub(app, array8[num], 163, 480 + num * 100, num2);
 				} else {
-					gameSystem.drawString_sub(app, array9[num], 163, 480 + num * 100, num2);
+					this.drawString_sub(app, array9[num], 163, 480 + num * 100, num2);
 				}
 				num++;
 			}
 			// The arrows for switching members are shown only with more than one member.
 			// disp_size_ofs moves them out toward the screen edges.
 			if (app.player_max > 1) {
-				num2 = gameSystem.get_ptn_width(app, 189);
-				num8 = gameSystem.get_ptn_height(app, 189);
-				gameSystem.draw_ptn(app, 189, 0 - this.disp_size_ofs, 213);
-				gameSystem.sys_key_req(44, 0 - this.disp_size_ofs, 213, num2, num8, 1, 2);
-				gameSystem.draw_ptn(app, 190, 874 + this.disp_size_ofs, 213);
-				gameSystem.sys_key_req(45, 874 + this.disp_size_ofs, 213, num2, num8, 1, 2);
+				num2 = this.get_ptn_width(app, 189);
+				num8 = this.get_ptn_height(app, 189);
+				this.draw_ptn(app, 189, 0 - this.disp_size_ofs, 213);
+				this.sys_key_req(44, 0 - this.disp_size_ofs, 213, num2, num8, 1, 2);
+				this.draw_ptn(app, 190, 874 + this.disp_size_ofs, 213);
+				this.sys_key_req(45, 874 + this.disp_size_ofs, 213, num2, num8, 1, 2);
 			}
 		} else {
-			gameSystem.chr_skill_draw(app, 4);
+			this.chr_skill_draw(app, 4);
 		}
 	}
 	/// <summary>
@@ -320,20 +320,20 @@ public partial class gameSystem {
 			} else {
 				app.menu_title = "\u89d2\u8272\u72b6\u6001  ";
 			}
-			gameSystem.image_delete(app, 34);
+			this.image_delete(app, 34);
 		} else {
 			app.sftKeyChg2 = 0;
 			app.show_chr_sel = 1;
 			app.genCnt = 0;
-			gameSystem.sel_ctrl_sub_init(app, 1, (int)app.show_chr, (int)app.player_max, 1, 1);
-			gameSystem.image_delete(app, 4);
+			this.sel_ctrl_sub_init(app, 1, (int)app.show_chr, (int)app.player_max, 1, 1);
+			this.image_delete(app, 4);
 			app.sub_cock_draw_cancel_flg = 0;
 			if (gameSystem.japan) {
 				app.menu_title = "\u83dc\u5355  ";
 			} else {
 				app.menu_title = "\u83dc\u5355  ";
 			}
-			gameSystem.kill_menu();
+			this.kill_menu();
 		}
 	}
 	/// <summary>
@@ -346,13 +346,13 @@ public partial class gameSystem {
 		app.selEqu = 0;
 		app.selGrp = 0;
 		app.sub_cock_draw_cancel_flg = 1;
-		gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
+		this.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
 		if (gameSystem.japan) {
 			app.menu_title = "TACTICS";
 		} else {
 			app.menu_title = "\u6218\u6597\u7b56\u7565   ";
 		}
-		gameSystem.add_menu(new gameSystem.Delegate(this.menu_tactics_ctrl), new gameSystem.Delegate(this.menu_tactics_draw), new gameSystem.Delegate(this.menu_tactics_ret));
+		this.add_menu(new gameSystem.Delegate(this.menu_tactics_ctrl), new gameSystem.Delegate(this.menu_tactics_draw), new gameSystem.Delegate(this.menu_tactics_ret));
 	}
 	/// <summary>
 	/// selGrp 0 means a row of the member list is being chosen, and 1 means a tactic is being
@@ -367,12 +367,12 @@ public partial class gameSystem {
 		int num3 = 0;
 		// Touch keys are ignored while any joyCnt bit in 1225 is held.
 		if ((app.joyCnt & 1225L) == 0L && (this.shared_data.joyTrg & 16773120L) != 0L) {
-			num = gameSystem.get_sc_key_idx(this.shared_data.joyTrg & 16773120L);
+			num = this.get_sc_key_idx(this.shared_data.joyTrg & 16773120L);
 			if (app.selGrp == 0) {
 				if (app.selSys != (byte)num) {
 					app.selSys = (byte)num;
-					gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
-					gameSystem.snd_req_sub(app, 15, 1);
+					this.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
+					this.snd_req_sub(app, 15, 1);
 					num3 = 2;
 				} else {
 					num3 = 1;
@@ -388,13 +388,13 @@ public partial class gameSystem {
 					// tactic 0.
 					app.selEqu = (byte)app.scr_hensu[1013 + (int)app.scr_hensu[269 + (int)app.selSys - 1]];
 				}
-				gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selEqu, 5, 1, 1);
-				gameSystem.snd_req_sub(app, 16, 1);
+				this.sel_ctrl_sub_init(app, 0, (int)app.selEqu, 5, 1, 1);
+				this.snd_req_sub(app, 16, 1);
 				num3 = 2;
 			} else if (app.selEqu != (byte)num) {
 				app.selEqu = (byte)num;
-				gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selEqu, 5, 1, 1);
-				gameSystem.snd_req_sub(app, 15, 1);
+				this.sel_ctrl_sub_init(app, 0, (int)app.selEqu, 5, 1, 1);
+				this.snd_req_sub(app, 15, 1);
 				num3 = 2;
 			} else {
 				num3 = 1;
@@ -402,7 +402,7 @@ public partial class gameSystem {
 		}
 		if (num3 != 2) {
 			if ((this.shared_data.joyTrg & 1024L) != 0L || num3 == 1) {
-				gameSystem.snd_req_sub(app, 16, 1);
+				this.snd_req_sub(app, 16, 1);
 				if (app.selGrp == 0) {
 					app.selGrp = 1;
 					if (app.selSys == 0) {
@@ -410,7 +410,7 @@ public partial class gameSystem {
 					} else {
 						app.selEqu = (byte)app.scr_hensu[1013 + (int)app.scr_hensu[269 + (int)app.selSys - 1]];
 					}
-					gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selEqu, 5, 1, 1);
+					this.sel_ctrl_sub_init(app, 0, (int)app.selEqu, 5, 1, 1);
 				} else {
 					// The all-members entry writes the chosen tactic to every party member.
 					if (app.selSys == 0) {
@@ -425,7 +425,7 @@ public partial class gameSystem {
 						app.scr_hensu[1013 + num2] = (short)app.selEqu;
 					}
 					app.selGrp = 0;
-					gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
+					this.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
 				}
 				// Return here so that sel_ctrl does not run right after the selector has been
 				// reinitialised.
@@ -434,9 +434,9 @@ public partial class gameSystem {
 		}
 		if (num3 == 0) {
 			if (app.selGrp == 0) {
-				app.selSys = (byte)gameSystem.sel_ctrl(app);
+				app.selSys = (byte)this.sel_ctrl(app);
 			} else {
-				app.selEqu = (byte)gameSystem.sel_ctrl(app);
+				app.selEqu = (byte)this.sel_ctrl(app);
 			}
 		}
 	}
@@ -489,85 +489,85 @@ public partial class gameSystem {
 		num = 0;
 		while (num < (int)(app.player_max + 1)) {
 			num2 = 32;
-			gameSystem.__setColor(app, 16777215);
-			gameSystem.setHutiColor(app, 0);
+			this.__setColor(app, 16777215);
+			this.setHutiColor(app, 0);
 			if (num == (int)app.selSys) {
 				num2 = 8256;
-				gameSystem.__setColor(app, 16776960);
+				this.__setColor(app, 16776960);
 				if (app.selGrp != 0) {
 					num2 = 64;
 				}
 			}
 			// Member rows get key ids 12 + num in group 0 and 17 + num in group 1. The offset of 5
 			// is what menu_tactics_ctrl relies on.
-			gameSystem.draw_win_cur_area(app, 4, 104 + num * 75, 320, 65, num2, (app.selGrp == 0) ? (12 + num) : (17 + num));
-			gameSystem.setFont(0, 24);
+			this.draw_win_cur_area(app, 4, 104 + num * 75, 320, 65, num2, (app.selGrp == 0) ? (12 + num) : (17 + num));
+			this.setFont(0, 24);
 			if (num == 0) {
 				if (gameSystem.japan) {
-					gameSystem.drawString_sub(app, "一括設定", 12, 110 + num * 75, 4);
+					this.drawString_sub(app, "一括設定", 12, 110 + num * 75, 4);
 				} else {
-					gameSystem.drawString_sub(app, "战斗策略设置             ", 12, 110 + num * 75, 4);
+					this.drawString_sub(app, "战斗策略设置             ", 12, 110 + num * 75, 4);
 				}
 			} else {
 				num3 = (int)app.scr_hensu[269 + num - 1];
-				gameSystem.__setColor(app, 16776960);
-				gameSystem.drawString_sub(app, gameSystem.get_chr_name(app, num3), 12, 110 + num * 75, 4);
-				gameSystem.__setColor(app, 16777215);
+				this.__setColor(app, 16776960);
+				this.drawString_sub(app, this.get_chr_name(app, num3), 12, 110 + num * 75, 4);
+				this.__setColor(app, 16777215);
 				if (gameSystem.japan) {
-					gameSystem._drawString(array[(int)app.scr_hensu[1013 + num3]], 13, 136 + num * 75);
+					this._drawString(array[(int)app.scr_hensu[1013 + num3]], 13, 136 + num * 75);
 				} else {
-					gameSystem._drawString(array3[(int)app.scr_hensu[1013 + num3]], 13, 136 + num * 75);
+					this._drawString(array3[(int)app.scr_hensu[1013 + num3]], 13, 136 + num * 75);
 				}
 			}
 			num++;
 		}
-		gameSystem.fillRectRGB(336, 94, 622, 30, -1308595457, 0, 1);
-		gameSystem.setFont(0, 24);
-		gameSystem.__setColor(app, 16776960);
+		this.fillRectRGB(336, 94, 622, 30, -1308595457, 0, 1);
+		this.setFont(0, 24);
+		this.__setColor(app, 16776960);
 		if (gameSystem.japan) {
-			gameSystem._drawString("命令リスト", 364, 97);
+			this._drawString("命令リスト", 364, 97);
 		} else {
-			gameSystem._drawString("命令行表        ", 364, 97);
+			this._drawString("命令行表        ", 364, 97);
 		}
-		gameSystem.__setColor(app, 16777215);
+		this.__setColor(app, 16777215);
 		if (gameSystem.japan) {
-			gameSystem._drawString("行動率\u3000高い ◎-〇-△ 低い\u3000×しない", 540, 97);
+			this._drawString("行動率\u3000高い ◎-〇-△ 低い\u3000×しない", 540, 97);
 		} else {
-			gameSystem._drawString("高 ◎-〇-△ 低  ×: 无                     ", 540, 97);
+			this._drawString("高 ◎-〇-△ 低  ×: 无                     ", 540, 97);
 		}
-		gameSystem.window_draw3(app, 336, 124, 622, 512, 512);
+		this.window_draw3(app, 336, 124, 622, 512, 512);
 		num = 0;
 		while (num < 5) {
 			num2 = 32;
 			if (num == (int)app.selEqu && app.selGrp != 0) {
 				num2 = 8256;
 			}
-			gameSystem.draw_win_cur_area(app, 359, 134 + num * 100, 580, 90, num2, (app.selGrp != 0) ? (12 + num) : 0);
-			gameSystem.setFont(0, 24);
-			gameSystem.__setColor(app, 16744448);
+			this.draw_win_cur_area(app, 359, 134 + num * 100, 580, 90, num2, (app.selGrp != 0) ? (12 + num) : 0);
+			this.setFont(0, 24);
+			this.__setColor(app, 16744448);
 			if (gameSystem.japan) {
-				gameSystem._drawString(array[num], 367, 141 + num * 100);
+				this._drawString(array[num], 367, 141 + num * 100);
 			} else {
-				gameSystem._drawString(array3[num], 367, 141 + num * 100);
+				this._drawString(array3[num], 367, 141 + num * 100);
 			}
-			gameSystem.__setColor(app, 16777215);
+			this.__setColor(app, 16777215);
 			if (gameSystem.japan) {
 				// Each tactic has two description lines, stored at num * 2 and num * 2 + 1.
-				gameSystem._drawString(array2[num * 2], 386, 164 + num * 100);
+				this._drawString(array2[num * 2], 386, 164 + num * 100);
 			} else {
-				gameSystem._drawString(array4[num * 2], 386, 164 + num * 100);
+				this._drawString(array4[num * 2], 386, 164 + num * 100);
 			}
-			gameSystem.__setColor(app, 16776960);
+			this.__setColor(app, 16776960);
 			if (gameSystem.japan) {
-				gameSystem._drawString(array2[num * 2 + 1], 391, 191 + num * 100);
+				this._drawString(array2[num * 2 + 1], 391, 191 + num * 100);
 			} else {
-				gameSystem._drawString(array4[num * 2 + 1], 391, 191 + num * 100);
+				this._drawString(array4[num * 2 + 1], 391, 191 + num * 100);
 			}
 			num++;
 		}
 		// The tactic panel is dimmed while a member row is being chosen.
 		if (app.selGrp == 0) {
-			gameSystem.fillRectRGB(336, 124, 622, 512, -1308622848, 0, 1);
+			this.fillRectRGB(336, 124, 622, 512, -1308622848, 0, 1);
 		}
 	}
 	/// <summary>
@@ -577,9 +577,9 @@ public partial class gameSystem {
 	void menu_tactics_ret(gameSystem.GameLib app) {
 		if (app.selGrp != 0) {
 			app.selGrp = 0;
-			gameSystem.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
+			this.sel_ctrl_sub_init(app, 0, (int)app.selSys, (int)(app.player_max + 1), 1, 1);
 		} else {
-			gameSystem.sel_ctrl_sub_init(app, 2, (int)app.selMnu, 10, 5, 1);
+			this.sel_ctrl_sub_init(app, 2, (int)app.selMnu, 10, 5, 1);
 			app.sftKeyChg2 = 0;
 			app.sub_cock_draw_cancel_flg = 0;
 			if (gameSystem.japan) {
@@ -587,7 +587,7 @@ public partial class gameSystem {
 			} else {
 				app.menu_title = "\u83dc\u5355  ";
 			}
-			gameSystem.kill_menu();
+			this.kill_menu();
 		}
 	}
 	/// <summary>
@@ -601,24 +601,24 @@ public partial class gameSystem {
 			app.show_chr_sel = 1;
 			// -17 clears the bit with value 16.
 			this.shared_data.mnuFlg &= -17;
-			gameSystem.sel_ctrl_sub_init(app, 1, (int)app.show_chr, (int)app.player_max, 1, 1);
+			this.sel_ctrl_sub_init(app, 1, (int)app.show_chr, (int)app.player_max, 1, 1);
 		} else {
 			app.show_equ_sel = 0;
 			app.selEqu = 0;
 			app.selAsk = 0;
 			app.genCnt = 0;
-			gameSystem.sel_ctrl_init(app, 0, (int)app.selEqu, 5);
+			this.sel_ctrl_init(app, 0, (int)app.selEqu, 5);
 			int idx = (int)app.scr_hensu[269 + (int)app.show_chr];
 			app.sub_cock_draw_cancel_flg = 1;
 			this.menu_stat_img_set(app, idx);
-			gameSystem.image_ptn_set_name_png(app, "set", 34, null, -1, 8, 120);
-			gameSystem.image_ptn_set_name_png(app, "set", 8, null, -1, 15, 120);
+			this.image_ptn_set_name_png(app, "set", 34, null, -1, 8, 120);
+			this.image_ptn_set_name_png(app, "set", 8, null, -1, 15, 120);
 			if (gameSystem.japan) {
 				app.menu_title = "EQUIPMENT";
 			} else {
 				app.menu_title = "\u88c5\u5907       ";
 			}
-			gameSystem.add_menu(new gameSystem.Delegate(this.menu_soubi_ctrl), new gameSystem.Delegate(this.menu_soubi_draw), new gameSystem.Delegate(this.menu_soubi_ret));
+			this.add_menu(new gameSystem.Delegate(this.menu_soubi_ctrl), new gameSystem.Delegate(this.menu_soubi_draw), new gameSystem.Delegate(this.menu_soubi_ret));
 		}
 	}
 	void menu_soubi_ctrl(gameSystem.GameLib app) {
@@ -634,16 +634,16 @@ public partial class gameSystem {
 			num = 0;
 			if ((app.joyCnt & 1225L) == 0L) {
 				if ((this.shared_data.joyTrg & 126976L) != 0L) {
-					num2 = gameSystem.get_sc_key_idx(this.shared_data.joyTrg & 126976L);
+					num2 = this.get_sc_key_idx(this.shared_data.joyTrg & 126976L);
 					if (app.selEqu != (byte)num2) {
 						app.selEqu = (byte)num2;
-						gameSystem.sel_ctrl_init(app, 0, (int)app.selEqu, 5);
+						this.sel_ctrl_init(app, 0, (int)app.selEqu, 5);
 						// Row 4 is auto-equip. Touching it confirms at once without the move
 						// sound.
 						if (app.selEqu == 4) {
 							num = 1;
 						} else {
-							gameSystem.snd_req_sub(app, 15, 1);
+							this.snd_req_sub(app, 15, 1);
 						}
 					} else {
 						num = 1;
@@ -655,7 +655,7 @@ public partial class gameSystem {
 				}
 			}
 			if ((this.shared_data.joyTrg & 1024L) != 0L || num == 1) {
-				gameSystem.snd_req_sub(app, 16, 1);
+				this.snd_req_sub(app, 16, 1);
 				// Rows 0 to 3 open a slot's submenu. Row 4 opens the dialog with option 1
 				// preselected.
 				if (app.selEqu < 4) {
@@ -667,7 +667,7 @@ public partial class gameSystem {
 				}
 			} else if ((app.joyCnt & 192L) != 0L || (byte)num >= 2) {
 				if (app.player_max > 1) {
-					gameSystem.snd_req_sub(app, 15, 1);
+					this.snd_req_sub(app, 15, 1);
 					if ((app.joyCnt & 128L) != 0L || num == 2) {
 						// Switching members wraps around at both ends of the party.
 						app.show_chr -= 1;
@@ -684,7 +684,7 @@ public partial class gameSystem {
 					app.genCnt = 0;
 				}
 			} else {
-				app.selEqu = (byte)gameSystem.sel_ctrl(app);
+				app.selEqu = (byte)this.sel_ctrl(app);
 			}
 		} else {
 			// selAsk 1 chooses between the shown member and all members, and selAsk 2 waits for
@@ -694,12 +694,12 @@ public partial class gameSystem {
 				if ((int)app.selAsk == 1) {
 					if ((this.shared_data.joyTrg & 1572864L) != 0L) {
 						// Subtracting 7 from the key index gives dialog option 0 or 1.
-						num2 = gameSystem.get_sc_key_idx(this.shared_data.joyTrg & 1572864L) - 7;
+						num2 = this.get_sc_key_idx(this.shared_data.joyTrg & 1572864L) - 7;
 						if (app.selOdr != (byte)num2) {
 							app.selOdr = (byte)num2;
 							// In touch mode, touching the other option also confirms it.
 							if (this.touch_mode == 0) {
-								gameSystem.snd_req_sub(app, 15, 1);
+								this.snd_req_sub(app, 15, 1);
 							} else {
 								num = 1;
 							}
@@ -714,7 +714,7 @@ public partial class gameSystem {
 			// 1280 combines the confirm bit 1024 and the cancel bit 256.
 			if ((this.shared_data.joyTrg & 1280L) != 0L || num != 0) {
 				if ((this.shared_data.joyTrg & 1024L) != 0L || num != 0) {
-					gameSystem.snd_req_sub(app, 16, 1);
+					this.snd_req_sub(app, 16, 1);
 					if (app.selAsk == 1) {
 						// A nonzero selOdr auto-equips every member, and 0 auto-equips the shown
 						// member only.
@@ -741,14 +741,14 @@ public partial class gameSystem {
 						app.item_use_mode = 0;
 					}
 				} else if ((this.shared_data.joyTrg & 256L) != 0L) {
-					gameSystem.snd_req_sub(app, 15, 1);
+					this.snd_req_sub(app, 15, 1);
 					this.shared_data.mnuFlg &= -524289;
 				}
 				app.cptDrw |= 2;
 				return;
 			}
 			if ((app.joyCnt & 9L) != 0L && (int)app.selAsk == 1) {
-				gameSystem.snd_req_sub(app, 15, 1);
+				this.snd_req_sub(app, 15, 1);
 				// Steps toggle selOdr between 0 and 1.
 				app.selOdr = (byte)((int)(app.selOdr + 1 & 1));
 			}

@@ -1,6 +1,26 @@
 using System;
 
 public partial class gameSystem{
+    int[] btl_chr_move_x2 = new int[12];
+    int[] btl_chr_move_y2 = new int[12];
+    static string[][] e_senjyutu_setumei_tbl;
+    sbyte img_alpha_level;
+    sbyte img_hanten_mode;
+    short img_kaiten_ang;
+    short img_scale_level;
+    short keep_efe_idx;
+    short keep_img_no;
+    short mov_samx;
+    short mov_samy;
+    bool non_draw_flg;
+    sbyte now_sstd;
+    sbyte oku_flg;
+    short ply_mov_len;
+    short ply_rol_bun;
+    short ply_rol_len;
+    bool roll_bun_data_flg;
+    static string[][] senjyutu_setumei_tbl;
+    sbyte tenmetu_draw_flg;
     //System
     private void menu_narabi_draw(GameLib app) {
         int i, j, k, l, cnt;

@@ -5,6 +5,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+    int[][] shake_pos_tbl;
     void map_write_ex(GameLib app)
     {
         int dx, dy, dst_y, dst_y_skip;
@@ -42,7 +43,7 @@ public partial class gameSystem
         dst_y_skip = sx;
         dst_y_skip += mx;
 
-        dx = app.scr_ofs_x - (app.scr_x % app.map_cel_size) + app.map_write_ofx + app.map_stop_err_ofx - this.screen_ofx;
+        dx = app.scr_ofs_x - (app.scr_x % app.map_cel_size) + app.map_write_ofx + app.map_stop_err_ofx - screen_ofx;
         dy = app.scr_ofs_y - (app.scr_y % app.map_cel_size) + app.map_write_ofy;
         dst_y = dy;
 
@@ -108,7 +109,7 @@ public partial class gameSystem
             {
                 if (app.scr_tobi_flg == 0)
                 {
-                    this.gctrl_scroll_map(app, app.gchr_x[app.v2_scr_chr], app.gchr_y[app.v2_scr_chr], 0, 0, this.screen_width, this.screen_height, 0);
+                    this.gctrl_scroll_map(app, app.gchr_x[app.v2_scr_chr], app.gchr_y[app.v2_scr_chr], 0, 0, screen_width, screen_height, 0);
                 }
                 else if (app.scr_tobi_flg == 2)
                 {
@@ -407,17 +408,90 @@ public partial class gameSystem
         app.img_type_tbl[imgIdx] = 0;
     }
 
+    // Loads a Resources texture into slot imgIdx (released with UnloadAsset, img_load_type 1).
+    // pal and csv (the cut/centre table as CSV) have no use in this port.
+    void java_image_ptn_set_file_png(GameLib app, string path, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int csv)
+    {
+        shared_data.all_img[imgIdx] = makeTexture_png(imgIdx, path, 0);
+        img_load_type[imgIdx] = 1;
+        image_ptn_tbl_set(app, imgIdx, ptnTbl, ptnIdx);
+    }
+    // Makes the texture from the bundled data file (destroyed on free, img_load_type 2).
+    void java_image_ptn_set_file(GameLib app, string path, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int csv)
+    {
+        shared_data.all_img[imgIdx] = makeTexture(imgIdx, path, 0);
+        img_load_type[imgIdx] = 2;
+        image_ptn_tbl_set(app, imgIdx, ptnTbl, ptnIdx);
+    }
+    // Copies the sheet's patterns (u, v, w, h each) to all_ptn from pattern ptnIdx on, all on imgIdx.
+    void image_ptn_tbl_set(GameLib app, int imgIdx, short[] ptnTbl, int ptnIdx)
+    {
+        int i;
+
+        if (ptnTbl == null || ptnIdx < 0)
+        {
+            return;
+        }
+        System.Array.Copy(ptnTbl, 0, app.all_ptn, ptnIdx * 4, ptnTbl.Length);
+        for (i = 0; i < ptnTbl.Length / 4; i++)
+        {
+            app.all_idx[ptnIdx + i] = (short)imgIdx;
+        }
+    }
+    // Makes the texture of slot imgIdx from size bytes of an image file in buf; returns the slot or -1.
+    int java_image_set(sbyte[] buf, int imgIdx, int size)
+    {
+        byte[] data = new byte[size];
+
+        System.Buffer.BlockCopy(buf, 0, data, 0, size);
+        shared_data.all_img[imgIdx] = makeTexture(imgIdx, data, 0);
+        img_load_type[imgIdx] = 2;
+        return shared_data.all_img[imgIdx];
+    }
+    void java_image_ptn_set_sub(GameLib app, int name, int imgIdx, short[] ptnTbl, int ptnIdx, int num, int pal, int p7, int p8)
+    {
+        java_image_ptn_set_file(app, string.Format("{0}_{1:D3}", name, num), imgIdx, ptnTbl, ptnIdx, pal, 0);
+    }
+    void Iimage_free(int img)
+    {
+        int tex = shared_data.all_img[img];
+
+        if (tex != -1)
+        {
+            if (img_load_type[img] == 1)
+            {
+                deleteTexture2(tex);
+            }
+            else
+            {
+                deleteTexture(tex);
+            }
+        }
+        shared_data.all_img[img] = -1;
+        img_load_type[img] = 0;
+    }
+    // app_image_load reloads, after the "set"/"set1" sheets, what app_image_delate releases on the
+    // way into battle. The only images map_img_free frees that nothing else reloads are the system
+    // textures sys_tex_font[0..6], whose files and slots src does not name; they stay loaded in this
+    // port, so both have nothing to do.
+    void app_image_load()
+    {
+    }
+    void app_image_delate(GameLib app)
+    {
+    }
+
     int get_image_size(GameLib app, int imgIdx, int get_size_flg)
     {
         int size = 0;
 
         if (get_size_flg == 0)
         {
-            size = Iget_image_width(shared_data.all_img[imgIdx]);
+            size = tex_getWidth(shared_data.all_img[imgIdx]);
         }
         else
         {
-            size = Iget_image_height(shared_data.all_img[imgIdx]);
+            size = tex_getHeight(shared_data.all_img[imgIdx]);
         }
         return size;
     }
@@ -436,6 +510,156 @@ public partial class gameSystem
     int tex_image_set(GameLib app, sbyte[] buff, int texIdx, int size)
     {
         return 0;
+    }
+
+    // One sprite queued with pri >= 0: the drawImage arguments, held until SprReqTrans.
+    class SprReqWork
+    {
+        public int tex, x, y, u, v, w, h, rcx, rcy, angle, pri, flg, hanten;
+        public float scalex, scaley;
+        public UnityEngine.Color col0, col1;
+    }
+    // The sprite queue; shared_data.spr_req_cnt is its length.
+    System.Collections.Generic.List<SprReqWork> spr_req_buf = new System.Collections.Generic.List<SprReqWork>();
+
+    void SprReq(int tex, int x, int y, int u, int v, int w, int h, int rcx, int rcy, int scalex, int scaley, int angle, int pri, int flg)
+    {
+        SprReqSub(tex, x, y, u, v, w, h, rcx, rcy, scalex, scaley, angle, pri, flg, 100, 100);
+    }
+    // Scales are percentages (200 = x2), angle is in degrees, alpha and rgb_alpha are percentages.
+    void SprReqSub(int tex, int x, int y, int u, int v, int w, int h, int rcx, int rcy, int scalex, int scaley, int angle, int pri, int blend, int alpha, int rgb_alpha)
+    {
+        SprReqSubF(tex, x, y, u, v, w, h, rcx, rcy, scalex / 100f, scaley / 100f, angle, pri, blend, alpha, rgb_alpha);
+    }
+    void SprReqSubF(int tex, int x, int y, int u, int v, int w, int h, int rcx, int rcy, float scalex, float scaley, int angle, int pri, int blend, int alpha, int rgb_alpha)
+    {
+        UnityEngine.Color col = new UnityEngine.Color(rgb_alpha / 100f, rgb_alpha / 100f, rgb_alpha / 100f, alpha / 100f);
+        SprReqSubCol(tex, x, y, u, v, w, h, rcx, rcy, scalex, scaley, angle, pri, blend, col, col);
+    }
+    // rgb is a 0xRRGGBB tint.
+    void SprReqSubRGB(int tex, int x, int y, int u, int v, int w, int h, int rcx, int rcy, float scalex, float scaley, int angle, int pri, int blend, int alpha, int rgb)
+    {
+        UnityEngine.Color col = new UnityEngine.Color(((rgb >> 16) & 255) / 255f, ((rgb >> 8) & 255) / 255f, (rgb & 255) / 255f, alpha / 100f);
+        SprReqSubCol(tex, x, y, u, v, w, h, rcx, rcy, scalex, scaley, angle, pri, blend, col, col);
+    }
+    // A vertical gradient: alpha0/rgb0 at the top edge, alpha1/rgb1 at the bottom edge (percentages).
+    void SprReqSubGrad(int tex, int x, int y, int u, int v, int w, int h, int rcx, int rcy, int scalex, int scaley, int angle, int pri, int blend, int alpha0, int alpha1, int rgb0, int rgb1)
+    {
+        UnityEngine.Color col0 = new UnityEngine.Color(rgb0 / 100f, rgb0 / 100f, rgb0 / 100f, alpha0 / 100f);
+        UnityEngine.Color col1 = new UnityEngine.Color(rgb1 / 100f, rgb1 / 100f, rgb1 / 100f, alpha1 / 100f);
+        SprReqSubCol(tex, x, y, u, v, w, h, rcx, rcy, scalex / 100f, scaley / 100f, angle, pri, blend, col0, col1);
+    }
+    // u < 0 takes the whole texture. rcx,rcy is the rotation centre in source pixels. blend 0x1000
+    // adds and 0x2000 subtracts. pri < 0 draws now; pri >= 0 queues the sprite for
+    // SprReqSort/SprReqTrans. Position, 2D offset and mirror flag are taken now, pofs and clip when drawn.
+    void SprReqSubCol(int tex, int x, int y, int u, int v, int w, int h, int rcx, int rcy, float scalex, float scaley, int angle, int pri, int blend, UnityEngine.Color col0, UnityEngine.Color col1)
+    {
+        SprReqWork req = new SprReqWork();
+
+        if (tex < 0)
+        {
+            return;
+        }
+        if (draw_pos_bai_flg != 0)
+        {
+            x *= 2;
+            y *= 2;
+        }
+        if (u < 0)
+        {
+            u = 0;
+            v = 0;
+            w = tex_getWidth(tex);
+            h = tex_getHeight(tex);
+        }
+        else if (draw_cut_bai_flg != 0)
+        {
+            u *= 2;
+            v *= 2;
+            w *= 2;
+            h *= 2;
+        }
+        req.tex = tex;
+        req.x = x + shared_data.sys_2d_ofs_x;
+        req.y = y + shared_data.sys_2d_ofs_y;
+        req.u = u;
+        req.v = v;
+        req.w = w;
+        req.h = h;
+        req.rcx = rcx;
+        req.rcy = rcy;
+        req.scalex = scalex;
+        req.scaley = scaley;
+        req.angle = angle;
+        req.pri = pri;
+        req.col0 = col0;
+        req.col1 = col1;
+        req.hanten = shared_data.sprite_hanten_flg;
+        if ((blend & 0x1000) != 0)
+        {
+            req.flg = 0x10; /* 加算 (material blend 1) */
+        }
+        else if ((blend & 0x2000) != 0)
+        {
+            req.flg = 0x20; /* 減算 (material blend 2) */
+        }
+
+        if (pri < 0)
+        {
+            SprReqDraw(req);
+            return;
+        }
+        if (shared_data.spr_req_cnt < spr_req_buf.Count)
+        {
+            spr_req_buf[shared_data.spr_req_cnt] = req;
+        }
+        else
+        {
+            spr_req_buf.Add(req);
+        }
+        shared_data.spr_req_cnt++;
+    }
+    void SprReqDraw(SprReqWork req)
+    {
+        drawImage(req.tex, req.x, req.y, req.u, req.v, req.w, req.h, req.scalex, req.scaley, req.angle, req.rcx, req.rcy, req.col0, req.col0, req.col1, req.col1, req.flg, req.hanten);
+    }
+    // Ascending pri (back to front); an insertion sort keeps equal pri in queued order.
+    void SprReqSort(int start, int end)
+    {
+        int i, j;
+        SprReqWork req;
+
+        for (i = start + 1; i < end; i++)
+        {
+            req = spr_req_buf[i];
+            for (j = i - 1; j >= start && spr_req_buf[j].pri > req.pri; j--)
+            {
+                spr_req_buf[j + 1] = spr_req_buf[j];
+            }
+            spr_req_buf[j + 1] = req;
+        }
+    }
+    // Draws the queued sprites start..end-1 in order and drops them. mode is not used here.
+    void SprReqTrans(int start, int end, int mode)
+    {
+        int i;
+
+        for (i = start; i < end; i++)
+        {
+            SprReqDraw(spr_req_buf[i]);
+        }
+        shared_data.spr_req_cnt = start;
+    }
+    // Texture binds and per-texture batches of the original engine: drawImage carries the texture
+    // and req_flush batches by texture, so there is nothing to do.
+    void spr_req_font_set(int tex)
+    {
+    }
+    void tex_req_start(int tex)
+    {
+    }
+    void tex_req_end()
+    {
     }
 
     void draw_ptn_sub_old(GameLib app, int ptn, int x, int y, int img, int zoom)
@@ -517,6 +741,60 @@ public partial class gameSystem
         else if (app.img_type_tbl[app.all_idx[ptn]] == 2)
         {
             drawTex3D_img(app, app.all_idx[ptn], ptn, x, y, 0, alpha_flg, 100);
+        }
+    }
+    // draw_ptn_sub with its own opacity (alpha %), brightness (rgb_alpha %) and an angle in degrees
+    // turned about the pattern centre. blend_flg 2 adds, 4 subtracts. p9..p12 and p14 are always 0.
+    void draw_ptn_sub2(GameLib app, int ptn, int x, int y, int scalex, int scaley, int blend_flg, int alpha, float rgb_alpha, int p9, int p10, int p11, int p12, int angle, int p14)
+    {
+        int ptnp;
+        int blend = 0;
+
+        if (app.img_type_tbl[app.all_idx[ptn]] == 1)
+        {
+            ptnp = ptn * 4;
+
+            switch (app.trans_mode)
+            {
+                case 5:
+                    shared_data.sprite_hanten_flg = 1;
+                    goto case 1;
+                case 1:
+                    angle += 90;
+                    break;
+                case 6:
+                    shared_data.sprite_hanten_flg = 1;
+                    goto case 2;
+                case 2:
+                    angle += 180;
+                    break;
+                case 7:
+                    shared_data.sprite_hanten_flg = 1;
+                    goto case 3;
+                case 3:
+                    angle += 270;
+                    break;
+                case 4:
+                    shared_data.sprite_hanten_flg = 1;
+                    break;
+            }
+
+            if (blend_flg == 2) /* 通常の加算*/
+            {
+                blend = 0x1000;
+            }
+            else if (blend_flg == 4) /* 減算*/
+            {
+                blend = 0x2000;
+            }
+
+            SprReqSub(shared_data.all_img[app.all_idx[ptn]], x, y, app.all_ptn[ptnp], app.all_ptn[ptnp + 1], app.all_ptn[ptnp + 2], app.all_ptn[ptnp + 3], app.all_ptn[ptnp + 2] / 2, app.all_ptn[ptnp + 3] / 2, scalex, scaley, angle, -1, blend, alpha, (int)rgb_alpha);
+
+            shared_data.sprite_hanten_flg = 0;
+        }
+        else if (app.img_type_tbl[app.all_idx[ptn]] == 2)
+        {
+            drawTex3D_img(app, app.all_idx[ptn], ptn, x, y, 0, blend_flg, scalex);
         }
     }
     void draw_ptn_clip(GameLib app, int ptn, int x, int y, int cx, int cy, int cwh, int cht)
@@ -1000,6 +1278,16 @@ public partial class gameSystem
         {
             drawString_sub(app, "-", psX, psY, type);
         }
+    }
+
+    // Pads to keta characters (numbers right-aligned); keta 0, what the callers pass, adds nothing.
+    string NumKeta(GameLib app, int num, int keta)
+    {
+        return num.ToString().PadLeft(keta);
+    }
+    string StrKeta(GameLib app, string str, int keta)
+    {
+        return (str ?? "").PadRight(keta);
     }
 
     long get_game_time(GameLib app)

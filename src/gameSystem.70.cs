@@ -2,6 +2,57 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	int[] all_efe_time = new int[100];
+	sbyte[][] efe_ani_cnt = new sbyte[100][];
+	sbyte[][] efe_ani_idx = new sbyte[100][];
+	int[] efe_buff_data_efe_ani_end_idx = new int[100];
+	static short[] efe_buff_data_efe_file_no = new short[100];
+	int[] efe_buff_data_end_flg = new int[100];
+	static sbyte[] efe_buff_data_mode = new sbyte[100];
+	static float[] efe_buff_data_size = new float[100];
+	int[] efe_buff_data_wait_cnt = new int[100];
+	int efe_cam_idx;
+	bool efe_cam_idx_off_flg;
+	int efe_cam_time;
+	short efe_mov_ani_scale;
+	short efe_num_max;
+	short efe_rol_ani_scale;
+	short[] EnPtnDataCnt = new short[1];
+	short[] EPtnDataCnt = new short[1];
+	short[] KmPtnDataCnt = new short[1];
+	short[][][] line_cnt_keep = new short[1][][];
+	short[] LiPtnDataCnt = new short[1];
+	short[] MPtnDataCnt = new short[1];
+	int next_control_free;
+	sbyte now_buff_no;
+	sbyte[][] ply_cut_no = new sbyte[1][];
+	short[][][] ply_efe_data = new short[1][][];
+	sbyte[][] ply_efe_size = new sbyte[1][];
+	short[][][] ply_en_data = new short[1][][];
+	sbyte[][] ply_en_size = new sbyte[1][];
+	short[][][] ply_img_data = new short[1][][];
+	sbyte[][] ply_img_no = new sbyte[1][];
+	sbyte[][] ply_img_size = new sbyte[1][];
+	short[][][] ply_km_data = new short[1][][];
+	sbyte[][] ply_km_size = new sbyte[1][];
+	short[][][] ply_li_data = new short[1][][];
+	sbyte[][] ply_li_size = new sbyte[1][];
+	short[][][] ply_lip_data = new short[1][][];
+	sbyte[][] ply_lip_size = new sbyte[1][];
+	short[][][] ply_mov_data = new short[1][][];
+	sbyte[][] ply_mov_size = new sbyte[1][];
+	short[][][] ply_rol_data = new short[1][][];
+	sbyte[][] ply_rol_size = new sbyte[1][];
+	short[][][] ply_si_data = new short[1][][];
+	sbyte[][] ply_si_size = new sbyte[1][];
+	sbyte pmx;
+	sbyte pmy;
+	short[] PtnDataCnt = new short[1];
+	int req_efe_idx;
+	short[] RPtnDataCnt = new short[1];
+	short[] SiPtnDataCnt = new short[1];
+	short spr_turn_x;
+	short spr_turn_y;
 	/// <summary>
 	/// Parses one packed effect file into the per-file tables at index efe_file_cnt. The header
 	/// holds eight pairs of 16-bit little-endian values (count, offset), one pair per section, so
@@ -584,8 +635,8 @@ public partial class gameSystem
 		shared_data.efe_buff_data_z[ buff_no ]		 = 0;
 
 		for( roop = 0; roop < KEY_DIR_29; roop++ ){
-			efe_ani_cnt[ buff_no ][ roop ]			 = ( short )( 0 );
-			efe_ani_idx[ buff_no ][ roop ]			 = ( short )( 0 );		// 使われていないバッファあり
+			efe_ani_cnt[ buff_no ][ roop ]			 = ( sbyte )( 0 );
+			efe_ani_idx[ buff_no ][ roop ]			 = ( sbyte )( 0 );		// 使われていないバッファあり
 		}
 		efe_buff_data_efe_ani_end_idx[ buff_no ]	 = ( short )( -1 );
 		efe_buff_data_wait_cnt[ buff_no ]			 = ( short )( 0 );

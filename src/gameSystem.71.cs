@@ -1,4 +1,21 @@
 public partial class gameSystem {
+    int draw_cut_bai_flg;
+    int draw_pos_bai_flg;
+    static sbyte[] efe_buff_data_mk_wait = new sbyte[100];
+    UnityEngine.Vector3[] efe_buff_hatudou_pos = new UnityEngine.Vector3[100];
+    UnityEngine.Vector3[] efe_buff_target_pos = new UnityEngine.Vector3[100];
+    static short[][] en_req_data = new short[90][];
+    static short[][] img_req_data = new short[100][];
+    static short[][] li_chk_buff = new short[90][];
+    static short[][] li_other_data = new short[90][];
+    static short[][] li_req_data = new short[100][];
+    float[,] pefe_dat_tbl;
+    string[] pefe_name_tbl;
+    static short[][] req_chk_buff = new short[100][];
+    float req_efe_size;
+    float req_efe_speed;
+    static short[][] si_req_data = new short[USER_KEY_BUTTON_MAX][];
+    int[] sin90_tbl;
  /// <summary>
  /// Runs once per draw pass over all 100 queued slots. A slot is live while both its effect number
  /// and file number are not -1. Its wait counts down once per pass. At zero the effect fires once,
@@ -81,7 +98,7 @@ public partial class gameSystem {
    }
    if (nflg != 0) {
        if (alpha != 0) {
-           this.fillRectHalfAng(x, y, z, w, h, color, ang);
+           this.fillRectHalfAng(Glb.Wk.game_system.gameLibWork, x, y, z, w, h, color, ang);
            this.shared_data.draw_3d_flg = 1;
        } else {
            this.__setColor(Glb.Wk.game_system.gameLibWork, color);
@@ -99,7 +116,7 @@ public partial class gameSystem {
            }
        }
    } else if (alpha != 0) {
-       this.drawRectHalf(x, y, z, w, h, color, ang);
+       this.drawRectHalf(Glb.Wk.game_system.gameLibWork, x, y, z, w, h, color, ang);
        this.shared_data.draw_3d_flg = 1;
    } else {
        this.__setColor(Glb.Wk.game_system.gameLibWork, color);
@@ -110,7 +127,7 @@ public partial class gameSystem {
            }
            this.drawRect(x, y, w, h);
        } else {
-           this.drawRectPolyAng(x, y, z, w, h, color, 0, ang);
+           this.drawRectPolyAng(Glb.Wk.game_system.gameLibWork, x, y, z, w, h, color, 0, ang);
            this.shared_data.draw_3d_flg = 1;
        }
    }
@@ -690,6 +707,14 @@ public partial class gameSystem {
        this.drawImage(this.shared_data.all_img[idx], x, y, 0.0f, 0.0f, this.tex_getWidth(this.shared_data.all_img[idx]), this.tex_getHeight(this.shared_data.all_img[idx]), 1.0f, 1.0f, 0.0f, 0, 0, col, col, col, col, 0, this.shared_data.sprite_hanten_flg);
    }
  }
+ /// <summary>
+ /// Draws the cut u,v,w,h of image img now, at full size and mirrored while sprite_hanten_flg is set.
+ /// SprReqSub applies the bai flags and the 2D offset, and skips a slot without texture (-1).
+ /// </summary>
+ private void IdrawImageNumCut(int img, int x, int y, int u, int v, int w, int h)
+ {
+   this.SprReqSub(this.shared_data.all_img[img], x, y, u, v, w, h, 0, 0, 100, 100, 0, -1, 0, 100, 100);
+ }
  private void fillRoundRect(int x, int y, int sx, int sy, int aw, int ah)
  {
    return;
@@ -736,9 +761,9 @@ public partial class gameSystem {
  }
  private void _fillRect(int x, int y, int sx, int sy)
  {
-   if (this.screen_ofx != 0 && x == 0 && y == 0 && sx == 960 && sy == 640) {
-       x = -this.screen_ofx;
-       sx = this.screen_width;
+   if (screen_ofx != 0 && x == 0 && y == 0 && sx == 960 && sy == 640) {
+       x = -screen_ofx;
+       sx = screen_width;
    }
    if (this.draw_pos_bai_flg != 0) {
        x *= 2;
@@ -772,6 +797,14 @@ public partial class gameSystem {
    System.Buffer.BlockCopy(work, 0, data, sta_idx, data_size);
    return data_size;
  }
+ /// <summary>
+ /// Returns -1, as file_read does for a file it cannot read: the names of the numbered resource
+ /// files are not in src (LoadEffectData, the only caller, is itself never called).
+ /// </summary>
+ private int res_data_read(gameSystem.GameLib app, int file_no, sbyte[] data, int sta_idx)
+ {
+   return -1;
+ }
  private int _drawStringWidthCenter(string str, int x, int y)
  {
    if (this.draw_pos_bai_flg != 0) {
@@ -792,6 +825,14 @@ public partial class gameSystem {
    x += this.shared_data.sys_2d_ofs_x;
    y += this.shared_data.sys_2d_ofs_y;
    this.drawString(str, x, y);
+ }
+ private void _drawString(string str, int x, int y)
+ {
+   this._drawStringWidth(str, x, y + this.gameLibWork.fonty);
+ }
+ private void drawStringCenter(string str, int x, int y)
+ {
+   this._drawStringWidthCenter(str, x, y + this.gameLibWork.fonty);
  }
  /// <summary>
  /// draw_pos_bai_flg doubles the destination and draw_cut_bai_flg doubles the source rectangle.
@@ -975,9 +1016,9 @@ public partial class gameSystem {
  {
    // A full 960x640 fill at the origin is widened to the real screen width from -screen_ofx, so
    // side margins are covered too. This test runs before any doubling.
-   if (this.screen_ofx != 0 && sx == 0 && sy == 0 && szx == 960 && szy == 640) {
-       sx = -this.screen_ofx;
-       szx = this.screen_width;
+   if (screen_ofx != 0 && sx == 0 && sy == 0 && szx == 960 && szy == 640) {
+       sx = -screen_ofx;
+       szx = screen_width;
    }
    if (this.draw_pos_bai_flg != 0) {
        sx *= 2;

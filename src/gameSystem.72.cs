@@ -6,6 +6,37 @@ using Glb;
 //----------------------------------------------------------------------------------------
 public partial class gameSystem : MonoBehaviour
 {
+    string[] bind_tbl;
+    string[] blend_tbl;
+    int cam_layer;
+    bool[] cobj_data_del_flg = new bool[64];
+    bool[] cobj_tex_del_flg = new bool[200];
+    string[] combine_tbl;
+    string[] cull_tbl;
+    Dictionary<int,string> dynamic_font_tex_dict = new Dictionary<int,string>();
+    int fonty;
+    GameObject[] gcam_tbl = new GameObject[3];
+    GameObject gobj2d;
+    GameObject[] gobj2d_tbl = new GameObject[3];
+    string[] lighting_tbl;
+    Dictionary<long,int> mtl_dict = new Dictionary<long,int>();
+    int[] mtl_flg = new int[200];
+    int mtl_idx;
+    int[] mtl_s = new int[200];
+    Material[] mtl_tbl = new Material[200];
+    int[] mtl_tcnt = new int[200];
+    int[] mtl_tno = new int[200];
+    int news_flg;
+    string[] properties_tbl;
+    int[] req_flg = new int[2000];
+    int[] req_mtl = new int[2000];
+    int[] req_tno = new int[2000];
+    int[] req_vcnt = new int[2000];
+    int tex_font_ed;
+    Texture2D[] tex_tbl = new Texture2D[200];
+    Dictionary<int,char> uni = new Dictionary<int,char>();
+    float view_scale;
+    string[] zwrite_tbl;
     //楕円
     private void fillCircleHalf ( int rx, int ry, int cen_x, int cen_y, int z, int color, int fast_angle, int angle_max)
     {
@@ -143,7 +174,7 @@ public partial class gameSystem : MonoBehaviour
 
     }
     //四角形
-    private void drawRect ( float x, float y, float w, float h )
+    private void _drawRect ( float x, float y, float w, float h )
     {
         if ( draw_pos_bai_flg != 0 )
         {
@@ -154,7 +185,7 @@ public partial class gameSystem : MonoBehaviour
         }
         x += shared_data.sys_2d_ofs_x;
         y += shared_data.sys_2d_ofs_y;
-        drawRect(x,y,w,h);
+        drawRect(x,y,w,h,req_col2);
     }
     //トラックバッファから値を取り出す
     private short get_s_data_buff( Byte[] buff ,int pos )
@@ -414,7 +445,7 @@ public partial class gameSystem : MonoBehaviour
         clip_enable_flg = false;
         // width*2/2 equals the width, so the image is placed at 480 minus its width. Clipping is
         // switched off around the call so the image is not cut.
-        SprReq ( shared_data.sys_tex_font[ 7 ] , 480 - ( Iget_image_width( shared_data.sys_tex_font[ 7 ] ) * 2 / 2 ), 0, -1, -1, -1, -1, 0, 0, 200 , 200 ,0, -1, 0  );
+        SprReq ( shared_data.sys_tex_font[ 7 ] , 480 - ( tex_getWidth( shared_data.sys_tex_font[ 7 ] ) * 2 / 2 ), 0, -1, -1, -1, -1, 0, 0, 200 , 200 ,0, -1, 0  );
         clip_enable_flg = true;
         return;
     }
@@ -1197,7 +1228,7 @@ public partial class gameSystem : MonoBehaviour
         }
     }
 
-    private void set_pofs ( float ofs )
+    private void set_tex_pofs ( float ofs )
     {
         pofs = ofs;
     }

@@ -3,6 +3,31 @@ using System;
 
 public partial class gameSystem
 {
+	int bold_col;
+	bool bold_flg;
+	int bold_type;
+	int clip_h;
+	int clip_w;
+	int clip_x;
+	int clip_y;
+	float draw_ofx;
+	float draw_ofy;
+	float draw_pofs;
+	int end_cam_layer;
+	int font_render_flg;
+	int font_size;
+	System.Collections.Generic.Dictionary<int,FontStrReqPos> font_str_req_dict = new System.Collections.Generic.Dictionary<int,FontStrReqPos>();
+	float pofs;
+	int req_cnt;
+	Color[][] req_col = System.Array.ConvertAll(new Color[2000][], r => new Color[4]);
+	Color req_col2;
+	Vector2[][] req_uv = System.Array.ConvertAll(new Vector2[2000][], r => new Vector2[4]);
+	int[][] save_clip = System.Array.ConvertAll(new int[10][], r => new int[4]);
+	int save_clip_idx;
+	Font tex_font_res;
+	int tex_font_st;
+	string tex_font_str;
+	int[][] tex_font_tbl = System.Array.ConvertAll(new int[8192][], r => new int[8]);
 	/// <summary>
 	/// Measures the ink bounds of glyphs tex_font_st..tex_font_ed-1, which must already be rendered
 	/// in a grid on the camera's target. Each cell is slot-2 wide with 2 pixels of spacing, and
@@ -272,6 +297,15 @@ public partial class gameSystem
 		}
 		// Rounds to nearest: 100 units at scale 0.5 gives 50.
 		return (int)(wid * scale + 0.5f);
+	}
+
+	private int get_str_width(string str){
+		return str_getWidth(str);
+	}
+
+	// Glyphs already hold their request slots in order and are placed in req_flush, so there is
+	// nothing to push here (like i3d_flush).
+	private void str_canvas_flush(){
 	}
 
 	private int str_getHeight() {

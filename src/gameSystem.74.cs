@@ -3,6 +3,46 @@ using System;
 
 public partial class gameSystem
 {
+    bool _disp_turn_flg;
+    int calac_key_x;
+    int calac_key_y;
+    bool cam_shake_flg;
+    int cam_shake_time;
+    float canvas_rotate;
+    float canvas_scale = 1f;
+    int[] cobj_ani_ed = new int[64];
+    bool[] cobj_ani_loop_flg = new bool[64];
+    int[] cobj_ani_st = new int[64];
+    int[] cobj_ani_stop = new int[64];
+    int[] cobj_ani_tim = new int[64];
+    int disp_height;
+    int disp_width;
+    int g3d_req_cnt;
+    GameObject gcam;
+    string[] keep_read_tex_name = new string[200];
+    int[] key_flgp = new int[3];
+    int[] key_newidx = new int[3];
+    int[] key_newx = new int[3];
+    int[] key_newy = new int[3];
+    int[] last_touch_pos_x = new int[3];
+    int[] last_touch_pos_y = new int[3];
+    int[] old_mv_x = new int[3];
+    int[] old_mv_y = new int[3];
+    float pinch_dist;
+    int pinch_flg;
+    float pinch_old_dist;
+    Vector3[][] req_vert = System.Array.ConvertAll(new Vector3[2000][], r => new Vector3[4]);
+    int sys_height;
+    long sys_key_old_cnt;
+    int[] sys_touch_on_cnt = new int[2];
+    int sys_touch_swap;
+    int sys_width;
+    int touch_offheight;
+    int touch_offwidth;
+    int[] touch_pos_x = new int[3];
+    int[] touch_pos_y = new int[3];
+    int touch_screen_height;
+    int touch_screen_width;
     /// <summary>
     /// Draws a line h pixels thick as one quad: both ends are projected to screen pixels with y
     /// pointing down, a d by h rectangle is built from the start point, turned to the line's angle

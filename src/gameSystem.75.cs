@@ -3,6 +3,17 @@ using System;
 using Asm.Tools;
 
 public partial class gameSystem {
+    bool[] cam_flush_flg = new bool[3];
+    int cam_shake_set_id;
+    int kakin_ans_flg;
+    int kakin_cancel_flg;
+    int kakin_req_flg;
+    int last_mv_timer;
+    int last_mv_x;
+    int last_mv_y;
+    int not_render_flg;
+    int xplay_chk_cnt;
+    int xplay_flg;
     class PTN_DRAW {
         public Int16 cnt;
         /// <summary>
@@ -193,6 +204,7 @@ public partial class gameSystem {
         public SByte   now_effect_draw_flg;
         public SByte   efe_chr_draw_flg;
         public SByte[] sys_save = new SByte[256]; // システムセーブデータ
+        public int     key_mode = KEY_DIR_19; // sys_save index: hardware pad in use
 
         /// <summary>
         /// Only the outer array of 4 is allocated. Each row stays null until assigned.
@@ -291,6 +303,16 @@ public partial class gameSystem {
         public float    x=0.0f , y=0.0f , z=0.0f;
         public int      init_wait=0;
     }
+
+    public class KATAMUKI_KEY_WORK {
+        public long     _katamuki_key;
+        public int      now_degx, now_degy, now_degz, base_degx, base_degy, base_degz;
+        public int      mv_degx, mv_degy, mv_degz, nor_degx, nor_degy, nor_degz;
+        public int      _key_asobix, _key_asobiy;
+        public short    _katamuki_power_right_left, _katamuki_power_up_down;
+        public KATAMUKI _katamuki_key_pos = new KATAMUKI(), _katamuki_key_pos_old = new KATAMUKI(), _katamuki_key_move_spd = new KATAMUKI();
+    }
+    KATAMUKI_KEY_WORK _katamuki_key_work = new KATAMUKI_KEY_WORK();
 
     public class GameWork {
         // 念のためコピーもここに
@@ -562,6 +584,45 @@ public partial class gameSystem {
         GSYS.btl_release_tex_flg  = false;
         GSYS.btl_release_tex_flg2 = false;
         GSYS.game_btl_flg         = false;
+    }
+
+    // The engine's entry points: start once, then a frame each Update, the text in OnGUI.
+    void Start () {
+        Glb.Wk.game_system = this;
+        Glb.Wk.main_camear = camera;
+        set_screen_size();
+        game_sys_init();
+    }
+
+    void Update () {
+        not_flip_cnt_ctrl();
+        game_exec();
+        if ( coroutine_make_flg == 1 || coroutine_make_flg == 2 ) {
+            // 1 reloads the map, 2 only its characters.
+            coroutine_pha = coroutine_make_flg;
+            StartCoroutine( coroutine_map_res_read( gameLibWork ) );
+        }
+        else if ( coroutine_make_flg == 3 ) {
+            StartCoroutine( coroutine_data_download( gameLibWork ) );
+        }
+        else if ( coroutine_make_flg == 4 ) {
+            StartCoroutine( coroutine_data_chk( gameLibWork ) );
+        }
+        coroutine_make_flg = 0;
+        req_flush( 0 );
+    }
+
+    void OnGUI () {
+        tex_font_put();
+    }
+
+    void OnApplicationPause ( bool pause ) {
+        if ( pause ) {
+            gameLibWork.suspendTime = currentTimeMillis();
+        }
+        else {
+            gameLibWork.Pause_flg = 1;
+        }
     }
 
     public void   game_sys_init () {

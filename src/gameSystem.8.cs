@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	int[][] btl_btbg_chg_tbl;
+	int[] btl_btbg_tbl;
+	int[] chr_ptn;
+	int[] map_bgm_tbl;
 	/// <summary>
 	/// Bit and len are 1-based: bit n goes to word idx + (n-1)/KEY_DIR_4, at bit (n-1)%KEY_DIR_4. A
 	/// bit that falls past word len-1 is ignored, so len caps how many words may change.
@@ -146,6 +150,11 @@ public partial class gameSystem
 				vib_set();
 			}
 		}
+	}
+
+	void vib_set()
+	{
+		gameLibWork.vib_cnt = 1;
 	}
 
 	int warp_use_chk(GameLib app, int chr)

@@ -1,5 +1,6 @@
 public partial class gameSystem
 {
+	int[][] pyon_spd_tbl;
 
 	/// <summary>
 	/// Draws one cropped cell from a six-entry table with a transform. Entries 0 to 5 are source x,

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class gameSystem
 {
+	string[] e_skill_setumei_tbl;
+	int[] skill_icon_tbl;
+	string[] skill_setumei_tbl;
+	short[] soubi_idx_tbl;
+	int[] soubi_type_tbl2;
 	void rand_ijyou_set( GameLib app, int idx) //ランダム　異常表示				Ver1.60新規
 	{
 		int a;

@@ -451,7 +451,7 @@ public partial class gameSystem {
                 for(u = 0; u < 1; u++) {
                     app.move_fset_para[i][n][u] = new short[2];
                     app.move_hset_para[i][n][u] = new short[2];
-                    app.move_cmd_para[i][n][u] = new short[2];
+                    app.move_cmd_para[i][n][u] = new short[6];
                 }
             }
         }
@@ -469,7 +469,7 @@ public partial class gameSystem {
             for(n = 0; n < 1; n++) {
                 app.wk_move_fset_para[i][n] = new short[2];
                 app.wk_move_hset_para[i][n] = new short[2];
-                app.wk_move_cmd_para[i][n] = new short[2];
+                app.wk_move_cmd_para[i][n] = new short[6];
             }
         }
 
@@ -581,6 +581,31 @@ public partial class gameSystem {
         // -1.
         data[idx] = vol / 100;
         SndDrv.vol_set(data[0], data[1], data[2]);
+    }
+
+    /* Follows the sound on/off setting (sys_save[KEY_DIR_8]): the music stops when it turns off
+       and plays again when it turns on; the volumes are set anew. */
+    int snd_on_off_old;
+    void snd_on_off_chk(GameLib app) {
+        if (shared_data.sys_save[KEY_DIR_8] != snd_on_off_old) {
+            snd_on_off_old = shared_data.sys_save[KEY_DIR_8];
+            if (snd_on_off_old != 0) {
+                SndDrv.bgm_stop();
+            } else {
+                bgm_req(app, shared_data.bgm_no);
+            }
+            snd_vol_chg(app);
+        }
+    }
+
+    void bgm_stop(GameLib app) {
+        SndDrv.bgm_stop();
+    }
+
+    /* Frees the voice clips of a battle. */
+    void btl_voi_all_release() {
+        SndDrv.voice_data = null;
+        GSYS.res_unload_req_flg = 1;
     }
 
     void draw_ptn2(GameLib app, int ptn, int x, int y) {

@@ -1,5 +1,16 @@
 public partial class gameSystem
 {
+	int disp_size_ofs;
+	int[] image_file_size;
+	int[] monster_image_size;
+	long[] sc_key_tbl;
+	short[] st_bup00_ptn;
+	short[] st_bup01_ptn;
+	short[] st_bup02_ptn;
+	short[] st_bup03_ptn;
+	short[] st_bup04_ptn;
+	short[] st_bup05_ptn;
+	short[] st_bup06_ptn;
 	void cock_waku_draw( GameLib app, int mode ) {
 		int i, r;
 		int a, b, wh, ht, ii, u;

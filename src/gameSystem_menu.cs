@@ -2,6 +2,12 @@ using System;
 
 public partial class gameSystem
 {
+    string[] e_quest_name_tbl;
+    string[][] e_quest_setumei_tbl;
+    string[] e_rireki_str_tbl;
+    string[] quest_name_tbl;
+    string[][] quest_setumei_tbl;
+    string[] rireki_str_tbl;
     private void menu_quest_ctrl(GameLib app)
     {
         int i;

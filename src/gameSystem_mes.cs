@@ -751,6 +751,14 @@ public partial class gameSystem : MonoBehaviour
 		return ( code );
 	}
 
+	/* Closes the page shown and lets the script go on (mode 1: after a key on a full page). */
+	void next_msg_set( GameLib app, int mode ){
+		app.cptDrw &= ~app.msgFlg;
+		scr_msg_clr( app );
+		app.scr_msg_wait = 0;
+		app.old_scr_msg_wait = 0;
+	}
+
 	void scr_msg_clr( GameLib app ){
 		int i;
 

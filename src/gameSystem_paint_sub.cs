@@ -2,6 +2,50 @@ using System;
 
 public partial class gameSystem
 {
+    int back_draw_cnt;
+    int[] btl_bgm_bos_tbl;
+    int[][] btl_mon_tag_thk_tbl;
+    int[][] btl_mon_thk_tbl;
+    int[] btl_ptn_start;
+    int coroutine_make_flg;
+    int coroutine_make_flg_req;
+    int coroutine_pha;
+    int data_download_idx;
+    int data_download_max;
+    int data_download_progress;
+    int data_download_retry_cnt;
+    int[] data_download_sub_idx = new int[64];
+    int[] data_download_sub_max = new int[64];
+    short[,] data_download_sub_tbl = new short[64, 64];
+    short[] data_download_tbl = new short[64];
+    string dl_fname;
+    string[] download_file_ext_tbl = { "bin", "bin", "bin", "bin", "bin" };
+    string[][] e_prologue2_str;
+    string[] e_res_del_str;
+    string[] e_res_down_str;
+    string[] e_res_redown_str;
+    static string[] e_sftKeyTbl;
+    int game_q_save_data;
+    int[][] get_res_mode_tbl = {	// the loader steps: 1 start, 2 gauge, 3 system images, 8 wait for the map, 7 and 9 gauge, 4 end
+        new int[] { 1, 2, 3, 7, 9, 4 },
+        new int[] { 1, 2, 3, 8, 7, 9, 4 },
+    };
+    bool icade_active;
+    int[] logo_cnt_tim = { 90 };	// frames each logo shows
+    int[] logo_pha_chg = { 5 };	// the phase after each logo
+    string mem_path;
+    string model_name;
+    int movie_loop_cnt;
+    int player_move_flg;
+    string[][] prologue2_str;
+    string[] res_del_str;
+    string[] res_down_str;
+    string[] res_redown_str;
+    string sdcard_path;
+    static string[] sftKeyTbl;
+    int storage_mode;
+    int[] sub_download_file_tbl = { 1, 1, 1, 1, 1 };
+    short[] title_new_ptn;
     private void paint_sub(GameLib app)
     {
         int i, j, k, tmpCol, decide, ofs, twoSel, num, kind, emy, chance, posX, posY;
@@ -1367,7 +1411,7 @@ public partial class gameSystem
                 clip_enable_flg = false;
                 // The image is drawn at 200% scale, so half its doubled width is taken off the
                 // centre x. A 300 px wide image starts at 480 - 300 = 180.
-                SprReq(shared_data.all_img[1], 480 - (Iget_image_width(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
+                SprReq(shared_data.all_img[1], 480 - (tex_getWidth(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
                 clip_enable_flg = true;
                 fillRectRGB(0, 0, 960, 640, ((255 * app.fade_cnt / 5) & 0xff) << KEY_DIR_12, 0, 1);
                 i3d_flush(app);
@@ -1472,7 +1516,7 @@ public partial class gameSystem
                 fbAgp = " AGPプレゼント";
                 fbMsgEn = "去浏览KEMCO的Facebook主页吧！可以领取 50 AGP！                    ";
                 clip_enable_flg = false;
-                SprReq(shared_data.all_img[2], 480 - (Iget_image_width(2) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
+                SprReq(shared_data.all_img[2], 480 - (tex_getWidth(2) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
                 clip_enable_flg = true;
                 winW = 700;
                 winH = 250;
@@ -2272,7 +2316,7 @@ public partial class gameSystem
                         goto case 5;
 
                     case 5:
-                        SprReq(shared_data.all_img[1], 480 - (Iget_image_width(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
+                        SprReq(shared_data.all_img[1], 480 - (tex_getWidth(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
                         disp_efe_ctrl(app);
                         if ((app.efe_draw_flg & 0x80) != 0)
                         {
@@ -2295,7 +2339,7 @@ public partial class gameSystem
                         {
                             len = e_prologue2_str.Length;
                         }
-                        SprReq(shared_data.all_img[1], 480 - (Iget_image_width(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
+                        SprReq(shared_data.all_img[1], 480 - (tex_getWidth(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
                         setClipPush();
                         setClip(0, 115, 960, 429);
                         // pro_str_idx starts at -9, so the 9 visible lines begin empty and rise
@@ -2346,7 +2390,7 @@ public partial class gameSystem
                         break;
 
                     case 7:
-                        SprReq(shared_data.all_img[1], 480 - (Iget_image_width(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
+                        SprReq(shared_data.all_img[1], 480 - (tex_getWidth(1) * 2) / 2, 0, -1, -1, -1, -1, 0, 0, 200, 200, 0, -1, 0);
                         disp_efe_ctrl(app);
                         if ((app.efe_draw_flg & 0x80) != 0)
                         {

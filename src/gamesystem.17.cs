@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Timers;
 
 public partial class gameSystem {
+	int[][] item_effect_no_tbl;
 
 	private void btl_efe_draw(GameLib app, int idx) {
 		int x, y;

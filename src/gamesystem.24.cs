@@ -31,7 +31,7 @@ public partial class gameSystem
             0,
             0,
             254,
-            -this.screen_ofx,
+            -screen_ofx,
             180
         };
         // Key codes parallel to buttonData: 0–5 for the command icons, 6 for escape, 7 for the
@@ -248,7 +248,7 @@ public partial class gameSystem
             {
                 if (app.btl_pha == 2 && app.btl_menu_flg && !app.btl_auto_flg && app.btl_com_roll_time == 0)
                 {
-                    draw_ptn_sub2(app, 124, -this.screen_ofx + 6, 48, 70, 70, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+                    draw_ptn_sub2(app, 124, -screen_ofx + 6, 48, 70, 70, 0, 100, 100, 0, 0, 0, 0, 0, 0);
                 }
             }
             else
@@ -279,7 +279,7 @@ public partial class gameSystem
                 this.set_font_type2(24);
                 __setColor(app, 16777215);
                 this.setHutiColor(app, 0);
-                this.drawString_sub(app, message, 960 - str_getWidth(message) - 5 + this.screen_ofx, 2, 4);
+                this.drawString_sub(app, message, 960 - str_getWidth(message) - 5 + screen_ofx, 2, 4);
             }
         }
     }
@@ -327,6 +327,17 @@ public partial class gameSystem
             }
         }
     }
+    /* The battle's state machine and its model, voice and animation loaders come with the battle issue. */
+    private void btl_main(gameSystem.GameLib app) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_map_png_set(gameSystem.GameLib app, int bg_no) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_chr_fbx_road_idx(gameSystem.GameLib app, int mode, int idx) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_chr_fbx_road(gameSystem.GameLib app, int mode) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_mon_fbx_road(gameSystem.GameLib app, int img_no, int col_no, int emy_idx, int mode) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_voi_data_set(gameSystem.GameLib app, int boss_no) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_chr_ani_ctrl(gameSystem.GameLib app, int obj_idx) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_emy_ani_ctrl(gameSystem.GameLib app, int emy_idx, int mode) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    private void btl_atk_snd_flg_set(gameSystem.GameLib app, int idx) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+
     /// <summary>
     /// Resets all battle state before a fight. The loop bounds fix the sizes: 12 character slots, 4
     /// party slots, 6 enemy slots, 180 damage requests and 27 animation requests. Most index fields
