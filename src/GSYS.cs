@@ -31,7 +31,7 @@ public partial class gameSystem
 			gameSystem gs = Glb.Wk.game_system;
 			if (cobj_data_obj[obj_idx] == null) return;
 			foreach (Renderer r in cobj_data_obj[obj_idx].GetComponentsInChildren<Renderer>()) {
-				r.materials = new Material[] { gs.makeMaterial(0, 1, dblend, 1, 2, 1, flg, tex_no, reset_mode) };
+				r.materials = new Material[] { gs.makeMaterial(0, 1, dblend, 1, 1, 0, 0, tex_no, reset_mode) };
 			}
 		}
 		// Hangs slot child_idx under slot parent_idx.

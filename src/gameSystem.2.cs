@@ -18,7 +18,14 @@ public partial class gameSystem {
 	sbyte[] icade_joy_act = new sbyte[12];
 	sbyte[] icade_joy_act_chk = new sbyte[12];
 	sbyte[] icade_joy_data_idx = new sbyte[12];
-	long[][] icade_joy_tbl;
+	// The keys of each button: rows 0-3 the directions, rows 4-10 the buttons saved in
+	// sys_save[102..108] (decide, back, menu, then the soft keys and zoom; column = action - 1).
+	// -2 is the back key, -3 the menu key.
+	long[][] icade_joy_tbl = {
+		new long[] { 1 }, new long[] { 64 }, new long[] { 8 }, new long[] { 128 },
+		new long[] { _KEY_DIR_SELECT, _KEY_DIR_SELECT }, new long[] { -2, -2 }, new long[] { -3, -3 },
+		new long[] { 512, 512 }, new long[] { _KEY_DIR_2, _KEY_DIR_2 }, new long[] { _KEY_DIR_0, _KEY_DIR_0 }, new long[] { _KEY_DIR_1, _KEY_DIR_1 },
+	};
 	int icade_not_flip_flg;
 	int icade_opt_chg_btn;
 	int icade_opt_chg_num;

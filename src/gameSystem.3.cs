@@ -7,7 +7,46 @@ public partial class gameSystem
     int[][] chr_up_rank;
     string[] e_monster_name_tbl;
     int[][] equ_up_stat_tbl;
-    short[][] icade_key_code_tbl;
+    // Keys to pad buttons: key (index of key_code_event_*_chk), 0 press / 1 release, button
+    // (0x1000 | n: the button saved in sys_save[n]), 0 on key down / 1 on key up, key type.
+    // The iCade letters come in pairs (W/E, D/C, S/Z, A/Q, Y/T, ...); -1 ends the table.
+    short[][] icade_key_code_tbl = {
+        new short[] { 0, 0, 0, 0, 0 },
+        new short[] { 12, 1, 0, 0, 0 },
+        new short[] { 1, 0, 1, 0, 0 },
+        new short[] { 13, 1, 1, 0, 0 },
+        new short[] { 2, 0, 2, 0, 0 },
+        new short[] { 14, 1, 2, 0, 0 },
+        new short[] { 3, 0, 3, 0, 0 },
+        new short[] { 15, 1, 3, 0, 0 },
+        new short[] { 4, 0, 4, 0, 0 },
+        new short[] { 16, 1, 4, 0, 0 },
+        new short[] { 5, 0, 5, 0, 0 },
+        new short[] { 17, 1, 5, 0, 0 },
+        new short[] { 6, 0, 6, 0, 0 },
+        new short[] { 18, 1, 6, 0, 0 },
+        new short[] { 7, 0, 7, 0, 0 },
+        new short[] { 19, 1, 7, 0, 0 },
+        new short[] { 8, 0, 8, 0, 0 },
+        new short[] { 20, 1, 8, 0, 0 },
+        new short[] { 9, 0, 9, 0, 0 },
+        new short[] { 21, 1, 9, 0, 0 },
+        new short[] { 10, 0, 10, 0, 0 },
+        new short[] { 22, 1, 10, 0, 0 },
+        new short[] { 11, 0, 11, 0, 0 },
+        new short[] { 23, 1, 11, 0, 0 },
+        new short[] { 24, 0, 0, 0, 1 },
+        new short[] { 24, 1, 0, 1, 1 },
+        new short[] { 25, 0, 1, 0, 1 },
+        new short[] { 25, 1, 1, 1, 1 },
+        new short[] { 26, 0, 2, 0, 1 },
+        new short[] { 26, 1, 2, 1, 1 },
+        new short[] { 27, 0, 3, 0, 1 },
+        new short[] { 27, 1, 3, 1, 1 },
+        new short[] { 34, 0, 0x1000 | 102, 0, 1 },
+        new short[] { 34, 1, 0x1000 | 102, 1, 1 },
+        new short[] { -1, 0, 0, 0, 0 },
+    };
     int[] lvup_par_tbl;
     int[] map_monster_lv_tbl;
     short[][] monster_dat_tbl2;

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    static string[] chr_name_tbl;
-    static string[] e_chr_name_tbl;
+    static string[] chr_name_tbl = { "アレン", "リナ", "カール", "ミア", "レオ", "ノラ", "セラ" };
+    static string[] e_chr_name_tbl = { "艾伦", "莉娜", "卡尔", "米娅", "雷欧", "诺拉", "塞拉" };
     short[][] efe_snd_req_tbl;
     /// <summary>
     /// Draws the bottom band and the target label for the pending skill. Single targets show a

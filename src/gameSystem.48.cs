@@ -4,7 +4,7 @@ using UnityEngine;
 /// ゲーム側固有設定
 /// </summary>
 public partial class gameSystem {
-    short[][] chr_ptn_idx_tbl;
+    short[][] chr_ptn_idx_tbl = { new short[] { 0, 0 } };
     int[][] chr_ptn_tbl;
     short[] item_drp_efe;
     short[] item_get_tbl;

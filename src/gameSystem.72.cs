@@ -6,19 +6,19 @@ using Glb;
 //----------------------------------------------------------------------------------------
 public partial class gameSystem : MonoBehaviour
 {
-    string[] bind_tbl;
-    string[] blend_tbl;
+    string[] bind_tbl = { "", "Bind \"TexCoord\", texcoord" };	// the shader parts of makeMaterial, by index
+    string[] blend_tbl = { "Blend SrcAlpha OneMinusSrcAlpha", "Blend SrcAlpha One", "BlendOp RevSub Blend SrcAlpha One" };
     int cam_layer;
     bool[] cobj_data_del_flg = new bool[64];
     bool[] cobj_tex_del_flg = new bool[200];
-    string[] combine_tbl;
-    string[] cull_tbl;
+    string[] combine_tbl = { "combine texture * primary", "combine primary, texture * primary" };
+    string[] cull_tbl = { "Cull Back", "Cull Off" };
     Dictionary<int,string> dynamic_font_tex_dict = new Dictionary<int,string>();
     int fonty;
     GameObject[] gcam_tbl = new GameObject[3];
     GameObject gobj2d;
     GameObject[] gobj2d_tbl = new GameObject[3];
-    string[] lighting_tbl;
+    string[] lighting_tbl = { "Lighting Off", "Lighting On" };
     Dictionary<long,int> mtl_dict = new Dictionary<long,int>();
     int[] mtl_flg = new int[200];
     int mtl_idx;
@@ -27,7 +27,7 @@ public partial class gameSystem : MonoBehaviour
     int[] mtl_tcnt = new int[200];
     int[] mtl_tno = new int[200];
     int news_flg;
-    string[] properties_tbl;
+    string[] properties_tbl = { "" };
     int[] req_flg = new int[2000];
     int[] req_mtl = new int[2000];
     int[] req_tno = new int[2000];
@@ -36,7 +36,7 @@ public partial class gameSystem : MonoBehaviour
     Texture2D[] tex_tbl = new Texture2D[200];
     Dictionary<int,char> uni = new Dictionary<int,char>();
     float view_scale;
-    string[] zwrite_tbl;
+    string[] zwrite_tbl = { "ZWrite Off", "ZWrite On" };
     //楕円
     private void fillCircleHalf ( int rx, int ry, int cen_x, int cen_y, int z, int color, int fast_angle, int angle_max)
     {

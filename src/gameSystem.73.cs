@@ -26,7 +26,7 @@ public partial class gameSystem
 	int save_clip_idx;
 	Font tex_font_res;
 	int tex_font_st;
-	string tex_font_str;
+	string tex_font_str = "";	// the characters tex_font_put lays out (none)
 	int[][] tex_font_tbl = System.Array.ConvertAll(new int[8192][], r => new int[8]);
 	/// <summary>
 	/// Measures the ink bounds of glyphs tex_font_st..tex_font_ed-1, which must already be rendered

@@ -596,6 +596,8 @@ public partial class gameSystem {
 
     void Update () {
         not_flip_cnt_ctrl();
+        req_init();
+        g2d_req_init( layer_zoom[cam_layer] );
         game_exec();
         if ( coroutine_make_flg == 1 || coroutine_make_flg == 2 ) {
             // 1 reloads the map, 2 only its characters.

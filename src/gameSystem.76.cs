@@ -1616,15 +1616,15 @@ public partial class gameSystem {
 		public int[] MoveChr = new int[16];   // 16
 		public short[][] _tex_size = new short[300][];   // 300 x 2
 		public System.Text.StringBuilder[] a_msg = { new System.Text.StringBuilder(), new System.Text.StringBuilder(), new System.Text.StringBuilder() };   // 3
-		public short[] all_idx = new short[297];   // >=297?
-		public short[] all_ptn = new short[1188];   // >=1188?
+		public short[] all_idx = new short[2048];   // >=297?
+		public short[] all_ptn = new short[8192];   // >=1188?
 		public sbyte[] any_buff = new sbyte[524288];   // 524288
 		public string[] any_str = new string[4];   // 4
 		public sbyte[] area_emy_idx_tbl = new sbyte[6];   // 6
 		public short[] atrWlk = new short[600];   // 600
 		public short[] atrWlkCnt = new short[600];   // 600
 		public int[] auto_brain_hosei_chk = new int[4];   // 4
-		public int[] bh_item_list;   // ?
+		public int[] bh_item_list = new int[302];   // ?
 		public short[] bom_act_mov_pos = new short[2];   // 2?
 		public short[] bom_act_mov_sub = new short[2];   // 2?
 		public int[] brain_action_time = new int[4];   // 4
@@ -1847,7 +1847,7 @@ public partial class gameSystem {
 		public int[] guilty_amr_cnt = new int[12];   // 12?
 		public sbyte[][] hako_nose_chr = new sbyte[2][];   // 2 x 9
 		public short[] have_item_list = new short[303];   // 303?
-		public short[] image_ptn;   // ?
+		public short[] image_ptn = new short[64];   // ?
 		public short[][] img_req_data = new short[100][];   // 100 x 8
 		public int[] img_type_tbl = new int[256];   // 256?
 		public int[] itemDspBseX = new int[8];   // 8?
@@ -1867,7 +1867,7 @@ public partial class gameSystem {
 		public int[] kabau_dam_draw_wait = new int[4];   // 4
 		public int[] kabau_target_idx = new int[4];   // 4
 		public short[] kakin_hensu = new short[20];   // 20
-		public int[] kakoi_num;   // ?
+		public int[] kakoi_num = new int[32];   // ?
 		public int[] kasan_sp_num = new int[4];   // 4
 		public short[] keep_ace_tbl = new short[6];   // 6
 		public short[,] keep_act_que_tbl = new short[12, 2];   // 12 x 2?
@@ -2008,7 +2008,7 @@ public partial class gameSystem {
 		public short[] scr_btl_wait_chr = new short[4];   // 4
 		public int[] scr_btl_wait_dat = new int[4];   // 4
 		public int[] scr_btl_wait_label = new int[4];   // 4
-		public sbyte[] scr_data;   // ?
+		public sbyte[] scr_data = new sbyte[65536];   // ?
 		public sbyte[] scr_flg = new sbyte[2000];   // 2000
 		public short[] scr_hensu = new short[2000];   // 2000
 		public int[] scr_label = new int[200];   // 200
@@ -2018,9 +2018,9 @@ public partial class gameSystem {
 		public sbyte[] shop_buy_num_list = new sbyte[334];   // 334
 		public short[] shop_item_list = new short[334];   // 334
 		public int[] shop_price_list = new int[334];   // 334
-		public short[][] si_req_data;   // ? x 12
-		public short[] sikake_chk_y;   // ?
-		public int[] sikake_num;   // ?
+		public short[][] si_req_data = new short[USER_KEY_BUTTON_MAX][];   // ? x 12
+		public short[] sikake_chk_y = new short[16];   // ?
+		public int[] sikake_num = new int[16];   // ?
 		public int[] skill_fore_use_flg = new int[6];   // 6
 		public string[] soft_label = new string[2];   // 2
 		public sbyte[] sort_chr_tbl = new sbyte[6];   // 6?

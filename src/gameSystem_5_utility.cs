@@ -3,14 +3,33 @@ public partial class gameSystem
 	int disp_size_ofs;
 	int[] image_file_size;
 	int[] monster_image_size;
-	long[] sc_key_tbl;
-	short[] st_bup00_ptn;
-	short[] st_bup01_ptn;
-	short[] st_bup02_ptn;
-	short[] st_bup03_ptn;
-	short[] st_bup04_ptn;
-	short[] st_bup05_ptn;
-	short[] st_bup06_ptn;
+	long[] sc_key_tbl = {	// the key bits of the list entries: regions KEY_DIR_0.. in order
+		1L << 12, 1L << 13, 1L << 14, 1L << 15, 1L << 16, 1L << 17, 1L << 18, 1L << 19,
+		1L << 20, 1L << 21, 1L << 22, 1L << 23, 1L << 24, 1L << 25, 1L << 26, 1L << 27,
+		1L << 28, 1L << 29, 1L << 30, 1L << 31, 1L << 32, 1L << 33, 1L << 34, 1L << 35,
+		1L << 36, 1L << 37, 1L << 38, 1L << 39, 1L << 40, 1L << 41, 1L << 42, 1L << 43,
+	};
+	short[] st_bup00_ptn = {	// 3 patterns of u, v, w, h (the blank placeholder art)
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
+	short[] st_bup01_ptn = {
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
+	short[] st_bup02_ptn = {
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
+	short[] st_bup03_ptn = {
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
+	short[] st_bup04_ptn = {
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
+	short[] st_bup05_ptn = {
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
+	short[] st_bup06_ptn = {
+		0, 0, 64, 64, 0, 0, 64, 64, 0, 0, 64, 64,
+	};
 	void cock_waku_draw( GameLib app, int mode ) {
 		int i, r;
 		int a, b, wh, ht, ii, u;

@@ -21,10 +21,17 @@ public partial class gameSystem
     string dl_fname;
     string[] download_file_ext_tbl = { "bin", "bin", "bin", "bin", "bin" };
     string[][] e_prologue2_str;
-    string[] e_res_del_str;
-    string[] e_res_down_str;
-    string[] e_res_redown_str;
-    static string[] e_sftKeyTbl;
+    string[] e_res_del_str = { "删除移动设备的数据包", "删除外部存储的数据包", "取消" };
+    string[] e_res_down_str = { "下载到外部存储", "下载到移动设备", "取消" };
+    string[] e_res_redown_str = { "重新下载", "取消" };
+    static string[] e_sftKeyTbl = {
+        "", "确定", "菜单", "  返回  ", "结束 ", "地图", "切换", "下一步",
+        "是", "离开   ", "", "", "", "", "", "",
+        "关闭", "跳过", "中断", "", "删除", "卸下", "", "",
+        "", "", "", "", "", "", "", "目录",
+        "", "", "", "", "", "", "", "",
+        "",
+    };
     int game_q_save_data;
     int[][] get_res_mode_tbl = {	// the loader steps: 1 start, 2 gauge, 3 system images, 8 wait for the map, 7 and 9 gauge, 4 end
         new int[] { 1, 2, 3, 7, 9, 4 },
@@ -38,14 +45,23 @@ public partial class gameSystem
     int movie_loop_cnt;
     int player_move_flg;
     string[][] prologue2_str;
-    string[] res_del_str;
-    string[] res_down_str;
-    string[] res_redown_str;
+    string[] res_del_str = { "本体のデータを削除", "外部ストレージのデータを削除", "キャンセル" };
+    string[] res_down_str = { "外部ストレージにダウンロード", "本体にダウンロード", "キャンセル" };
+    string[] res_redown_str = { "再ダウンロード", "キャンセル" };
     string sdcard_path;
-    static string[] sftKeyTbl;
+    static string[] sftKeyTbl = {
+        "", "決定", "メニュー", "戻る", "終了", "マップ", "切替", "次へ",
+        "はい", "やめる", "", "", "", "", "", "",
+        "閉じる", "スキップ", "中断", "", "削除", "外す", "", "",
+        "", "", "", "", "", "", "", "目次",
+        "", "", "", "", "", "", "", "",
+        "",
+    };
     int storage_mode;
     int[] sub_download_file_tbl = { 1, 1, 1, 1, 1 };
-    short[] title_new_ptn;
+    short[] title_new_ptn = {	// 1 patterns of u, v, w, h (the blank placeholder art)
+        0, 0, 64, 64,
+    };
     private void paint_sub(GameLib app)
     {
         int i, j, k, tmpCol, decide, ofs, twoSel, num, kind, emy, chance, posX, posY;

@@ -22,6 +22,8 @@ namespace UnityEngine
         public static Exception lastException { get; private set; }
         public static bool throwExceptions { get; set; }
         public static int runningCoroutines => coroutines.Count;
+        // Told of each exception in game code as it is logged: the exception and where ("Type.Method").
+        public static event Action<Exception, string> exceptionLogged;
 
         // Behaviours added with AddComponent come here by themselves; one made otherwise gets a GameObject.
         public static void Add(MonoBehaviour mb)
@@ -45,6 +47,8 @@ namespace UnityEngine
         public static void Frame()
         {
             frameCount++;
+            // A frame lasts a little while a download is in flight, as on a device.
+            for (int i = 0; i < 20 && WWW.pending > 0; i++) System.Threading.Thread.Sleep(1);
             Input.Step();
             foreach (Entry e in behaviours.ToArray())
                 if (!e.started && Runs(e.mb))
@@ -99,6 +103,7 @@ namespace UnityEngine
             exceptionCount++;
             lastException = ex;
             Console.Error.WriteLine("[UnityEngine] exception in " + where + ": " + ex);
+            exceptionLogged?.Invoke(ex, where);
             if (throwExceptions) throw new Exception("exception in " + where, ex);
         }
 

@@ -176,6 +176,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
+            Interlocked.Increment(ref pendingCount);
             Task.Run(() => Fetch(url));
         }
         public string url { get; }
@@ -234,7 +235,10 @@ namespace UnityEngine
                 body = new byte[0];
             }
             done = true;
+            Interlocked.Decrement(ref pendingCount);
         }
+        static int pendingCount;
+        public static int pending => pendingCount;                           // requests in flight
     }
 
     namespace UI { public class Image { } }                     // only named in a using alias
