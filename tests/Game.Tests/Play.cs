@@ -1,0 +1,61 @@
+// Test helper: runs the game in the stand-in player from its own start, as a player would.
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class Play : IDisposable
+{
+	public static readonly DataServer.Server Packs = StartPacks();
+	public readonly string Storage;
+	public Player.Host Host;
+
+	static DataServer.Server StartPacks()
+	{
+		var s = new DataServer.Server();
+		s.Start(null, 0);
+		return s;
+	}
+
+	// A new player; a storage folder that already holds packs and saves skips the download.
+	public Play(string storage = null)
+	{
+		Storage = storage ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Storage);
+		Host = new Player.Host(storage: Storage, hostMap: "files.example=" + Packs.HostMapTarget);
+	}
+
+	public string Screen => Host.ScreenText();
+
+	// Runs frames until the screen shows text, or fails after max frames.
+	public void Until(string text, int max = 600)
+	{
+		for (int i = 0; i < max; i++)
+		{
+			Host.Frame();
+			if (Host.ScreenText().Contains(text)) return;
+		}
+		Assert.Fail("\"" + text + "\" not shown after " + max + " frames; the screen:\n" + Screen + (Host.FirstException == null ? "" : "\n" + Host.FirstException));
+	}
+
+	public void Frames(int n) { for (int i = 0; i < n; i++) Host.Frame(); }
+
+	public void Tap(int x, int y, int wait = 10) { Host.Tap(x, y); Frames(wait); }
+
+	// A fresh start: accept the download to the device, then the title menu.
+	public Play ToTitle()
+	{
+		Until("下载到移动设备");
+		Tap(480, 310);
+		Until("数据下载完成");
+		Tap(480, 420);
+		Until("新游戏");
+		return this;
+	}
+
+	public void Dispose()
+	{
+		Assert.Null(Host.FirstException);
+	}
+}

@@ -1,0 +1,86 @@
+// The start: first-run download, logo and movie, the title menu and its entries, the record store.
+using System.IO;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void FirstStartDownloadsThePacksAndReachesTheTitleMenu()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		Assert.Contains("载入游戏", p.Screen);
+		Assert.True(File.Exists(Path.Combine(p.Storage, "data42_04.bin")));
+		Assert.True(UnityEngine.Handheld.movieCount > 0);
+	}
+
+	[Fact]
+	public void ASecondStartReadsTheSavedPackMarkerAndNeedsNoServer()
+	{
+		string storage;
+		using (var p = new Play()) { p.ToTitle(); storage = p.Storage; }
+		int asked = Play.Packs.Requests.Count;
+		using var q = new Play(storage);
+		q.Until("新游戏");
+		Assert.Equal(asked, Play.Packs.Requests.Count);
+	}
+
+	[Fact]
+	public void APackWithAWrongMd5IsOfferedForDownloadAgain()
+	{
+		string storage;
+		using (var p = new Play()) { p.ToTitle(); storage = p.Storage; }
+		File.WriteAllText(Path.Combine(storage, "data42_02.bin"), "damaged");
+		using var q = new Play(storage);
+		q.Until("重新下载");
+		q.Tap(480, 310);
+		q.Until("数据下载完成");
+		Assert.Equal("placeholder pack 02\n", File.ReadAllText(Path.Combine(storage, "data42_02.bin")));
+	}
+
+	[Fact]
+	public void CancellingTheDownloadLeadsToTheQuitScreen()
+	{
+		using var p = new Play();
+		p.Until("下载到移动设备");
+		p.Tap(480, 430);
+		p.Tap(480, 430);
+		p.Frames(10);
+		p.Tap(480, 420, 10);
+		Assert.True(p.Host.Quit);
+	}
+
+	[Fact]
+	public void TheTitleOffersNewGameWithTheVoicePromptThenTheDifficulty()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Tap(239, 427);
+		p.Until("是");
+		p.Tap(239, 427);
+		p.Tap(239, 427);
+		p.Until("请选择游戏难度");
+	}
+
+	[Fact]
+	public void LoadWithNoSaveIsRefused()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Tap(559, 427);
+		p.Tap(559, 427, 20);
+		Assert.Contains("新游戏", p.Screen);
+	}
+
+	[Fact]
+	public void TheBackKeyOpensTheQuitDialogAndYesQuits()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Host.Back();
+		p.Until("要结束游戏吗");
+		p.Tap(312, 292);
+		p.Tap(312, 292);
+		Assert.True(p.Host.Quit);
+	}
+}
