@@ -17,6 +17,8 @@ namespace Player
   --size WxH          screen size in pixels (default 960x640)
   --storage DIR       the save folder (sets GAME_STORAGE)
   --hostmap MAP       host=ip:port[,host=ip:port...] for WWW (sets UNITY_WWW_HOSTMAP); may repeat
+  --packs             serve the placeholder data packs on loopback (the stand-in data server) and map
+                      the game's pack host (files.example) to it
   --strict            an exception in game code stops the run (exit code 1)";
 
         public static int Main(string[] args)
@@ -24,7 +26,7 @@ namespace Player
             int frames = 600, width = 960, height = 640;
             string input = null, storage = null, print = "last";
             var hostMaps = new List<string>();
-            bool strict = false;
+            bool strict = false, packs = false;
             try
             {
                 for (int i = 0; i < args.Length; i++)
@@ -42,6 +44,7 @@ namespace Player
                         case "--storage": storage = Next(); break;
                         case "--hostmap": hostMaps.Add(Next()); break;
                         case "--strict": strict = true; break;
+                        case "--packs": packs = true; break;
                         case "--size":
                             string[] wh = Next().ToLowerInvariant().Split('x');
                             if (wh.Length != 2 || !int.TryParse(wh[0], out width) || !int.TryParse(wh[1], out height) || width <= 0 || height <= 0)
@@ -80,6 +83,11 @@ namespace Player
                 }
             }
 
+            if (packs)
+            {
+                var server = new DataServer.Server { Log = null };
+                hostMaps.Add("files.example=127.0.0.1:" + server.Start(null, 0));
+            }
             string hostMap = null;
             if (hostMaps.Count > 0)
             {

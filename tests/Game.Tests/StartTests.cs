@@ -83,4 +83,15 @@ public class StartTests
 		p.Tap(312, 292);
 		Assert.True(p.Host.Quit);
 	}
+
+	[Fact]
+	public void LeftIdleTheTitleReplaysTheMovie()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		int movies = UnityEngine.Handheld.movieCount;
+		p.Frames(3300);
+		p.Until("新游戏");
+		Assert.True(UnityEngine.Handheld.movieCount > movies);
+	}
 }
