@@ -1,9 +1,32 @@
 using UnityEngine;
 
 public partial class gameSystem{
-	short[][] ini_ply_data;
-	short[][] ini_zoku_data;
-	static string[][] opt_dat_str;
+	// Per character: level, the three element slots (872..874), the first weapon, armour and accessory (-1 none), seven first skills (-1 none).
+	short[][] ini_ply_data = {
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+	};
+	// Per character: the starting skill level of each of its three elements (an index into ply_next_skill_lv).
+	short[][] ini_zoku_data = {
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+		new short[] { 1, 1, 1 },
+	};
+	static string[][] opt_dat_str = {	// the Japanese twin of e_opt_dat_str; row 10 also names the difficulty in a save summary
+		null, null, null, new string[] { "実行" }, new string[] { "表示しない", "表示する", "大きく表示" }, new string[] { "設定" },
+		new string[] { "ON", "OFF" }, new string[] { "ピンチ", "ボタン" }, new string[] { "OFF", "ON" }, new string[] { "実行" }, new string[] { "NORMAL", "EASY" },
+	};
 
   void btl_end_fbx_mov(GameLib app){
 

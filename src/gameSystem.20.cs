@@ -1,5 +1,6 @@
 public partial class gameSystem {
-	short[][] map_item_max_tbl;
+	// By map and place: the treasure chests of the place, whose opened bits follow one another at 319 + map * 2.
+	short[][] map_item_max_tbl = { new short[] { 4 }, new short[] { 4 } };
 	static short[] menu_bup_start_tbl;
 	short[] quest_narabi_tbl;
 

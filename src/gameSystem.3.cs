@@ -3,8 +3,28 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    int[][] chr_stat_hosei;
-    int[][] chr_up_rank;
+    // Per character: a fixed correction added to each of the six base stats.
+    int[][] chr_stat_hosei = {
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+    };
+    // Per character: the growth rank of each of the six base stats (an index into lvup_par_tbl).
+    int[][] chr_up_rank = {
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 0, 0, 0, 0 },
+    };
     string[] e_monster_name_tbl;
     int[][] equ_up_stat_tbl;
     // Keys to pad buttons: key (index of key_code_event_*_chk), 0 press / 1 release, button
@@ -47,8 +67,10 @@ public partial class gameSystem
         new short[] { 34, 1, 0x1000 | 102, 1, 1 },
         new short[] { -1, 0, 0, 0, 0 },
     };
-    int[] lvup_par_tbl;
-    int[] map_monster_lv_tbl;
+    // Growth percent by rank.
+    int[] lvup_par_tbl = { 100, 110, 120, 90, 80 };
+    // By encounter area: the party's average level from which monster_lv_chk answers 0.
+    int[] map_monster_lv_tbl = { 99, 99 };
     short[][] monster_dat_tbl2;
     short[][] monster_group_tbl;
     string[] monster_name_tbl;

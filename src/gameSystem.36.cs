@@ -6,8 +6,11 @@ public partial class gameSystem
 {
 	string[] e_tougijyou_emy_grp_name;
 	int[][] rnd_sel_tbl;
-	int[] tbl_make_base;
-	int[] tbl_make_makFlg;
+	// Record header size and make mode of the three record tables (scr_action_chk_sub): 0 characters
+	// (16 header bytes read by char_make_ctrl; make mode), 1 events (head, event type; resumed from
+	// scr_hensu[2], as Scr_event_go_chk sets it), 2 messages (head, label of the message).
+	int[] tbl_make_base = { 16, 2, 3 };
+	int[] tbl_make_makFlg = { 1, 2, 0 };
 	string[] tougijyou_emy_grp_name;
 	/// <summary>
 	/// Runs one step of the event script. While a message is pending (scr_msg_idx set or

@@ -2,9 +2,14 @@ using System;
 using System.Text;
 public partial class gameSystem{
     int[] item_base_tbl;
-    int[] map_escape_ex_idx_tbl;
-    short[][] map_escape_ex_tbl;
-    short[][] map_escape_tbl;
+    int[] map_escape_ex_idx_tbl = { };
+    short[][] map_escape_ex_tbl = { };
+    // By map name number (scr_hensu[260]: 0 none, 1 the field, 2 the town): where an escape leads, map, x, y (tiles) and the new name number (-1 keeps it); 9999 in the first column points into map_escape_ex_tbl.
+    short[][] map_escape_tbl = {
+        new short[] { 0, 20, 11, -1 },
+        new short[] { 0, 20, 11, -1 },
+        new short[] { 0, 20, 11, 1 },
+    };
 //文字コード列に従った文字描画
        int _code_drawString(gameSystem.GameLib app,String menustr,int start,int len
                             ,int x,int y

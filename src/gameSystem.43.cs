@@ -7,9 +7,29 @@ public partial class gameSystem
 	string[] e_ask_str;
 	int[] kumo2_col_tbl;
 	int[,,] kumo2_ctrl_tbl;
-	short[][] top_obj_make_area_tbl;
-	int[,] top_obj_make_tbl;
-	int[,] world_snow_area_tbl;
+	// By map - 1: the top effect type, then the scroll stop areas that show it (none: the town shows nothing).
+	short[][] top_obj_make_area_tbl = { new short[] { 0 } };
+	// Falling leaves (rows 0-7, type 0) and the type 2 effect (rows 8-15): start x, first pattern (of three), x speed, y speed (16.16).
+	int[,] top_obj_make_tbl = {
+		{ 60, 222, 32768, 65535 },
+		{ 180, 222, -32768, 65535 },
+		{ 300, 222, 32768, 65535 },
+		{ 420, 222, -32768, 65535 },
+		{ 540, 222, 32768, 65535 },
+		{ 660, 222, -32768, 65535 },
+		{ 780, 222, 32768, 65535 },
+		{ 900, 222, -32768, 65535 },
+		{ 1020, 222, 32768, 65535 },
+		{ 1140, 222, -32768, 65535 },
+		{ 1260, 222, 32768, 65535 },
+		{ 1380, 222, -32768, 65535 },
+		{ 1500, 222, 32768, 65535 },
+		{ 1620, 222, -32768, 65535 },
+		{ 1740, 222, 32768, 65535 },
+		{ 1860, 222, -32768, 65535 },
+	};
+	// Snow areas of the field, x0, y0, x1, y1 in pixels: none.
+	int[,] world_snow_area_tbl = new int[0, 4];
 	void kakin_menu_draw(gameSystem.GameLib app)
 	{
 		int		i, j;

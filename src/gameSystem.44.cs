@@ -10,8 +10,13 @@ using System.Security.Cryptography;
 public partial class gameSystem {
 	int data_download_end_flg;
 	short data_download_progress_add;
-	string[][] map_ptn_file_tbl;
-	int[][] map_zoom_limit_tbl;
+	// By place index (gctrl_map_idx_get), the files map_data_read reads by type: 0 tiles, 1 overlay, 2 scroll stop areas, 3 warps, 4 encounter areas, 5 heights.
+	string[][] map_ptn_file_tbl = {
+		new string[] { "map_00_ptn", "", "map_00_stp", "map_00_wrp", "map_00_emy", "map_00_hgt" },
+		new string[] { "map_01_ptn", "", "map_01_stp", "map_01_wrp", "map_01_emy", "map_01_hgt" },
+	};
+	// By map - 1: pairs of (scroll stop area, smallest zoom) for the maps other than the field.
+	int[][] map_zoom_limit_tbl = { new int[] { } };
 	static int screen_height;
 	
 	/// <summary>

@@ -10,11 +10,18 @@ public partial class gameSystem {
 	sbyte[] icade_opt_syssave_idx;
 	sbyte[] icade_opt_typ_tbl;
 	int kumo_stop;
-	string[][] map_atr_file_table;
-	short[][] map_file_chg_tbl;
-	int[] map_pla_cnt_tbl;
+	// By map file number (map_file_tbl_idx_get): the tile attribute file, the map picture and the tile picture.
+	string[][] map_atr_file_table = {
+		new string[] { "map_00_atr", "map_00", "map_00_chip" },
+		new string[] { "map_01_atr", "map_01", "map_01_chip" },
+	};
+	// (map << 2 | place, map file number) for places drawn from another map's files; -1 ends the table.
+	short[][] map_file_chg_tbl = { new short[] { -1, 0 } };
+	// Places in each map: map 0 the field, map 1 the town.
+	int[] map_pla_cnt_tbl = { 1, 1 };
 	sbyte mini_map_wait;
-	short[] worp_data_get_tbl;
+	// The map_worp slot of each of the 11 bytes of a map warp record (-1 skips the byte): x, y, facing, width, height, height level, to x, to y, unused, to width, to height.
+	short[] worp_data_get_tbl = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
 
 	private void icade_config_ctrl(GameLib app) {
 
@@ -709,12 +716,53 @@ public partial class gameSystem {
 		}
 	}
 
-	// The enemy and overlay layers of a map come with the field map issue.
+	// 敵出現エリア取得
+	// Type 4 holds the width and height (bytes 0 and 2), then one signed byte a cell, row by row: the
+	// encounter area (a row of map_monster_group_tbl), or -1 for none. With no file there is none.
 	private void map_emy_tbl_get(GameLib app, int map_no, int pla_no) {
-		throw new System.NotImplementedException("written by the field map issue (issue 4)");
+		int x, y, dimp, idx = 4;
+		int size_x = 0, size_y = 0;
+
+		app.map_emy_flg = 0;
+		dimp = map_data_read(app, 4, gctrl_map_idx_get(app, map_no, pla_no), app.any_buff);
+		if(dimp > 4){
+			size_x = (int)app.any_buff[0] & 0xff;
+			size_y = (int)app.any_buff[2] & 0xff;
+		}
+		for(y=0;y<250;y++){
+			for(x=0;x<250;x++){
+				app.map_emy_data[x][y] = -1;
+				if(x < size_x && y < size_y){
+					app.map_emy_data[x][y] = app.any_buff[idx + y * size_x + x];
+					if(app.map_emy_data[x][y] >= 0)	app.map_emy_flg = 1;
+				}
+			}
+		}
 	}
+	// 重ねパーツ取得
+	// Type 1 is laid out as type 4: one byte a cell, 0xff for none, else the overlay part (drawn as
+	// pattern 1230 + the low 6 bits). Its walk value comes through chgWlk as the tiles' does. Read
+	// after gctrl_map_ptn_tbl_get, which sets chgWlk.
 	private void map_ex_ptn_tbl_get(GameLib app, int map_no, int pla_no) {
-		throw new System.NotImplementedException("written by the field map issue (issue 4)");
+		int x, y, dimp, idx = 4;
+		int size_x = 0, size_y = 0;
+
+		dimp = map_data_read(app, 1, gctrl_map_idx_get(app, map_no, pla_no), app.any_buff);
+		// map_data_read answers 1 without reading when the place has no file.
+		if(dimp > 4){
+			size_x = (int)app.any_buff[0] & 0xff;
+			size_y = (int)app.any_buff[2] & 0xff;
+		}
+		for(y=0;y<250;y++){
+			for(x=0;x<250;x++){
+				app.map_ex_data[x][y] = -1;
+				app.map_ex_data_hit[x][y] = 0;
+				if(x < size_x && y < size_y){
+					app.map_ex_data[x][y] = app.any_buff[idx + y * size_x + x];
+					if(app.map_ex_data[x][y] != -1)	app.map_ex_data_hit[x][y] = app.chgWlk[app.map_ex_data[x][y] & 0xff];
+				}
+			}
+		}
 	}
 
 	// マップ情報を変換テーブルに入れる

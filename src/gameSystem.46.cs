@@ -23,11 +23,16 @@ using ASprInfo = SpriteUtil.ASprInfo;
 
 public partial class gameSystem
 {
-    int[][][][] map_ani_ofs_tbl;
-    int[] map_kabuse_start_tbl;
-    int[] map_null_parts_idx_tbl;
-    int[][] map_over_ptn_tbl;
-    int[] mark_alpha_tbl;
+    // By map_png_name_tbl entry and layer: animated tile runs (none).
+    int[][][][] map_ani_ofs_tbl = { };
+    // By map: the first tile id drawn over the characters (none below 600).
+    int[] map_kabuse_start_tbl = { 600, 600 };
+    // By map: the tile drawn for an empty (0xffff) cell.
+    int[] map_null_parts_idx_tbl = { 1, 1 };
+    // By map: pairs of scroll stop area and the tile drawn outside the map there.
+    int[][] map_over_ptn_tbl = { new int[] { 0, 1 }, new int[] { 0, 1 } };
+    // The transparency (percent) of the tapped-destination mark over ten steps of four frames: it blinks.
+    int[] mark_alpha_tbl = { 0, 10, 20, 30, 40, 50, 40, 30, 20, 10 };
     int mini_map_posi;
     int mini_map_posi_w;
     void gctrl_scroll_map(GameLib app, int xpos, int ypos, int sofsx, int sofsy, int ssizex, int ssizey, int mode)

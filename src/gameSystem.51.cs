@@ -1,6 +1,7 @@
 public partial class gameSystem
 {
-	int[][] move_point_tbl2;
+	// By facing (0 right, 1 up, 2 left, 3 down, as muki_pos_get2): the four box corners, leading edge first (0 top-left, 1 +width, 2 +height, 3 both).
+	int[][] move_point_tbl2 = { new int[] { 1, 3, 0, 2 }, new int[] { 0, 1, 2, 3 }, new int[] { 0, 2, 1, 3 }, new int[] { 2, 3, 0, 1 } };
 	int[][][] nuru_chk_tbl;
 	int[] ply_act_kyori_tbl;
 	int chr_nuru_move_chk(GameLib app, int num, int vec, int speed)

@@ -2,7 +2,8 @@ public partial class gameSystem
 {
     int[][] chr_ver_chk_tbl;
     int[][] jmp_chk_hosei_tbl;
-    short[][] move_point_tbl;
+    // By direction (0-3 as move_point_tbl2; 4 right-up, 5 left-up, 6 left-down, 7 right-down): the corners on the leading edge, two or three.
+    short[][] move_point_tbl = { new short[] { 1, 3 }, new short[] { 0, 1 }, new short[] { 0, 2 }, new short[] { 2, 3 }, new short[] { 1, 0, 3 }, new short[] { 0, 1, 2 }, new short[] { 2, 0, 3 }, new short[] { 3, 1, 2 } };
     int warp_chk_flg;
     private int mov_hit_chk(gameSystem.GameLib app, int num, short x, short y, sbyte vec, int mod)
     {

@@ -1,6 +1,7 @@
 public partial class gameSystem{
     short[][][] mag_bom_tbl;
-    int[][] map_flo_max_tbl;
+    // By map and place: the moving floors the place keeps (sp_chr_save): none.
+    int[][] map_flo_max_tbl = { new int[] { 0 }, new int[] { 0 } };
     /// <summary>
     /// Searches for a throw landing point from holder oya's grid-snapped position, advancing along
     /// muki and testing two leading corners of num against tiles, heights and characters. It

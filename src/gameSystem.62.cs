@@ -13,7 +13,8 @@ public partial class gameSystem
     short[][] map_floor_num_sp_tbl;
     short[][] map_floor_num_tbl;
     int map_name_pos_y;
-    string[] map_png_name_tbl;
+    // The map pictures that have animated tiles (map_ani_ofs_tbl): none.
+    string[] map_png_name_tbl = { };
     Delegate[][] menu_func_tbl = new Delegate[10][];
     short[][] mini_map_png_data_tbl;
     short[] mini_map_png_size_tbl;

@@ -2,13 +2,16 @@ using System;
 using UnityEngine;
 public partial class gameSystem
 {
-	static string[][] e_opt_dat_str;
-	string[] e_opt_idx_str;
-	short[] opt_dat_idx;
-	short[] opt_idx_cnt;
-	string[] opt_idx_str;
-	short[] opt_pos_x;
-	short[] sys_sav_tbl;
+	static string[][] e_opt_dat_str = {	// value texts by opt_dat_idx; rows 0-2 show a gauge instead
+		null, null, null, new string[] { "执行" }, new string[] { "不显示", "显示", "放大显示" }, new string[] { "设置" },
+		new string[] { "开", "关" }, new string[] { "双指", "按钮" }, new string[] { "关", "开" }, new string[] { "执行" }, new string[] { "普通", "简单" },
+	};
+	string[] e_opt_idx_str = { "音乐", "音效", "语音", "音量重置", "方向键显示", "方向键位置", "滑动操作", "缩放操作", "震动", "全部重置", "难度" };
+	short[] opt_dat_idx = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };	// row -> opt_dat_str row; 0-2 draw no text
+	short[] opt_idx_cnt = { 0, 0, 0, 0, 3, 0, 2, 2, 2, 0, 2 };	// values a row steps through (0: a gauge or its own screen)
+	string[] opt_idx_str = { "BGM", "SE", "ボイス", "音量リセット", "方向キー表示", "方向キー位置", "フリック操作", "ズーム操作", "バイブレーション", "全設定リセット", "難易度" };
+	short[] opt_pos_x = { 115, 115, 115, 115, 115, 115, 115, 115, 115, 115, 115 };	// name x; the value is centred at this + 480, the middle of its box
+	short[] sys_sav_tbl = { 2, 26, 27, -1, 28, -1, 29, 30, 3, -1, 25 };	// row -> sys_save index, -1 none
 	string ver_str;
 	private void menu_load_draw(gameSystem.GameLib app)
 	{

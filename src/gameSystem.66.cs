@@ -1,13 +1,51 @@
 public partial class gameSystem {
 	short[][] air_ship_jump_pos_tbl;
-	static string[] e_mini_map_str;
+	// By world point: its name on the world map view (point 0 the town; the rest unused).
+	static string[] e_mini_map_str = { "Rill Town", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 	short[][] map_bit_tbl;
 	short[][] map_jump_pos_tbl;
-	static string[] mini_map_str;
+	static string[] mini_map_str = { "リルの町", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 	short[] mini_map_town_point;
-	int[] point_col_tb;
+	// By point colour: the pattern drawn for a point (a town, a dungeon, the current place).
+	int[] point_col_tb = { 211, 215, 210 };
 	short[][] ship_jump_pos_tbl;
-	int[][] world_point_tbl;
+	// By world point (shown once bit point + 1 of scr_hensu[312..] is set): x, y on the world map view
+	// ((field pixel - 600) / 19.125), point colour, name shown. Point 0 is the town at field tile (20, 10).
+	int[][] world_point_tbl = {
+		new int[] { 31, 0, 0, 1 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+		new int[] { -1, -1, 0, 0 },
+	};
 	/// <summary>
 	/// Draws the item screen: the highlighted item's name and two description lines in the bottom
 	/// band, up to 21 icons in a 7x3 grid starting at itemIdxSta, page arrows when there are more

@@ -4,8 +4,16 @@ public partial class gameSystem
 {
 	int[][] btl_btbg_chg_tbl;
 	int[] btl_btbg_tbl;
-	int[] chr_ptn;
-	int[] map_bgm_tbl;
+	// Character patterns, six entries each (draw_chr, draw_chr_alpha): source x, source y, width, height and the
+	// offset of the drawing point (a 32 x 48 chip drawn by its feet; a row of four frames for each facing).
+	int[] chr_ptn = {
+		0, 0, 32, 48, 16, 40, 32, 0, 32, 48, 16, 40, 64, 0, 32, 48, 16, 40, 96, 0, 32, 48, 16, 40,
+		0, 48, 32, 48, 16, 40, 32, 48, 32, 48, 16, 40, 64, 48, 32, 48, 16, 40, 96, 48, 32, 48, 16, 40,
+		0, 96, 32, 48, 16, 40, 32, 96, 32, 48, 16, 40, 64, 96, 32, 48, 16, 40, 96, 96, 32, 48, 16, 40,
+		0, 144, 32, 48, 16, 40, 32, 144, 32, 48, 16, 40, 64, 144, 32, 48, 16, 40, 96, 144, 32, 48, 16, 40,
+	};
+	// By map - 1: the BGM of each map other than the field (map 0 picks its own).
+	int[] map_bgm_tbl = { 2 };
 	/// <summary>
 	/// Bit and len are 1-based: bit n goes to word idx + (n-1)/KEY_DIR_4, at bit (n-1)%KEY_DIR_4. A
 	/// bit that falls past word len-1 is ignored, so len caps how many words may change.

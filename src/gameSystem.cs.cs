@@ -5,7 +5,8 @@ public partial class gameSystem
 	string[] e_skill_setumei_tbl;
 	int[] skill_icon_tbl;
 	string[] skill_setumei_tbl;
-	short[] soubi_idx_tbl;
+	// The scr_hensu base of each equipment slot (weapon, armour, accessory, second accessory), plus the character.
+	short[] soubi_idx_tbl = { 514, 522, 530, 466 };
 	int[] soubi_type_tbl2;
 	void rand_ijyou_set( GameLib app, int idx) //ランダム　異常表示				Ver1.60新規
 	{

@@ -757,6 +757,7 @@ public partial class gameSystem : MonoBehaviour
 		scr_msg_clr( app );
 		app.scr_msg_wait = 0;
 		app.old_scr_msg_wait = 0;
+		msg_jmp_chk( app );		// a %j/%J/%R jump set on the closed page goes on at its target
 	}
 
 	void scr_msg_clr( GameLib app ){
