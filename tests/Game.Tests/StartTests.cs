@@ -94,4 +94,33 @@ public class StartTests
 		p.Until("新游戏");
 		Assert.True(UnityEngine.Handheld.movieCount > movies);
 	}
+
+	[Fact]
+	public void HelpOpensFromTheTitleShowsAPageAndReturns()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Tap(239, 547);
+		p.Tap(239, 547);
+		p.Until("基本操作");
+		p.Tap(240, 157);
+		p.Tap(240, 157);
+		p.Until("点击按钮进行选择和确定");
+		p.Host.Back();
+		p.Until("基本操作");
+		p.Host.Back();
+		p.Until("新游戏");
+	}
+
+	[Fact]
+	public void OptionsOpenFromTheTitleAndReturn()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Tap(559, 547);
+		p.Tap(559, 547);
+		p.Until("方向键显示");
+		p.Host.Back();
+		p.Until("新游戏");
+	}
 }
