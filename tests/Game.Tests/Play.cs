@@ -41,6 +41,29 @@ public sealed class Play : IDisposable
 
 	public void Frames(int n) { for (int i = 0; i < n; i++) Host.Frame(); }
 
+	// The game's own state, read as a debugger would: a field of gameSystem, GameLib ("app.") or SHARED_DATA ("sd.").
+	public object Get(string name)
+	{
+		const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+		object o = Host.Game;
+		if (name.StartsWith("app.")) { o = typeof(gameSystem).GetField("gameLibWork", all).GetValue(o); name = name.Substring(4); }
+		else if (name.StartsWith("sd.")) { o = typeof(gameSystem).GetField("shared_data", all).GetValue(o); name = name.Substring(3); }
+		return o.GetType().GetField(name, all).GetValue(o);
+	}
+
+	// From the title: New Game, voice on, NORMAL difficulty, then the field.
+	public void NewGame()
+	{
+		Tap(239, 427);
+		Until("是");
+		Tap(239, 427);
+		Tap(239, 427);
+		Until("请选择游戏难度");
+		Tap(559, 427);
+		for (int i = 0; i < 300 && System.Convert.ToInt32(Get("sd.gamPha")) != 13; i++) Host.Frame();
+		Assert.Equal(13, System.Convert.ToInt32(Get("sd.gamPha")));
+	}
+
 	public void Tap(int x, int y, int wait = 10) { Host.Tap(x, y); Frames(wait); }
 
 	// A fresh start: accept the download to the device, then the title menu.
