@@ -2,7 +2,19 @@ public partial class gameSystem
 {
 	// By facing (0 right, 1 up, 2 left, 3 down, as muki_pos_get2): the four box corners, leading edge first (0 top-left, 1 +width, 2 +height, 3 both).
 	int[][] move_point_tbl2 = { new int[] { 1, 3, 0, 2 }, new int[] { 0, 1, 2, 3 }, new int[] { 0, 2, 1, 3 }, new int[] { 2, 3, 0, 1 } };
-	int[][][] nuru_chk_tbl;
+	// By move code (0 right, 1 up, 2 left, 3 down, 4 up-right, 5 up-left, 6 down-left, 7 down-right): row 0 the grid step probed
+	// ahead of a fast move, then slide candidates { dx, dy, facing } closed by marker rows. No slide targets are known: the
+	// one candidate is the position itself, so a blocked move stays blocked.
+	int[][][] nuru_chk_tbl = {
+		new int[][] { new int[] { KEY_DIR_3, 0, 0 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 0 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { 0, -KEY_DIR_3, 1 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 1 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { -KEY_DIR_3, 0, 2 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 2 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { 0, KEY_DIR_3, 3 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 3 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { KEY_DIR_3, -KEY_DIR_3, 0 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 0 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { -KEY_DIR_3, -KEY_DIR_3, 1 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 1 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { -KEY_DIR_3, KEY_DIR_3, 2 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 2 }, new int[] { -1, -1, 0 } },
+		new int[][] { new int[] { KEY_DIR_3, KEY_DIR_3, 3 }, new int[] { -1, -1, 0 }, new int[] { 0, 0, 3 }, new int[] { -1, -1, 0 } },
+	};
 	int[] ply_act_kyori_tbl;
 	int chr_nuru_move_chk(GameLib app, int num, int vec, int speed)
 	{

@@ -16,8 +16,9 @@ public partial class gameSystem
     // The map pictures that have animated tiles (map_ani_ofs_tbl): none.
     string[] map_png_name_tbl = { };
     Delegate[][] menu_func_tbl = new Delegate[10][];
-    short[][] mini_map_png_data_tbl;
-    short[] mini_map_png_size_tbl;
+    // The map pictures (map id, size index, x, y; -1 ends): none, so the tile-drawn mini map is used.
+    short[][] mini_map_png_data_tbl = { new short[] { -1, 0, 0, 0 } };
+    short[] mini_map_png_size_tbl = { };
     /// <summary>
     /// Draws every cobweb region tile by tile in 60-pixel cells; tiles without a tcb or with ptn -1
     /// are skipped.

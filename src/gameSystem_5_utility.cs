@@ -1,7 +1,9 @@
 public partial class gameSystem
 {
 	int disp_size_ofs;
-	int[] image_file_size;
+	int[] image_file_size = {	// width, height of the system images sys_tex_font[0..6]: their files are not shipped, so the blank placeholder's 64 x 64
+		64, 64, 64, 64, 64, 64, 64, 64, 64, 64, 64, 64, 64, 64,
+	};
 	int[] monster_image_size;
 	long[] sc_key_tbl = {	// the key bits of the list entries: regions KEY_DIR_0.. in order
 		1L << 12, 1L << 13, 1L << 14, 1L << 15, 1L << 16, 1L << 17, 1L << 18, 1L << 19,
