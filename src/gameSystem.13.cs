@@ -1554,6 +1554,8 @@ public partial class gameSystem
 				}
 				this.draw_kazu_str(app, this.sint_get(app, app.scr_hensu, 308), 1, 842 + gameSystem.screen_ofx, 10);
 			}
+			// The text of the message goes into its window.
+			flg |= 33554432;
 			result |= 8;
 		}
 		if ((flg & 33554432) != 0)

@@ -3,7 +3,10 @@ using UnityEngine;
 
 public partial class gameSystem {
 	float[,] btl_cam_dat;
-	int[] col_tbl;
+	int[] col_tbl = {	// text colours by colour code
+		0xffffff, 0xffff00, 0xff6060, 0x60c0ff, 0x60ff60, 0xffa040, 0xc080ff, 0x808080,
+		0x000000, 0xff60c0, 0x40ffff, 0xc0c0c0, 0x804000, 0x004080, 0x408000, 0x800000,
+	};
 	int[] img_load_type = new int[256];
 	int ios_flg;
 
