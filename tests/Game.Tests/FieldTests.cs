@@ -16,4 +16,35 @@ public class FieldTests
 		Assert.True(System.Convert.ToInt32(((short[])p.Get("app.gchr_x"))[plyIdx]) > x);
 		Assert.Contains("map_00", p.Screen);
 	}
+
+	static void Walk(Play p, string key, int presses) { for (int i = 0; i < presses; i++) { p.Host.Key(key); p.Frames(2); } p.Frames(10); }
+
+	[Fact]
+	public void ThePassageNorthOfTheStartLeadsToTheTown()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		Walk(p, "UpArrow", 16);
+		p.Until("map_01", 120);
+	}
+
+	[Fact]
+	public void TappingAPersonTalksAndTheirKpAddGrantsPointsOnce()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		for (int i = 0; i < 40 && ((short[])p.Get("app.gchr_x"))[0] < 1320; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
+		p.Frames(10);
+		p.Host.Key("UpArrow");
+		p.Frames(6);
+		int x = ((short[])p.Get("app.gchr_x"))[1] + 30 - System.Convert.ToInt32(p.Get("app.scr_now_x"));
+		int y = ((short[])p.Get("app.gchr_y"))[1] + 30 - System.Convert.ToInt32(p.Get("app.scr_now_y"));
+		p.Tap(x, y);
+		p.Until("送上50点数", 300);
+		Assert.Equal(50, ((short[])p.Get("app.kakin_hensu"))[0]);
+	}
 }
