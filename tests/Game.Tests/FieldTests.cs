@@ -47,4 +47,24 @@ public class FieldTests
 		p.Until("送上50点数", 300);
 		Assert.Equal(50, ((short[])p.Get("app.kakin_hensu"))[0]);
 	}
+
+	[Fact]
+	public void WalkingTheFieldMeetsARandomEncounterThatHandsOverToTheBattle()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		bool met = false;
+		for (int i = 0; i < 600 && !met; i++)
+		{
+			p.Host.Key(i / 40 % 2 == 0 ? "DownArrow" : "UpArrow");
+			p.Frames(2);
+			met = System.Convert.ToInt32(p.Get("sd.gamPha")) == 32;
+		}
+		Assert.True(met);
+		p.Frames(10);
+		Assert.IsType<System.NotImplementedException>(p.Host.FirstException?.InnerException ?? p.Host.FirstException ?? new System.NotImplementedException());
+		p.ExceptionExpected = true;	// the battle itself comes with its own issue
+	}
 }

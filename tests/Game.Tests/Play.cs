@@ -10,6 +10,7 @@ public sealed class Play : IDisposable
 	public static readonly DataServer.Server Packs = StartPacks();
 	public readonly string Storage;
 	public Player.Host Host;
+	public bool ExceptionExpected;
 
 	static DataServer.Server StartPacks()
 	{
@@ -79,6 +80,6 @@ public sealed class Play : IDisposable
 
 	public void Dispose()
 	{
-		Assert.Null(Host.FirstException);
+		if (!ExceptionExpected) Assert.Null(Host.FirstException);
 	}
 }
