@@ -584,7 +584,7 @@ public partial class gameSystem
 						//app.efe_draw_key_wait == 0 -> この時に右足右腕は消したくないが、
 						//                              だからといってキーを殺したくないので・・・
 						if(((app.msg_null_flg == 0)&&(app.mov_next_flg == false)&&
-						   ((app.joyCnt&0x00C0) != 0))||
+						   ((app.joyCnt&0x04C0) != 0))||
 						   ((app.mov_next_flg == true)&&
 						    ((app.move_chr_cnt == 0)||
 							 ((app.move_aft_eve != -1)&&
