@@ -52,6 +52,27 @@ public sealed class Play : IDisposable
 		return o.GetType().GetField(name, all).GetValue(o);
 	}
 
+	// Walks the player to a cell with the arrow keys, across first, then up or down.
+	public void WalkTo(int cx, int cy)
+	{
+		for (int axis = 0; axis < 2; axis++)
+			for (int stuck = 0; stuck < 30; )
+			{
+				int c = ((short[])Get(axis == 0 ? "app.gchr_x" : "app.gchr_y"))[0], t = (axis == 0 ? cx : cy) * 60;
+				if (c == t) break;
+				Host.Key(axis == 0 ? (t > c ? "RightArrow" : "LeftArrow") : (t > c ? "DownArrow" : "UpArrow"));
+				Frames(2);
+				stuck = ((short[])Get(axis == 0 ? "app.gchr_x" : "app.gchr_y"))[0] == c ? stuck + 1 : 0;
+			}
+		Frames(4);
+	}
+
+	// Taps character n where it stands on the screen.
+	public void TapCharacter(int n)
+	{
+		Tap(((short[])Get("app.gchr_x"))[n] + 30 - System.Convert.ToInt32(Get("app.scr_now_x")), ((short[])Get("app.gchr_y"))[n] + 30 - System.Convert.ToInt32(Get("app.scr_now_y")));
+	}
+
 	// From the title: New Game, voice on, NORMAL difficulty, then the field.
 	public void NewGame()
 	{
