@@ -67,4 +67,43 @@ public class FieldTests
 		Assert.IsType<System.NotImplementedException>(p.Host.FirstException?.InnerException ?? p.Host.FirstException ?? new System.NotImplementedException());
 		p.ExceptionExpected = true;	// the battle itself comes with its own issue
 	}
+
+	[Fact]
+	public void PinchingApartZoomsTheFieldIn()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		for (int i = 0; i < 12; i++)
+		{
+			var phase = i == 0 ? UnityEngine.TouchPhase.Began : UnityEngine.TouchPhase.Moved;
+			UnityEngine.Input.SetTouches(new UnityEngine.Touch(0, new UnityEngine.Vector2(420 - 15 * i, 320), phase), new UnityEngine.Touch(1, new UnityEngine.Vector2(540 + 15 * i, 320), phase));
+			p.Frames(1);
+		}
+		Assert.True(((float[])p.Get("layer_zoom"))[1] > 1f);
+	}
+
+	[Fact]
+	public void WithThePadShownInOptionsHoldingItsRightSideWalks()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Tap(559, 547);
+		p.Tap(559, 547);
+		p.Until("方向键显示");
+		p.Tap(480, 470);
+		p.Tap(480, 470);
+		Assert.Contains("方向键显示 显示", p.Screen);
+		p.Host.Back();
+		p.Until("新游戏");
+		p.NewGame();
+		p.Frames(20);
+		int x = ((short[])p.Get("app.gchr_x"))[0];
+		UnityEngine.Input.SetTouches(new UnityEngine.Touch(0, new UnityEngine.Vector2(100, 640 - 402), UnityEngine.TouchPhase.Began));
+		p.Frames(12);
+		UnityEngine.Input.SetTouches(new UnityEngine.Touch(0, new UnityEngine.Vector2(100, 640 - 402), UnityEngine.TouchPhase.Ended));
+		p.Frames(2);
+		Assert.True(((short[])p.Get("app.gchr_x"))[0] > x);
+	}
 }
