@@ -11,16 +11,19 @@ namespace Player
     // frame), a tap at screen pixels (origin top-left), the Android back key or the menu key.
     public sealed class InputEvent
     {
-        public enum Kinds { Key, Tap, Back, Menu }
+        public enum Kinds { Key, Tap, Back, Menu, Touch }
         public int Frame;
         public Kinds Kind;
         public KeyCode Key;
         public float X, Y;
+        public float[] Fingers;     // touch: x, y of each finger held on this frame
 
         public override string ToString() =>
             Frame + " " + (Kind == Kinds.Key ? "key " + Key : Kind == Kinds.Tap ? "tap " + X + " " + Y : Kind.ToString().ToLowerInvariant());
 
-        // "FRAME key NAME" | "FRAME tap X Y" | "FRAME back" | "FRAME menu"; '#' starts a comment.
+        // "FRAME key NAME" | "FRAME tap X Y" | "FRAME back" | "FRAME menu" | "FRAME touch X Y [X Y]"
+        // (fingers held on that frame: down on the first of consecutive frames, moved on the next ones,
+        // lifted on the first frame without a touch line); '#' starts a comment.
         // Returns null for a blank or comment-only line; throws FormatException on a bad one.
         public static InputEvent ParseLine(string line)
         {
@@ -42,6 +45,13 @@ namespace Player
                         || !float.TryParse(w[3], NumberStyles.Float, CultureInfo.InvariantCulture, out e.Y))
                         throw new FormatException("tap needs X Y (screen pixels, origin top-left)");
                     e.Kind = Kinds.Tap;
+                    break;
+                case "touch":
+                    e.Kind = Kinds.Touch;
+                    e.Fingers = new float[w.Length - 2];
+                    for (int i = 2; i < w.Length; i++)
+                        if (!float.TryParse(w[i], NumberStyles.Float, CultureInfo.InvariantCulture, out e.Fingers[i - 2])) e.Fingers = null;
+                    if (e.Fingers == null || (w.Length != 4 && w.Length != 6)) throw new FormatException("touch needs X Y [X Y] (screen pixels, origin top-left)");
                     break;
                 case "back": if (w.Length != 2) throw new FormatException("back takes no argument"); e.Kind = Kinds.Back; break;
                 case "menu": if (w.Length != 2) throw new FormatException("menu takes no argument"); e.Kind = Kinds.Menu; break;
@@ -151,15 +161,34 @@ namespace Player
                 case InputEvent.Kinds.Tap: Tap(e.X, e.Y); break;
                 case InputEvent.Kinds.Back: Back(); break;
                 case InputEvent.Kinds.Menu: Menu(); break;
+                case InputEvent.Kinds.Touch:
+                    var touches = new Touch[e.Fingers.Length / 2];
+                    for (int i = 0; i < touches.Length; i++)
+                        touches[i] = new Touch(i, new Vector2(e.Fingers[i * 2], Screen.height - e.Fingers[i * 2 + 1]), i < fingersHeld ? TouchPhase.Moved : TouchPhase.Began);
+                    Input.SetTouches(touches);
+                    fingersHeld = touches.Length;
+                    lastFingers = touches;
+                    break;
             }
         }
+        int fingersHeld;
+        Touch[] lastFingers;
 
         // ---- the loop ----
         // One frame: the scheduled input for it, then Start (first time), Update, coroutines, OnGUI.
         public void Frame()
         {
             int n = FrameCount + 1;
-            if (schedule.TryGetValue(n, out var events)) { schedule.Remove(n); foreach (InputEvent e in events) Apply(e); }
+            bool touched = false;
+            if (schedule.TryGetValue(n, out var events)) { schedule.Remove(n); foreach (InputEvent e in events) { Apply(e); touched |= e.Kind == InputEvent.Kinds.Touch; } }
+            if (!touched && fingersHeld > 0)
+            {
+                // The fingers held on the frame before are lifted.
+                var up = new Touch[lastFingers.Length];
+                for (int i = 0; i < up.Length; i++) up[i] = new Touch(i, lastFingers[i].position, TouchPhase.Ended);
+                Input.SetTouches(up);
+                fingersHeld = 0;
+            }
             FrameCount = n;
             Engine.Frame();     // in Strict mode an exception in game code comes out here
         }

@@ -11,6 +11,7 @@ namespace Player
 @"usage: dotnet run --project stubs/Player -- [options]
   --frames N          frames to run (default 600); stops early when the game quits
   --input FILE        input script, one event a line: FRAME key NAME | FRAME tap X Y | FRAME back | FRAME menu
+                      | FRAME touch X Y [X Y] (fingers held that frame; lifted on the next frame without one)
                       (frames count from 1; NAME a UnityEngine.KeyCode; X Y screen pixels, origin top-left;
                       '#' comments and blank lines allowed)
   --print LIST        frames whose screen to print: comma-separated numbers, 'last' (default) or 'all'
