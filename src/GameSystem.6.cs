@@ -274,6 +274,8 @@ public partial class gameSystem{
 	app.scr_hensu[393]=0;
 	app.scr_hensu[762]=101;
 	app.scr_hensu[1000] = 0;
+	// The first items: three herbs, a warp wing, a sword and an armour (counts at scr_flg 590 + item id).
+	app.scr_flg[590]=3; app.scr_flg[591]=1; app.scr_flg[660]=1; app.scr_flg[780]=1;
 
 	have_item_list_init(app);
 	effect_work_init();

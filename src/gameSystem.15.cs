@@ -1,9 +1,9 @@
 public partial class gameSystem
 {
-    short[][] item_heal_hmp_add_tbl;
-    short[] item_heal_hp_add_tbl;
-    short[] item_heal_mp_add_tbl;
-    short[] item_skill_gage_add_tbl;
+    short[][] item_heal_hmp_add_tbl = { new short[] { 50, 100, 200 }, new short[] { 20, 40, 80 } };	// HP and SP restored by kinds 14 to 16
+    short[] item_heal_hp_add_tbl = { 50, 100, 200, 500, 9999, 50, 100, 9999 };	// HP restored by kinds 1 to 8
+    short[] item_heal_mp_add_tbl = { 20, 50, 100, 200, 999 };	// SP restored by kinds 9 to 13
+    short[] item_skill_gage_add_tbl = { 10, 20, 50 };	// skill gauge added by kinds 58 to 60
     sbyte menu_stat_img_set_flg;
     int touch_mode;
     /// <summary>

@@ -3,8 +3,8 @@ using UnityEngine;
 public partial class gameSystem
 {
 	short[][][] eve_field_map_tbl;
-	short[] item_type_tbl;
-	short[] soubi_type_tbl;
+	short[] item_type_tbl = { 1, 2, 4, 256 };	// kind bits of item_dat_tbl[i][0] by equipment type: weapon, armour, accessory, the fourth slot
+	short[] soubi_type_tbl = { 0, 1, 2, 3 };	// equipment type by slot (soubi_idx_tbl)
     void ref_ere_del(GameLib app, int idx)
     {
         // Only bits 0x6000 and 0x4000 are cleared for this character; all other flag bits are

@@ -1,7 +1,7 @@
 public partial class gameSystem {
 	// By map and place: the treasure chests of the place, whose opened bits follow one another at 319 + map * 2.
 	short[][] map_item_max_tbl = { new short[] { 4 }, new short[] { 4 } };
-	static short[] menu_bup_start_tbl;
+	static short[] menu_bup_start_tbl = { 0, 0, 0, 0, 0, 0, 0, 0 };	// first portrait pattern of each character
 	short[] quest_narabi_tbl;
 
 	/// <summary>

@@ -7,13 +7,13 @@ public partial class gameSystem
 
 /*----------------------------------------------------------------------< end >-*/
 {
-	// Map names by name number (scr_hensu[260]): 0 none, 1 the field, 2 the town.
-	string[] e_map_str = { "", "Green Plains", "Rill Town" };
+	// Map names by name number (scr_hensu[260]): 0 none, 1 the field, 2 the town; 38 (KEY_DIR_26) labels an empty save slot.
+	string[] e_map_str = { "", "Green Plains", "Rill Town", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "无数据" };
 	// By map: triples of monster image, pattern and palette work shown on the map, -1 ends.
 	short[][] map_mon_png_tbl = { new short[] { -1 }, new short[] { -1 } };
 	// By encounter area (map_emy_data): the monster_group_tbl rows a random encounter picks from.
 	short[][] map_monster_group_tbl = { new short[] { 0 }, new short[] { 0, 1 } };
-	string[] map_str = { "", "みどりの草原", "リルの町" };
+	string[] map_str = { "", "みどりの草原", "リルの町", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "NO DATA" };
  
 	void encounter_chk(GameLib app){
 

@@ -26,7 +26,33 @@ public partial class gameSystem
         new int[] { 0, 0, 0, 0, 0, 0 },
     };
     string[] e_monster_name_tbl;
-    int[][] equ_up_stat_tbl;
+    // Equipment bonuses in percent of the eight stats (HP, SP, STR, VIT, MND, SPD, ...) by item id - 70.
+    int[][] equ_up_stat_tbl = {
+        new int[] { 0, 0, 20, 0, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[] { 0, 0, 0, 20, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[8], new int[8],
+    };
     // Keys to pad buttons: key (index of key_code_event_*_chk), 0 press / 1 release, button
     // (0x1000 | n: the button saved in sys_save[n]), 0 on key down / 1 on key up, key type.
     // The iCade letters come in pairs (W/E, D/C, S/Z, A/Q, Y/T, ...); -1 ends the table.

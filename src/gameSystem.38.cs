@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 public partial class gameSystem{
-    int[] item_base_tbl;
+    int[] item_base_tbl = { 0, 70, 190, 251, 302 };	// first item id of each group: tools, weapons, armour, key items, end
     int[] map_escape_ex_idx_tbl = { };
     short[][] map_escape_ex_tbl = { };
     // By map name number (scr_hensu[260]: 0 none, 1 the field, 2 the town): where an escape leads, map, x, y (tiles) and the new name number (-1 keeps it); 9999 in the first column points into map_escape_ex_tbl.

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem{
-    static short[][] face_pos_tbl;
+    static short[][] face_pos_tbl = { new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4], new short[4] };	// by portrait character: eye x, y and mouth x, y offsets
 
     /// <summary>
     /// Draws a portrait and its face overlays at x, y with the given alpha.

@@ -1,14 +1,14 @@
 public partial class gameSystem {
-	short[][] air_ship_jump_pos_tbl;
+	short[][] air_ship_jump_pos_tbl = { new short[] { 14, 13 } };	// the same for the airship
 	// By world point: its name on the world map view (point 0 the town; the rest unused).
 	static string[] e_mini_map_str = { "Rill Town", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-	short[][] map_bit_tbl;
-	short[][] map_jump_pos_tbl;
+	short[][] map_bit_tbl = { new short[] { 0, -1 } };	// by warp destination: the visited-place bits (scr_hensu 312) that list it, -1 none
+	short[][] map_jump_pos_tbl = { new short[] { 14, 13 } };	// by warp destination: the field cell arrived at (before the town)
 	static string[] mini_map_str = { "リルの町", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-	short[] mini_map_town_point;
+	short[] mini_map_town_point = { 0 };	// by warp destination: its world point
 	// By point colour: the pattern drawn for a point (a town, a dungeon, the current place).
 	int[] point_col_tb = { 211, 215, 210 };
-	short[][] ship_jump_pos_tbl;
+	short[][] ship_jump_pos_tbl = { new short[] { 14, 13 } };	// the same for the ship
 	// By world point (shown once bit point + 1 of scr_hensu[312..] is set): x, y on the world map view
 	// ((field pixel - 600) / 19.125), point colour, name shown. Point 0 is the town at field tile (20, 10).
 	int[][] world_point_tbl = {

@@ -1754,8 +1754,8 @@ public partial class gameSystem {
 		public bool[] dam_bar_write_flg = new bool[6];   // 6
 		public int[] dam_keep_tbl = new int[12];   // 12
 		public string diaStr;
-		public string diaSubStr;
-		public string[] dia_sub_str = new string[2];   // 2
+		public string diaSubStr = string.Empty;
+		public string[] dia_sub_str = { string.Empty, string.Empty };   // 2
 		public int[] draw_chr_line_fall = new int[2];   // 2?
 		public int[] draw_chr_zoom_fall = new int[2];   // 2?
 		public int[] draw_fall_line_fall = new int[2];   // 2?
