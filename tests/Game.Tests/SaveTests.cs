@@ -1,0 +1,39 @@
+// Save in the field, load it from the title of a second start.
+using Xunit;
+
+public class SaveTests
+{
+	[Fact]
+	public void AGameSavedInTheFieldLoadsBackAfterARestart()
+	{
+		string storage;
+		int x;
+		using (var p = new Play())
+		{
+			p.ToTitle();
+			p.NewGame();
+			p.Frames(20);
+			for (int i = 0; i < 4; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
+			p.Frames(10);
+			x = ((short[])p.Get("app.gchr_x"))[0];
+			p.Tap(896, 20);
+			p.Until("无数据");
+			p.Tap(480, 160);
+			p.Tap(312, 292);
+			p.Until("Green Plains");
+			storage = p.Storage;
+		}
+		using var q = new Play(storage);
+		q.Until("载入游戏");
+		for (int i = 0; i < 3 && !q.Screen.Contains("读取"); i++) q.Tap(711, 427);
+		q.Until("Green Plains");
+		q.Frames(10);
+		q.Tap(480, 160);
+		q.Until("读取第 1 存档吗");
+		q.Tap(312, 292);
+		for (int i = 0; i < 300 && System.Convert.ToInt32(q.Get("sd.gamPha")) != 13; i++) q.Frames(1);
+		Assert.Equal(13, System.Convert.ToInt32(q.Get("sd.gamPha")));
+		q.Frames(30);
+		Assert.Equal(x, ((short[])q.Get("app.gchr_x"))[0]);
+	}
+}
