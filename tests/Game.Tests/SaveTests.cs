@@ -36,4 +36,28 @@ public class SaveTests
 		q.Frames(30);
 		Assert.Equal(x, ((short[])q.Get("app.gchr_x"))[0]);
 	}
+
+	[Fact]
+	public void TheSuspendSaveOfAWalkIsResumedByContinue()
+	{
+		string storage;
+		int x;
+		using (var p = new Play())
+		{
+			p.ToTitle();
+			p.NewGame();
+			p.Frames(20);
+			for (int i = 0; i < 8; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
+			p.Frames(30);
+			x = ((short[])p.Get("app.gchr_x"))[0];
+			storage = p.Storage;
+		}
+		using var q = new Play(storage);
+		q.Until("继续游戏");
+		q.Tap(71, 427);
+		q.Tap(71, 427);
+		for (int i = 0; i < 300 && System.Convert.ToInt32(q.Get("sd.gamPha")) != 13; i++) q.Frames(1);
+		q.Frames(30);
+		Assert.Equal(x, ((short[])q.Get("app.gchr_x"))[0]);
+	}
 }
