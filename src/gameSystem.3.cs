@@ -28,7 +28,7 @@ public partial class gameSystem
     string[] e_monster_name_tbl;
     // Equipment bonuses in percent of the eight stats (HP, SP, STR, VIT, MND, SPD, ...) by item id - 70.
     int[][] equ_up_stat_tbl = {
-        new int[] { 0, 0, 20, 0, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[] { 0, 0, 50, 0, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
@@ -40,7 +40,7 @@ public partial class gameSystem
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
-        new int[] { 0, 0, 0, 20, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
+        new int[] { 0, 0, 0, 50, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
         new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
