@@ -1,0 +1,67 @@
+// The field menu: items (healing, warp), equipment.
+using Xunit;
+
+public class MenuTests
+{
+	static Play InMenu()
+	{
+		var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		p.Host.Menu();
+		p.Frames(20);
+		return p;
+	}
+
+	[Fact]
+	public void AHerbHealsAPartyMemberAndIsUsedUpButAFullHpTargetIsRefused()
+	{
+		using var p = InMenu();
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		hensu[394] = 20;
+		p.Tap(78, 138);
+		p.Until("药草");
+		p.Tap(149, 139);
+		p.Until("要对哪位角色使用");
+		p.Tap(95, 570);
+		p.Frames(20);
+		Assert.Equal(hensu[395], hensu[394]);
+		p.Tap(149, 139);
+		p.Tap(95, 570);
+		p.Until("已达到最大值");
+	}
+
+	[Fact]
+	public void TheWingWarpsThePartyToTheTown()
+	{
+		using var p = InMenu();
+		p.Tap(78, 138);
+		p.Until("药草");
+		p.Tap(259, 139);
+		p.Tap(259, 139);
+		p.Until("点击落脚点的标志传送过去");
+		p.Frames(20);
+		p.Tap(191, 32);
+		p.Until("确定要去那里吗");
+		p.Tap(312, 292);
+		for (int i = 0; i < 300 && ((short[])p.Get("app.gchr_x"))[0] != 14 * 60; i++) p.Frames(1);
+		Assert.Equal(14 * 60, ((short[])p.Get("app.gchr_x"))[0]);
+	}
+
+	[Fact]
+	public void EquippingTheSwordPutsItInTheWeaponSlot()
+	{
+		using var p = InMenu();
+		p.Tap(258, 318);
+		p.Tap(258, 318);
+		p.Frames(10);
+		p.Tap(95, 570);
+		p.Until("没有任何装备");
+		p.Tap(581, 145);
+		p.Until("铁剑");
+		p.Tap(149, 139);
+		p.Frames(20);
+		Assert.Contains("武器     铁剑", p.Screen);
+	}
+}
