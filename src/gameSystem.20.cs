@@ -2,7 +2,14 @@ public partial class gameSystem {
 	// By map and place: the treasure chests of the place, whose opened bits follow one another at 319 + map * 2.
 	short[][] map_item_max_tbl = { new short[] { 4 }, new short[] { 4 } };
 	static short[] menu_bup_start_tbl = { 0, 0, 0, 0, 0, 0, 0, 0 };	// first portrait pattern of each character
-	short[] quest_narabi_tbl;
+	// List order of the quest numbers: positions 0..83 the story log, 84..104 the quest log.
+	short[] quest_narabi_tbl = {
+		0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20,
+		21, 22, 23, 24, 25, 26, 27, 28, 29, 30, 31, 32, 33, 34, 35, 36, 37, 38, 39, 40, 41,
+		42, 43, 44, 45, 46, 47, 48, 49, 50, 51, 52, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62,
+		63, 64, 65, 66, 67, 68, 69, 70, 71, 72, 73, 74, 75, 76, 77, 78, 79, 80, 81, 82, 83,
+		84, 85, 86, 87, 88, 89, 90, 91, 92, 93, 94, 95, 96, 97, 98, 99, 100, 101, 102, 103, 104,
+	};
 
 	/// <summary>
 	/// csr[0] is the selected index and csr[1] the first index shown. retu is the column count and

@@ -2,13 +2,13 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
-	string[] e_icade_opt_btn_str;
-	string[] e_icade_opt_str;
-	string[] icade_opt_btn_str;
-	sbyte[] icade_opt_idx_cnt;
-	string[] icade_opt_str;
-	sbyte[] icade_opt_syssave_idx;
-	sbyte[] icade_opt_typ_tbl;
+	string[] e_icade_opt_btn_str = { "Y", "H", "U", "J", "I", "K", "O", "L" };	// buttons 4-11 by their iCade keys
+	string[] e_icade_opt_str = { "iCade", "确定", "取消" };
+	string[] icade_opt_btn_str = { "Y", "H", "U", "J", "I", "K", "O", "L" };
+	sbyte[] icade_opt_idx_cnt = { 2, 1, 1 };	// cells per row: OFF/ON, then one button each
+	string[] icade_opt_str = { "iCade", "決定", "キャンセル" };
+	sbyte[] icade_opt_syssave_idx = { 101, 102, 103, 0 };	// row -> sys_save index; 0 ends
+	sbyte[] icade_opt_typ_tbl = { 0, 1, 1 };	// 0 OFF/ON, 1 a button
 	int kumo_stop;
 	// By map file number (map_file_tbl_idx_get): the tile attribute file, the map picture and the tile picture.
 	string[][] map_atr_file_table = {

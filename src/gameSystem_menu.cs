@@ -2,12 +2,54 @@ using System;
 
 public partial class gameSystem
 {
-    string[] e_quest_name_tbl;
-    string[][] e_quest_setumei_tbl;
-    string[] e_rireki_str_tbl;
-    string[] quest_name_tbl;
-    string[][] quest_setumei_tbl;
-    string[] rireki_str_tbl;
+    // Quest names by quest number (0..104; quest_narabi_tbl orders them): 0..83 the story log, 84..104 the quest log.
+    string[] e_quest_name_tbl = {
+        "序章", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "讨伐魔物", "寻找药草", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "",
+    };
+    // Per quest number: story entries 5 lines; quests the client, the place, 3 lines, then the conditions.
+    string[][] e_quest_setumei_tbl = {
+        new string[] { "艾伦踏上了旅途。", "", "", "", "" }, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, new string[] { "村长", "村庄附近", "村庄附近出现了魔物。", "请打倒它们。", "", "打倒三只魔物" }, new string[] { "旅店老板", "村庄附近", "旅店的药草用完了。", "请帮忙找一些药草。", "", "带回一个药草" }, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+    };
+    // One label a row of menu_rireki_draw's ofsTbl.
+    string[] e_rireki_str_tbl = { "游戏时间", "打倒敌人数", "使用技能次数", "记录1085", "记录1003", "最大伤害", "最大受到伤害", "最大连击数", "最大超杀数", "消费金币", "消费点数", "打开宝箱数" };
+    string[] quest_name_tbl = {
+        "序章", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "魔物退治", "薬草探し", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
+        "", "", "", "", "",
+    };
+    string[][] quest_setumei_tbl = {
+        new string[] { "アレンは旅に出た。", "", "", "", "" }, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, new string[] { "村長", "村の周辺", "村の近くに魔物が現れた。", "退治してほしい。", "", "魔物を3体倒す" }, new string[] { "宿屋の主人", "村の周辺", "宿屋の薬草が切れた。", "薬草を探してほしい。", "", "薬草を1つ持ち帰る" }, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+        quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi, quest_setumei_nasi,
+    };
+    string[] rireki_str_tbl = { "プレイ時間", "倒した敵の数", "スキル使用回数", "記録1085", "記録1003", "最大ダメージ", "最大被ダメージ", "最大コンボ数", "最大オーバーキル数", "使ったゴールド", "使ったポイント", "開けた宝箱の数" };
+    static string[] quest_setumei_nasi = { "", "", "", "", "" };	// the text of a quest number with no quest
     private void menu_quest_ctrl(GameLib app)
     {
         int i;
