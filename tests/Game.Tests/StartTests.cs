@@ -123,4 +123,28 @@ public class StartTests
 		p.Host.Back();
 		p.Until("新游戏");
 	}
+
+	[Fact]
+	public void AVolumeChangedInOptionsIsKeptAtTheNextStart()
+	{
+		string storage;
+		using (var p = new Play())
+		{
+			p.ToTitle();
+			p.Tap(559, 547);
+			p.Tap(559, 547);
+			p.Until("方向键显示");
+			p.Frames(10);
+			for (int i = 0; i < 3; i++) { p.Host.Key("LeftArrow"); p.Frames(6); }
+			Assert.Equal(0.47f, Slb.SndDrv.bgm_vol, 3);
+			p.Host.Back();
+			p.Until("新游戏");
+			storage = p.Storage;
+		}
+		Slb.SndDrv.bgm_vol = 1f;
+		using var q = new Play(storage);
+		q.Until("新游戏");
+		Assert.Equal(47, ((sbyte[])q.Get("sd.sys_save"))[2]);
+		Assert.Equal(0.47f, Slb.SndDrv.bgm_vol, 3);
+	}
 }
