@@ -64,4 +64,36 @@ public class MenuTests
 		p.Frames(20);
 		Assert.Contains("武器     铁剑", p.Screen);
 	}
+
+	[Fact]
+	public void TheQuestListAndThePlayRecordsOpenFromTheMenu()
+	{
+		using var p = InMenu();
+		p.Tap(798, 138);
+		p.Tap(798, 138);
+		p.Until("没有可以执行的任务");
+		p.Host.Back();
+		p.Frames(20);
+		p.Tap(798, 318);
+		p.Tap(798, 318);
+		p.Tap(618, 192);
+		p.Tap(618, 192);
+		p.Until("游戏统计");
+		Assert.Contains("打开宝箱数", p.Screen);
+	}
+
+	[Fact]
+	public void ChangingTacticsIsKept()
+	{
+		using var p = InMenu();
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		int before = hensu[1013];
+		p.Tap(438, 138);
+		p.Tap(438, 138);
+		p.Tap(164, 136);
+		p.Tap(164, 136);
+		p.Tap(649, 279);
+		p.Tap(649, 279);
+		Assert.NotEqual(before, hensu[1013]);
+	}
 }
