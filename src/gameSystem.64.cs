@@ -537,6 +537,13 @@ public partial class gameSystem
 				this.snd_req_sub(app, 15, 1);
 				app.selSubMnu = 0;
 			}
+			else if ((this.shared_data.joyTrg & 512L) != 0L)
+			{
+				// The pad button saved in sys_save[105] opens the gamepad settings, which return to phase 17.
+				this.snd_req_sub(app, 16, 1);
+				this.shared_data.gamPha = 58;
+			}
+			this.icase_joy_act_req(105, 0);
 		}
 	}
 

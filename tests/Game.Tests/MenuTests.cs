@@ -96,4 +96,22 @@ public class MenuTests
 		p.Tap(649, 279);
 		Assert.NotEqual(before, hensu[1013]);
 	}
+
+	[Fact]
+	public void TheHealSkillRestoresThirtyPercentOfHp()
+	{
+		using var p = InMenu();
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		hensu[394] = 20;
+		p.Tap(258, 138);
+		p.Tap(258, 138);
+		p.Tap(95, 570);
+		p.Tap(95, 570);
+		p.Until("治愈术");
+		p.Tap(149, 139);
+		p.Until("要对哪位角色使用");
+		p.Tap(95, 570);
+		p.Tap(95, 570, 20);
+		Assert.Equal(32, hensu[394]);
+	}
 }

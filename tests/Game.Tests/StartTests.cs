@@ -147,4 +147,28 @@ public class StartTests
 		Assert.Equal(47, ((sbyte[])q.Get("sd.sys_save"))[2]);
 		Assert.Equal(0.47f, Slb.SndDrv.bgm_vol, 3);
 	}
+
+	[Fact]
+	public void AGamepadButtonAssignedToDecideIsSaved()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.Tap(559, 547);
+		p.Tap(559, 547);
+		p.Until("方向键显示");
+		p.Host.Key("I");
+		p.Host.Frame();
+		p.Host.Key("M");
+		p.Until("平板电脑设置");
+		p.Frames(10);
+		p.Host.Key("DownArrow");
+		p.Frames(10);
+		p.Host.Key("L");
+		p.Host.Frame();
+		p.Host.Key("V");
+		p.Frames(10);
+		sbyte[] sys = (sbyte[])p.Get("sd.sys_save");
+		Assert.Equal(11, sys[102]);
+		Assert.Equal(9, sys[103]);
+	}
 }
