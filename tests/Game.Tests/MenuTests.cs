@@ -114,4 +114,55 @@ public class MenuTests
 		p.Tap(95, 570, 20);
 		Assert.Equal(32, hensu[394]);
 	}
+
+	[Fact]
+	public void MovingTheLeaderToTheBackRowIsKept()
+	{
+		using var p = InMenu();
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		p.Tap(438, 318);
+		p.Tap(438, 318);
+		p.Until("选择一位角色");
+		p.Tap(104, 186);
+		p.Until("选择要站的位置");
+		p.Tap(274, 186);
+		p.Tap(274, 186);
+		Assert.Equal(1, hensu[538]);
+	}
+
+	[Fact]
+	public void UnequippingTheSwordTakesItsStrengthAway()
+	{
+		using var p = InMenu();
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		p.Tap(258, 318);
+		p.Tap(258, 318);
+		p.Frames(10);
+		p.Tap(95, 570);
+		p.Until("没有任何装备");
+		p.Tap(581, 145);
+		p.Until("铁剑");
+		p.Tap(149, 139);
+		p.Until("武器     铁剑");
+		Assert.Equal(3, hensu[928]);
+		p.Tap(581, 145);
+		p.Until("卸下当前的装备");
+		p.Tap(149, 139);
+		p.Until("武器     无");
+		Assert.Equal(0, hensu[928]);
+	}
+
+	[Fact]
+	public void TheFirstHelpPageTurnsToItsLastLines()
+	{
+		using var p = InMenu();
+		p.Tap(618, 318);
+		p.Tap(618, 318);
+		p.Until("基本操作");
+		p.Tap(240, 157);
+		p.Until("点击按钮进行选择和确定");
+		Assert.DoesNotContain("方向键、滑动和缩放的设置", p.Screen);
+		p.Tap(924, 600);
+		Assert.Contains("方向键、滑动和缩放的设置", p.Screen);
+	}
 }
