@@ -88,6 +88,9 @@ public sealed class Play : IDisposable
 
 	public void Tap(int x, int y, int wait = 10) { Host.Tap(x, y); Frames(wait); }
 
+	// A finger resting three frames: screens that open with not_flip_cnt read no touches for two frames, so a one-frame tap's release is lost.
+	public void Hold(int x, int y, int wait = 10) { for (int i = 0; i < 3; i++) { Host.Schedule((Host.FrameCount + 1) + " touch " + x + " " + y); Frames(1); } Frames(wait); }
+
 	// A fresh start: accept the download to the device, then the title menu.
 	public Play ToTitle()
 	{

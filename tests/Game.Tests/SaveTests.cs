@@ -60,4 +60,59 @@ public class SaveTests
 		q.Frames(30);
 		Assert.Equal(x, ((short[])q.Get("app.gchr_x"))[0]);
 	}
+
+	[Fact]
+	public void TheSystemMenuSavesAndLoadsBackTheParty()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		int x = ((short[])p.Get("app.gchr_x"))[0];
+		p.Host.Menu();
+		p.Frames(20);
+		p.Tap(798, 318);
+		p.Tap(798, 318);
+		p.Hold(78, 192);
+		p.Until("无数据");
+		p.Tap(480, 160);
+		p.Until("要在 1 号存档保存吗");
+		p.Tap(312, 292);
+		p.Tap(480, 320);
+		Assert.Contains("Green Plains", p.Screen);
+		for (int i = 0; i < 3; i++) { p.Host.Back(); p.Frames(20); }
+		for (int i = 0; i < 4; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
+		p.Frames(10);
+		Assert.NotEqual(x, ((short[])p.Get("app.gchr_x"))[0]);
+		p.Host.Menu();
+		p.Frames(20);
+		p.Tap(798, 318);
+		p.Tap(798, 318);
+		p.Tap(258, 192);
+		p.Hold(258, 192);
+		p.Tap(480, 160);
+		p.Until("读取第 1 存档吗");
+		p.Tap(312, 292);
+		p.Frames(60);
+		Assert.Equal(13, System.Convert.ToInt32(p.Get("sd.gamPha")));
+		Assert.Equal(x, ((short[])p.Get("app.gchr_x"))[0]);
+	}
+
+	[Fact]
+	public void OptionsOpenFromTheSystemMenuAndReturnToIt()
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		p.Host.Menu();
+		p.Frames(20);
+		p.Tap(798, 318);
+		p.Tap(798, 318);
+		p.Tap(438, 192);
+		p.Hold(438, 192);
+		p.Until("方向键位置");
+		p.Host.Back();
+		p.Until("系统选项");
+	}
 }
