@@ -115,4 +115,68 @@ public class SaveTests
 		p.Host.Back();
 		p.Until("系统选项");
 	}
+
+	[Fact]
+	public void AnEmptySlotIsRefusedOnLoad()
+	{
+		string storage;
+		using (var p = new Play())
+		{
+			p.ToTitle();
+			p.NewGame();
+			p.Frames(20);
+			p.Tap(896, 20);
+			p.Until("无数据");
+			p.Tap(480, 160);
+			p.Tap(312, 292);
+			p.Until("Green Plains");
+			storage = p.Storage;
+		}
+		using var q = new Play(storage);
+		q.Until("载入游戏");
+		for (int i = 0; i < 3 && !q.Screen.Contains("读取"); i++) q.Tap(711, 427);
+		q.Until("无数据");
+		q.Frames(10);
+		q.Tap(480, 250);
+		q.Tap(480, 250);
+		q.Frames(30);
+		Assert.Equal(1, System.Convert.ToInt32(q.Get("app.menu_csr")));
+		Assert.Equal(0x15, System.Convert.ToInt32(q.Get("app.sys_menu_pha")));
+		Assert.Equal(0x15, System.Convert.ToInt32(q.Get("sd.gamPha")));
+		Assert.DoesNotContain("存档吗", q.Screen);
+		Assert.Contains("无数据", q.Screen);
+	}
+
+	[Fact]
+	public void AMovedPadIsKeptAtTheNextStart()
+	{
+		static int Ofs(Play p, string f) { object k = ((System.Array)p.Get("sd.key_disp_ofs")).GetValue(0); return System.Convert.ToInt32(k.GetType().GetField(f).GetValue(k)); }
+		string storage;
+		int x, y;
+		using (var p = new Play())
+		{
+			p.ToTitle();
+			p.Tap(559, 547);
+			p.Tap(559, 547);
+			p.Until("方向键显示");
+			p.Tap(600, 540);
+			p.Tap(600, 540);
+			p.Until("可以在红色区域随意放置按钮。");
+			var at = new UnityEngine.Vector2(200, 640 - 300);
+			UnityEngine.Input.SetTouches(new UnityEngine.Touch(0, at, UnityEngine.TouchPhase.Began));
+			p.Frames(5);
+			UnityEngine.Input.SetTouches(new UnityEngine.Touch(0, at, UnityEngine.TouchPhase.Ended));
+			p.Frames(2);
+			p.Tap(700, 490);
+			var s = (sbyte[])p.Get("sd.sys_save");
+			x = (short)((s[201] & 0xff) << 8 | (s[200] & 0xff));
+			y = (short)((s[203] & 0xff) << 8 | (s[202] & 0xff));
+			Assert.NotEqual((0, 0), (x, y));
+			Assert.Equal((x, y), (Ofs(p, "ofsX"), Ofs(p, "ofsY")));
+			storage = p.Storage;
+		}
+		using var q = new Play(storage);
+		q.Until("新游戏");
+		Assert.Equal((x, y), (Ofs(q, "ofsX"), Ofs(q, "ofsY")));
+	}
 }
