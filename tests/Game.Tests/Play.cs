@@ -82,8 +82,14 @@ public sealed class Play : IDisposable
 		Tap(239, 427);
 		Until("请选择游戏难度");
 		Tap(559, 427);
-		for (int i = 0; i < 300 && System.Convert.ToInt32(Get("sd.gamPha")) != 13; i++) Host.Frame();
+		UntilPhase(13);
 		Assert.Equal(13, System.Convert.ToInt32(Get("sd.gamPha")));
+	}
+
+	// Runs up to 300 frames until the game is in phase pha.
+	public void UntilPhase(int pha)
+	{
+		for (int i = 0; i < 300 && System.Convert.ToInt32(Get("sd.gamPha")) != pha; i++) Host.Frame();
 	}
 
 	public void Tap(int x, int y, int wait = 10) { Host.Tap(x, y); Frames(wait); }

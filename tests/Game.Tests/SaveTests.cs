@@ -3,35 +3,43 @@ using Xunit;
 
 public class SaveTests
 {
+	// A first start: new game, a few steps right, saved in slot 1 from the field shortcut.
+	static string SavedInSlot1(int steps, out int x)
+	{
+		using var p = new Play();
+		p.ToTitle();
+		p.NewGame();
+		p.Frames(20);
+		for (int i = 0; i < steps; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
+		if (steps > 0) p.Frames(10);
+		x = ((short[])p.Get("app.gchr_x"))[0];
+		p.Tap(896, 20);
+		p.Until("无数据");
+		p.Tap(480, 160);
+		p.Tap(312, 292);
+		p.Until("Green Plains");
+		return p.Storage;
+	}
+
+	// A second start on the same storage, at the title's load list.
+	static Play LoadList(string storage)
+	{
+		var q = new Play(storage);
+		q.Until("载入游戏");
+		for (int i = 0; i < 3 && !q.Screen.Contains("读取"); i++) q.Tap(711, 427);
+		return q;
+	}
 	[Fact]
 	public void AGameSavedInTheFieldLoadsBackAfterARestart()
 	{
-		string storage;
-		int x;
-		using (var p = new Play())
-		{
-			p.ToTitle();
-			p.NewGame();
-			p.Frames(20);
-			for (int i = 0; i < 4; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
-			p.Frames(10);
-			x = ((short[])p.Get("app.gchr_x"))[0];
-			p.Tap(896, 20);
-			p.Until("无数据");
-			p.Tap(480, 160);
-			p.Tap(312, 292);
-			p.Until("Green Plains");
-			storage = p.Storage;
-		}
-		using var q = new Play(storage);
-		q.Until("载入游戏");
-		for (int i = 0; i < 3 && !q.Screen.Contains("读取"); i++) q.Tap(711, 427);
+		string storage = SavedInSlot1(4, out int x);
+		using var q = LoadList(storage);
 		q.Until("Green Plains");
 		q.Frames(10);
 		q.Tap(480, 160);
 		q.Until("读取第 1 存档吗");
 		q.Tap(312, 292);
-		for (int i = 0; i < 300 && System.Convert.ToInt32(q.Get("sd.gamPha")) != 13; i++) q.Frames(1);
+		q.UntilPhase(13);
 		Assert.Equal(13, System.Convert.ToInt32(q.Get("sd.gamPha")));
 		q.Frames(30);
 		Assert.Equal(x, ((short[])q.Get("app.gchr_x"))[0]);
@@ -56,7 +64,7 @@ public class SaveTests
 		q.Until("继续游戏");
 		q.Tap(71, 427);
 		q.Tap(71, 427);
-		for (int i = 0; i < 300 && System.Convert.ToInt32(q.Get("sd.gamPha")) != 13; i++) q.Frames(1);
+		q.UntilPhase(13);
 		q.Frames(30);
 		Assert.Equal(x, ((short[])q.Get("app.gchr_x"))[0]);
 	}
@@ -119,22 +127,7 @@ public class SaveTests
 	[Fact]
 	public void AnEmptySlotIsRefusedOnLoad()
 	{
-		string storage;
-		using (var p = new Play())
-		{
-			p.ToTitle();
-			p.NewGame();
-			p.Frames(20);
-			p.Tap(896, 20);
-			p.Until("无数据");
-			p.Tap(480, 160);
-			p.Tap(312, 292);
-			p.Until("Green Plains");
-			storage = p.Storage;
-		}
-		using var q = new Play(storage);
-		q.Until("载入游戏");
-		for (int i = 0; i < 3 && !q.Screen.Contains("读取"); i++) q.Tap(711, 427);
+		using var q = LoadList(SavedInSlot1(0, out _));
 		q.Until("无数据");
 		q.Frames(10);
 		q.Tap(480, 250);
