@@ -3,7 +3,7 @@ using U = UtilFunc;
 
 public partial class gameSystem
 {
-	int[,] btl_boss_voi_start_tbl;
+	int[,] btl_boss_voi_start_tbl = { { 1900 }, { 1910 }, { 1920 } };	// per boss: attack, entry, hurt voice
 	private void dam_draw(gameSystem.GameLib app)
 	{
 		int posX = 0;

@@ -2,7 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	short[][] btl_mon_tap_aera_ofs_tbl;
+	// Tap area of each monster image: x and y offset, width, height.
+	short[][] btl_mon_tap_aera_ofs_tbl = { new short[] { 0, 0, 120, 120 }, new short[] { 0, 0, 120, 120 }, new short[] { 0, 0, 140, 140 }, new short[] { 0, 0, 200, 200 } };
 	Color[] cam_flush_col = new Color[3];
 	short[] cam_flush_num = new short[3];
 	short[] cam_flush_tim = new short[3];

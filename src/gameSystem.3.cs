@@ -25,7 +25,7 @@ public partial class gameSystem
         new int[] { 0, 0, 0, 0, 0, 0 },
         new int[] { 0, 0, 0, 0, 0, 0 },
     };
-    string[] e_monster_name_tbl;
+    string[] e_monster_name_tbl = { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "史莱姆", "蝙蝠", "野狼", "石像巨人" };
     // Equipment bonuses in percent of the eight stats (HP, SP, STR, VIT, MND, SPD, ...) by item id - 70.
     int[][] equ_up_stat_tbl = {
         new int[] { 0, 0, 50, 0, 0, 0, 0, 0 }, new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8], new int[8],
@@ -97,9 +97,12 @@ public partial class gameSystem
     int[] lvup_par_tbl = { 100, 110, 120, 90, 80 };
     // By encounter area: the party's average level from which monster_lv_chk answers 0.
     int[] map_monster_lv_tbl = { 99, 99 };
-    short[][] monster_dat_tbl2;
-    short[][] monster_group_tbl;
-    string[] monster_name_tbl;
+    // Monsters by number (image, size kind, scale %); numbers under 30 are bosses with their HP in hundreds, none here.
+    short[][] monster_dat_tbl2 = { null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
+        new short[] { 0, 0, 100 }, new short[] { 1, 0, 100 }, new short[] { 2, 0, 100 }, new short[] { 3, 0, 130 } };
+    // Monster sets: four picks, least and most, a limited one and its cap.
+    short[][] monster_group_tbl = { new short[] { 30, 31, 30, 31, 1, 2, -1, -1 }, new short[] { 31, 32, 30, 32, 2, 3, -1, -1 }, new short[] { 33, 33, 33, 33, 1, 1, -1, -1 } };
+    string[] monster_name_tbl = { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "スライム", "コウモリ", "オオカミ", "ゴーレム" };
     short[][] monster_skill_tbl;
     private bool key_code_event_now_chk(int code)
     {

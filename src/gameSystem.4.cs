@@ -2,7 +2,36 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
-	float[,] btl_cam_dat;
+	// Battle cameras by type: position x, y, z, rotation x, y, z, field of view (all types one view).
+	float[,] btl_cam_dat = {
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f },
+		{ 0f, 1.6f, -5.5f, 10f, 0f, 0f, 45f }
+	};
 	int[] col_tbl = {	// text colours by colour code
 		0xffffff, 0xffff00, 0xff6060, 0x60c0ff, 0x60ff60, 0xffa040, 0xc080ff, 0x808080,
 		0x000000, 0xff60c0, 0x40ffff, 0xc0c0c0, 0x804000, 0x004080, 0x408000, 0x800000,

@@ -2,7 +2,30 @@ using UnityEngine;
 using System.IO;
 
 public partial class gameSystem {
-	float[,] btl_mon_pos_dat;
+	// Enemy places by area 0..6 (three sets: normal, middle, big): x, y, z, rotation x, y, z.
+	float[,] btl_mon_pos_dat = {
+		{ -1.4f, 0f, 2.0f, 0f, 180f, 0f },
+		{ 0.0f, 0f, 2.0f, 0f, 180f, 0f },
+		{ 1.4f, 0f, 2.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 3.0f, 0f, 180f, 0f },
+		{ 0.0f, 0f, 3.0f, 0f, 180f, 0f },
+		{ 1.4f, 0f, 3.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 4.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 2.0f, 0f, 180f, 0f },
+		{ 0.0f, 0f, 2.0f, 0f, 180f, 0f },
+		{ 1.4f, 0f, 2.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 3.0f, 0f, 180f, 0f },
+		{ 0.0f, 0f, 3.0f, 0f, 180f, 0f },
+		{ 1.4f, 0f, 3.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 4.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 2.0f, 0f, 180f, 0f },
+		{ 0.0f, 0f, 2.0f, 0f, 180f, 0f },
+		{ 1.4f, 0f, 2.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 3.0f, 0f, 180f, 0f },
+		{ 0.0f, 0f, 3.0f, 0f, 180f, 0f },
+		{ 1.4f, 0f, 3.0f, 0f, 180f, 0f },
+		{ -1.4f, 0f, 4.0f, 0f, 180f, 0f }
+	};
     // ------------------------------------------------------------------------------------------------ 
     // 連続アニメーション関数
     // 

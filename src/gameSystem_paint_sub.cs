@@ -3,10 +3,10 @@ using System;
 public partial class gameSystem
 {
     int back_draw_cnt;
-    int[] btl_bgm_bos_tbl;
-    int[][] btl_mon_tag_thk_tbl;
-    int[][] btl_mon_thk_tbl;
-    int[] btl_ptn_start;
+    int[] btl_bgm_bos_tbl = { 2 };	// monster sets fought to the boss music
+    int[][] btl_mon_tag_thk_tbl = { new int[] { 100, 0 } };	// pairs of (chance %, target way)
+    int[][] btl_mon_thk_tbl = { new int[] { 0 } };	// think type -> row of btl_mon_tag_thk_tbl
+    int[] btl_ptn_start = { 0, 0, 0, 0, 0, 0, 0, 0 };
     int coroutine_make_flg;
     int coroutine_make_flg_req;
     int coroutine_pha;

@@ -327,16 +327,390 @@ public partial class gameSystem
             }
         }
     }
-    /* The battle's state machine and its model, voice and animation loaders come with the battle issue. */
-    private void btl_main(gameSystem.GameLib app) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_map_png_set(gameSystem.GameLib app, int bg_no) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_chr_fbx_road_idx(gameSystem.GameLib app, int mode, int idx) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_chr_fbx_road(gameSystem.GameLib app, int mode) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_mon_fbx_road(gameSystem.GameLib app, int img_no, int col_no, int emy_idx, int mode) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_voi_data_set(gameSystem.GameLib app, int boss_no) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_chr_ani_ctrl(gameSystem.GameLib app, int obj_idx) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_emy_ani_ctrl(gameSystem.GameLib app, int emy_idx, int mode) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
-    private void btl_atk_snd_flg_set(gameSystem.GameLib app, int idx) { throw new System.NotImplementedException("written by the battle issue (issue 5)"); }
+    /// <summary>
+    /// The battle's frame, on btl_pha: 0 the opening camera, 1 the next fighter at the head of the queue, 2 the
+    /// command ring, 3 running away, 6 and 7 choosing a friend or an enemy, 4/32/33 the action (run by
+    /// btl_char_disp), 5 the action's end, 16 run away, 19 the result. Battle events wait on
+    /// btl_wait_jyoken_chk (0 turn start, 1 attack, 2 skill, 3 after the damage).
+    /// </summary>
+    private void btl_main(gameSystem.GameLib app)
+    {
+        int act = shared_data.btl_act_que_tbl[0];
+        int i, tag;
+        long trg = shared_data.joyTrg;
+        if (app.btlemyTime > 0)
+        {
+            app.btlemyTime--;
+        }
+        if (app.btl_com_roll_time > 0)
+        {
+            app.btl_com_roll_time--;
+        }
+        switch (app.btl_pha)
+        {
+        case 0:
+            // The camera moves in; a tap cuts it short.
+            if (++app.btl_start_mov_wait < KEY_DIR_18 && (trg & 1L) == 0)
+            {
+                break;
+            }
+            app.btl_start_mov = false;
+            app.btl_pha = 1;
+            break;
+        case 1:
+            btl_data_ini(app);
+            app.btl_chr_flg[act] &= ~1;
+            if (btl_wait_jyoken_chk(app, 0) != 0)
+            {
+                shared_data.gamPha = 55;
+                break;
+            }
+            if (act < shared_data.btl_ply_max)
+            {
+                if ((app.btl_chr_flg[act] & 4) != 0)
+                {
+                    // The skill chosen last turn goes off now.
+                    app.skillIdxSta = app.btl_chr_skill[act];
+                    app.btl_com_dat = 2;
+                    btl_target_reset(app);
+                    skl_target_set(app, app.btl_chr_skill_tag[act], skill_data_tbl[app.skillIdxSta][3]);
+                    app.btl_chr_sp[act] -= (short)btl_skl_sp_get(app, app.skillIdxSta);
+                    app.btl_chr_sp_write[act] = app.btl_chr_sp[act];
+                    app.btl_chr_flg[act] &= ~4;
+                    app.btl_effect = 0;
+                    app.btlaniTime = app.startbtlaniTime = 8;
+                    btl_msg_log_set(app, japan ? skill_name_tbl[app.skillIdxSta] : e_skill_name_tbl[app.skillIdxSta], string.Empty, -1);
+                    btl_animation_req(app.scr_hensu[269 + act], 2, 0.2f, 1);
+                    app.btl_pha = 4;
+                    if (btl_wait_jyoken_chk(app, 2) != 0)
+                    {
+                        shared_data.gamPha = 55;
+                    }
+                }
+                else
+                {
+                    app.btl_menu_flg = true;
+                    app.btl_pha = 2;
+                }
+                break;
+            }
+            // An enemy hits a living member at random.
+            tag = srnd(app) % living_chr_get(app, 0);
+            for (i = 0; i < shared_data.btl_ply_max; i++)
+            {
+                if (app.btl_chr_hp[i] > 0 && tag-- == 0)
+                {
+                    break;
+                }
+            }
+            app.btl_com_dat = 1;
+            app.skillIdxSta = 0;
+            app.btl_effect = KEY_DIR_8;
+            app.btlaniTime = app.startbtlaniTime = 8;
+            app.btlemyTime = 4;
+            app.Attack_Target = (short)nor_atk_tag_set(app, act, i);
+            nor_atk_act_set(app, act, 0);
+            app.btl_pha = 4;
+            break;
+        case 2:
+            if ((trg & (1L << 22)) != 0)
+            {
+                // The ring turns to its other three commands.
+                app.btl_com_roll ^= 1;
+                app.btl_com_roll_time = 5;
+                break;
+            }
+            if ((trg & (1L << 19)) != 0 && app.btl_esc_flg)
+            {
+                app.selBtlBk = 6;
+                app.btl_pha = 3;
+                btl_escape_set(app);
+                break;
+            }
+            for (i = 0; i < 3; i++)
+            {
+                if ((trg & (1L << (13 + i))) != 0)
+                {
+                    break;
+                }
+            }
+            if (i == 3 || app.btl_com_roll_time != 0)
+            {
+                break;
+            }
+            app.selBtlBk = i;
+            app.selBtl = app.btl_com_roll * 3 + i;
+            snd_req_sub(app, KEY_DIR_4, 1);
+            if (app.selBtl == 0)
+            {
+                // Attack: choose the enemy.
+                app.btl_com_dat = 1;
+                app.skillIdxSta = 0;
+                app.ret_btl_pha[app.ret_btl_pha_idx++] = 2;
+                app.area_check = 0;
+                app.btl_pha = 7;
+                fast_tag_set_sub(app, 1, 0, 0);
+            }
+            else if (app.selBtl == 1 || app.selBtl == 2 || app.selBtl == 3)
+            {
+                // Skills or items: the menu of the acting member.
+                shared_data.mnuFlg = KEY_DIR_20 | KEY_DIR_4;
+                app.btl_jump = 2;
+                app.selMnu = app.selBtl == 3 ? 0 : 1;
+                app.show_chr = (sbyte)act;
+                app.show_chr_sel = 1;
+                app.itemIdx = app.itemIdxSta = 0;
+                if (app.selBtl == 3)
+                {
+                    menu_item_init(app);
+                }
+                else
+                {
+                    menu_skill_init(app);
+                }
+            }
+            else if (app.selBtl == 4)
+            {
+                // Defend: half damage until this member's next turn.
+                app.btl_chr_flg[act] |= 1;
+                btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[269 + act]), japan ? "は身を守っている" : " 防御中", KEY_DIR_8);
+                app.btl_pha = 5;
+            }
+            break;
+        case 3:
+            btl_escape_set(app);
+            break;
+        case 6:
+        case 7:
+            btl_tag_sel_ctrl(app, trg);
+            break;
+        case KEY_DIR_20:
+            // The damage shows, then it is settled.
+            if (++app.damage_wait < KEY_DIR_8 || app.btl_move_wait > 0 || app.dam_ani_time != 0)
+            {
+                break;
+            }
+            btl_act_end(app, 0);
+            if (btl_wait_jyoken_chk(app, 3) != 0)
+            {
+                shared_data.gamPha = 55;
+            }
+            break;
+        case 5:
+            for (i = 0; i < shared_data.btl_ply_max; i++)
+            {
+                if ((app.btl_chr_flg3[i] & 128) != 0)
+                {
+                    // The paid continue: everyone back at full HP.
+                    app.btl_chr_flg3[i] &= ~128;
+                    if (app.btl_chr_hp[i] <= 0)
+                    {
+                        revival_set(app, i, 0);
+                    }
+                }
+            }
+            if (app.btl_mst_max - app.takara_num <= 0)
+            {
+                // Won: the rewards are counted and the result shows.
+                app.btl_end_flg = true;
+                btl_pha_result_ini_set(app);
+                app.result_start_flg = true;
+                for (i = 0; i < shared_data.btl_ply_max; i++)
+                {
+                    exp_dat_set(app, i, app.btl_get_exp + app.btl_get_exp_bonus);
+                }
+                break;
+            }
+            if (living_chr_get(app, 0) == 0)
+            {
+                // Lost: the game over question.
+                app.zenmetu_flg = true;
+                shared_data.gamPha = KEY_DIR_26;
+                break;
+            }
+            btl_que_chr_pos_set(app, act, app.btl_chr_max - app.btl_chr_death - 1);
+            app.btl_pha = 1;
+            break;
+        case KEY_DIR_4:
+            // Run away: back to the map with what HP and SP are left.
+            btl_hp_write_back(app);
+            shared_data.gamPha = KEY_DIR_ASTER;
+            break;
+        case 19:
+            app.cptDrw |= 2048;
+            if (party_lvup_ani_end_chk(app, -1) != 0)
+            {
+                break;
+            }
+            if ((app.result_phase & 1) == 0)
+            {
+                app.result_phase |= 1;
+                for (i = 0; i < shared_data.btl_ply_max; i++)
+                {
+                    skl_point_dat_set(app, i, app.btl_get_skill_point + app.btl_get_skill_point_bonus);
+                }
+            }
+            else if ((app.result_phase & 2) == 0)
+            {
+                app.result_phase |= 2;
+                app.btlaniTime = 4;
+            }
+            else if ((trg & (1L | _KEY_DIR_SELECT)) != 0)
+            {
+                btl_hp_write_back(app);
+                app.btl_result_flg = false;
+                shared_data.gamPha = KEY_DIR_ASTER;
+            }
+            break;
+        }
+    }
+    // The party's HP and SP of the battle back into scr_hensu (equipment 274 is written back by phase 37).
+    private void btl_hp_write_back(gameSystem.GameLib app)
+    {
+        for (int i = 0; i < shared_data.btl_ply_max; i++)
+        {
+            if (ace_soubi_chk(app, i, 274) == 0)
+            {
+                app.scr_hensu[394 + app.scr_hensu[269 + i]] = (short)app.btl_chr_hp[i];
+                app.scr_hensu[410 + app.scr_hensu[269 + i]] = (short)app.btl_chr_sp[i];
+            }
+        }
+    }
+    // Choosing the target (phase 6 a friend, 7 an enemy): a tap on another one moves the mark, a tap on the
+    // marked one decides, the back key returns to the command.
+    private void btl_tag_sel_ctrl(gameSystem.GameLib app, long trg)
+    {
+        int i, tag = -1;
+        if ((trg & _KEY_DIR_SOFT1) != 0)
+        {
+            snd_req_sub(app, KEY_DIR_3, 1);
+            btl_target_reset(app);
+            app.btl_pha = app.ret_btl_pha[--app.ret_btl_pha_idx];
+            return;
+        }
+        for (i = 0; i < app.btl_chr_max; i++)
+        {
+            int key = i < shared_data.btl_ply_max ? KEY_DIR_0 + i : KEY_DIR_4 + shared_data.btl_chr_area[i] - 4;
+            if ((i < shared_data.btl_ply_max) == (app.btl_pha == 6) && (trg & (1L << key)) != 0)
+            {
+                tag = i;
+                break;
+            }
+        }
+        if (tag < 0 && (trg & _KEY_DIR_SELECT) == 0)
+        {
+            return;
+        }
+        if (tag >= 0 && target_set_chk(app, tag) == 0)
+        {
+            snd_req_sub(app, KEY_DIR_3, 1);
+            app.selUse = (sbyte)(tag < shared_data.btl_ply_max ? tag : tag - shared_data.btl_ply_max);
+            fast_tag_set_sub(app, app.btl_pha == 6 ? 0 : 1, 1, app.btl_com_dat == 1 ? 0 : app.btl_com_dat == 3 ? item_effect_no_tbl[app.have_item_list[app.itemIdx]][1] : skill_data_tbl[app.skillIdxSta][3]);
+            return;
+        }
+        tag = app.btl_pha == 6 ? app.selUse : app.selUse + shared_data.btl_ply_max;
+        app.ret_btl_pha_idx = 0;
+        if (shared_data.mnuFlg != 0)
+        {
+            kill_menu_ret_all(app);
+            shared_data.mnuFlg = 0;
+            app.btl_jump = 0;
+        }
+        if (app.btl_com_dat == 1)
+        {
+            btl_attack_dat_set(app);
+            app.Attack_Target = (short)nor_atk_tag_set(app, shared_data.btl_act_que_tbl[0], tag);
+            nor_atk_act_set(app, shared_data.btl_act_que_tbl[0], 0);
+            if (btl_wait_jyoken_chk(app, 1) != 0)
+            {
+                shared_data.gamPha = 55;
+            }
+        }
+        else if (app.btl_com_dat == 3)
+        {
+            btl_item_use_dat_set(app, app.itemIdx, 0, tag);
+        }
+        else
+        {
+            btl_skill_use_dat_set(app, app.itemIdx, tag);
+        }
+    }
+    // Battle background bg_no: the picture "btl/bg{bg_no:00}" into the background slot (texture 127) of object KEY_DIR_15.
+    private void btl_map_png_set(gameSystem.GameLib app, int bg_no)
+    {
+        GSYS.fbx_data_read(KEY_DIR_15, "btl/bg" + bg_no.ToString("00"));
+        set_material_sub(KEY_DIR_15, 127, "btl/bg" + bg_no.ToString("00") + "p.bytes", 0, 1, 0);
+        GSYS.cobj_data_obj[KEY_DIR_15].animation.playAutomatically = false;
+    }
+    // The model of party slot idx (character scr_hensu[269 + idx]) into object slot chr with its texture 100 + chr; mode 1 reloads textures only.
+    private void btl_chr_fbx_road_idx(gameSystem.GameLib app, int mode, int idx)
+    {
+        int chr = app.scr_hensu[269 + idx];
+        if (chr < 0) { return; }
+        if (mode == 0 || GSYS.cobj_data_obj[chr] == null) {
+            GSYS.fbx_data_read(chr, "cha/c" + chr.ToString("00"));
+        }
+        set_material_sub(chr, 100 + chr, "cha/c" + chr.ToString("00") + "p.bytes", 0, 1, 0);
+        GSYS.cobj_data_obj[chr].animation.playAutomatically = false;
+    }
+    private void btl_chr_fbx_road(gameSystem.GameLib app, int mode)
+    {
+        for (int i = 0; i < 6; i++) { btl_chr_fbx_road_idx(app, mode, i); }
+    }
+    // Monster model img_no in colour col_no into enemy object 8 + emy_idx (texture 108 + emy_idx); mode -1 reloads the texture only.
+    private void btl_mon_fbx_road(gameSystem.GameLib app, int img_no, int col_no, int emy_idx, int mode)
+    {
+        if (img_no < 0) { return; }
+        if (mode != -1 || GSYS.cobj_data_obj[8 + emy_idx] == null) {
+            GSYS.fbx_data_read(8 + emy_idx, "mon/mon" + img_no.ToString("00"));
+        }
+        set_material_sub(8 + emy_idx, 108 + emy_idx, "mon/mon" + img_no.ToString("00") + "p" + col_no + ".bytes", 0, 1, 0);
+        GSYS.cobj_data_obj[8 + emy_idx].animation.playAutomatically = false;
+    }
+    // The battle's voices: a boss set (one of btl_bgm_bos_tbl) takes its row of btl_boss_voi_start_tbl (0 attack, 1 entry, 2 damage), any of its monsters speaking; then the take of this battle, preloaded from the data pack.
+    private void btl_voi_data_set(gameSystem.GameLib app, int boss_no)
+    {
+        app.btl_voi_boss_idx = -1;
+        app.btl_voi_boss_no = -1;
+        app.btl_in_voi_idx = -1;
+        for (int i = 0; i < btl_bgm_bos_tbl.Length && i < btl_boss_voi_start_tbl.GetLength(1); i++) {
+            if (btl_bgm_bos_tbl[i] == boss_no) {
+                app.btl_voi_boss_idx = (sbyte)i;
+                app.btl_in_voi_idx = (short)btl_boss_voi_start_tbl[1, i];
+                break;
+            }
+        }
+        app.btl_voi_road_idx = (sbyte)(srnd(app) % 2);
+        app.btl_voi_road_idx2 = (sbyte)(srnd(app) % 2);
+        voice_req_trans("evoi", btl_voi_start_tbl[0, app.scr_hensu[269] * 2] + app.btl_voi_road_idx);
+    }
+    // The idle loop of party model obj_idx: weak under a status or below a fifth of max HP, else normal.
+    private void btl_chr_ani_ctrl(gameSystem.GameLib app, int obj_idx)
+    {
+        for (int i = 0; i < shared_data.btl_ply_max; i++) {
+            if (app.scr_hensu[269 + i] != obj_idx) { continue; }
+            int ani = ((app.btl_chr_stat[i] & 0x3f00) != 0 || app.btl_chr_hp[i] < app.btl_chr_hp_max[i] / 5) ? KEY_DIR_1 : 1;
+            if (cobj_ani_type[obj_idx] != ani) { btl_animation_req(obj_idx, ani, 0.2f, 2); cobj_ani_type[obj_idx] = (byte)ani; }
+            return;
+        }
+    }
+    // The idle loop of enemy emy_idx: weak below a fifth of max HP, else normal; mode -1 asks only when it differs.
+    private void btl_emy_ani_ctrl(gameSystem.GameLib app, int emy_idx, int mode)
+    {
+        int idx = emy_idx + shared_data.btl_ply_max;
+        int ani = (app.btl_chr_hp[idx] < app.btl_chr_hp_max[idx] / 5) ? KEY_DIR_1 : 1;
+        if (mode != -1 || cobj_ani_type[8 + emy_idx] != ani) { btl_emy_animation_req(emy_idx, ani, 0.2f, 2); cobj_ani_type[8 + emy_idx] = (byte)ani; }
+    }
+    // The attack sound of slot idx plays once per attack: btl_atk_snd_flg bit idx marks it played until the attack ends.
+    int btl_atk_snd_flg;
+    private void btl_atk_snd_flg_set(gameSystem.GameLib app, int idx)
+    {
+        if (app.btl_pha != 4) { btl_atk_snd_flg &= ~(1 << idx); return; }
+        if ((btl_atk_snd_flg & (1 << idx)) == 0) {
+            btl_atk_snd_flg |= 1 << idx;
+            snd_req_sub(app, KEY_DIR_9, 1);
+        }
+    }
 
     /// <summary>
     /// Resets all battle state before a fight. The loop bounds fix the sizes: 12 character slots, 4
