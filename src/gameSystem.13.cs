@@ -58,7 +58,12 @@ public partial class gameSystem
 		"", "",
 	};
 	static bool japan;
-	static short[,] kakin_item_para;
+	// The point shop's stock by row: item id, price in points, how many may be owned, two unused
+	// columns, and the icon (read for rows 11 and on).
+	static short[,] kakin_item_para = {
+		{ 0, 10, 6, 0, 0, 0 },
+		{ 1, 30, 6, 0, 0, 0 },
+	};
 	// Experience to the next level, by level.
 	static short[] ply_next_lv = {
 		20, 30, 60, 110, 180, 270, 380, 510, 660, 830, 1020, 1230, 1460, 1710, 1980, 2270, 2580, 2910, 3260, 3630,
@@ -1010,7 +1015,7 @@ public partial class gameSystem
 				this.draw_kazu(app, (int)step, 1, cellX + 72, cellY + 50);
 				if (app.shop_sel_flg == 0)
 				{
-					this.sys_key_req(0 + slot, iconX, iconY, keyW, keyH, 1, 2);
+					this.sys_key_req(12 + slot, iconX, iconY, keyW, keyH, 1, 2);
 				}
 				if (app.shop_mode == 0 || app.shop_mode == 1 || app.shop_mode == 4 || app.shop_mode == 8)
 				{
@@ -1335,7 +1340,7 @@ public partial class gameSystem
 							{
 								curFlag = 8256;
 							}
-							this.draw_win_cur_area(app, 99 + idx * 170, 216, width, 70, curFlag, 0 + idx);
+							this.draw_win_cur_area(app, 99 + idx * 170, 216, width, 70, curFlag, 12 + idx);
 							this.drawStringCenter("-" + step, 179 + idx * 170, 238);
 							idx--;
 						}
@@ -1396,7 +1401,7 @@ public partial class gameSystem
 								winFlag |= 8192;
 							}
 							this.window_draw3(app, 97 + idx * 520, 317, -1, -1, winFlag);
-							this.sys_key_req(4 + idx, 97 + idx * 520, 317, this.get_ptn_width(app, 233), this.get_ptn_height(app, 233), 1, 2);
+							this.sys_key_req(16 + idx, 97 + idx * 520, 317, this.get_ptn_width(app, 233), this.get_ptn_height(app, 233), 1, 2);
 							if (idx == 0)
 							{
 								if (gameSystem.japan)

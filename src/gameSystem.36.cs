@@ -4,14 +4,41 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	string[] e_tougijyou_emy_grp_name;
+	// The arena's teams by cup * 12 + level * 4 + round.
+	string[] e_tougijyou_emy_grp_name = {
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+		"史莱姆队", "哥布林队", "狼群", "铁甲骑士",
+	};
 	int[][] rnd_sel_tbl;
 	// Record header size and make mode of the three record tables (scr_action_chk_sub): 0 characters
 	// (16 header bytes read by char_make_ctrl; make mode), 1 events (head, event type; resumed from
 	// scr_hensu[2], as Scr_event_go_chk sets it), 2 messages (head, label of the message).
 	int[] tbl_make_base = { 16, 2, 3 };
 	int[] tbl_make_makFlg = { 1, 2, 0 };
-	string[] tougijyou_emy_grp_name;
+	string[] tougijyou_emy_grp_name = {
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+		"スライム団", "ゴブリン隊", "ウルフの群れ", "アイアンナイト",
+	};
 	/// <summary>
 	/// Runs one step of the event script. While a message is pending (scr_msg_idx set or
 	/// scr_msg_wait nonzero), it reveals text and handles waits and choices, and returns 1.

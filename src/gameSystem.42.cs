@@ -2,15 +2,17 @@ using System;
 
 public partial class gameSystem
 {
-    string[] e_tougijyou_cup_tbl;
-    string[] e_tougijyou_jyouken_list;
-    string[] e_tougijyou_level_tbl;
-    string[] e_tougijyou_syouhin_list;
-    string[] tougijyou_cup_tbl;
-    int[,] tougijyou_info_tbl;
-    string[] tougijyou_jyouken_list;
-    string[] tougijyou_level_tbl;
-    string[] tougijyou_syouhin_list;
+    // The arena: cups (the last cup-list entry is the exit), three levels a cup; by cup * 3 + level the
+    // level shown and the fee in gold, the prize and the special rule.
+    string[] e_tougijyou_cup_tbl = { "青铜杯", "白银杯", "黄金杯", "大师杯" };
+    string[] e_tougijyou_jyouken_list = { "无", "无", "无", "无", "无", "无", "无", "无", "无", "无", "无", "无" };
+    string[] e_tougijyou_level_tbl = { "普通", "困难", "专家" };
+    string[] e_tougijyou_syouhin_list = { "药草 ×1", "传送之翼 ×2", "铁剑 ×3", "传送之翼 ×1", "铁剑 ×2", "皮甲 ×3", "铁剑 ×1", "皮甲 ×2", "药草 ×3", "皮甲 ×1", "药草 ×2", "传送之翼 ×3" };
+    string[] tougijyou_cup_tbl = { "ブロンズカップ", "シルバーカップ", "ゴールドカップ", "マスターカップ" };
+    int[,] tougijyou_info_tbl = { { 1, 50 }, { 6, 100 }, { 11, 150 }, { 16, 200 }, { 21, 250 }, { 26, 300 }, { 31, 350 }, { 36, 400 }, { 41, 450 }, { 46, 500 }, { 51, 550 }, { 56, 600 } };
+    string[] tougijyou_jyouken_list = { "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし", "なし" };
+    string[] tougijyou_level_tbl = { "ノーマル", "ハード", "エキスパート" };
+    string[] tougijyou_syouhin_list = { "薬草 ×1", "転移の翼 ×2", "鉄の剣 ×3", "転移の翼 ×1", "鉄の剣 ×2", "革の鎧 ×3", "鉄の剣 ×1", "革の鎧 ×2", "薬草 ×3", "革の鎧 ×1", "薬草 ×2", "転移の翼 ×3" };
     //------------------------------------------------------------
     //  闘技場
     //------------------------------------------------------------

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	string[] ask_str;
+	string[] ask_str = { "は　い", "いいえ" };	// the answers of the point menu's questions
 	bool clip_enable_flg;
-	string[] e_ask_str;
+	string[] e_ask_str = { "是", "否" };
 	int[] kumo2_col_tbl;
 	int[,,] kumo2_ctrl_tbl;
 	// By map - 1: the top effect type, then the scroll stop areas that show it (none: the town shows nothing).

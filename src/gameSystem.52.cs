@@ -65,8 +65,8 @@ public partial class gameSystem {
     const int KEY_DIR_SC_DN = 45;
     const int KEY_DIR_SC_UP = 44;
     const int KEY_DIR_SHARP = 48;
-    const long KEY_LADDER = 16L;   // UNKNOWN value (suggested; small key index < 120, not 10 or 12)
-    const long KEY_MANUVA = 17L;   // UNKNOWN value (suggested)
+    const long KEY_LADDER = 22L;   // the title's contact button: the title reads it as joyTrg 0x400000 (paint_sub phase 7)
+    const long KEY_MANUVA = 23L;   // the title's campaign button: read as joyTrg 0x800000
     const long KEY_PAUSE = 32L;   // UNKNOWN value (suggested slide cap)
     const int KEY_SENSOR_INIT = 54;
     const float PI = 3.1415927f;
