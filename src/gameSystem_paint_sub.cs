@@ -20,7 +20,12 @@ public partial class gameSystem
     short[] data_download_tbl = new short[64];
     string dl_fname;
     string[] download_file_ext_tbl = { "bin", "bin", "bin", "bin", "bin" };
-    string[][] e_prologue2_str;
+    string[][] e_prologue2_str = {	// the story text after the ending: col_tbl colour code, line
+        new string[] { "0", "就这样，漫长的旅途结束了。" },
+        new string[] { "0", "伙伴们各自踏上了回家的路。" },
+        new string[] { "0", "原野上又吹起了温柔的风。" },
+        new string[] { "1", "―― 完 ――" },
+    };
     string[] e_res_del_str = { "删除移动设备的数据包", "删除外部存储的数据包", "取消" };
     string[] e_res_down_str = { "下载到外部存储", "下载到移动设备", "取消" };
     string[] e_res_redown_str = { "重新下载", "取消" };
@@ -44,7 +49,12 @@ public partial class gameSystem
     string model_name;
     int movie_loop_cnt;
     int player_move_flg;
-    string[][] prologue2_str;
+    string[][] prologue2_str = {	// the story text after the ending: col_tbl colour code, line
+        new string[] { "0", "こうして、長い旅は終わった。" },
+        new string[] { "0", "仲間たちはそれぞれの家路についた。" },
+        new string[] { "0", "野原には、また優しい風が吹いている。" },
+        new string[] { "1", "―― おわり ――" },
+    };
     string[] res_del_str = { "本体のデータを削除", "外部ストレージのデータを削除", "キャンセル" };
     string[] res_down_str = { "外部ストレージにダウンロード", "本体にダウンロード", "キャンセル" };
     string[] res_redown_str = { "再ダウンロード", "キャンセル" };
