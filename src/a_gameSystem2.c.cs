@@ -1,5 +1,6 @@
 public partial class gameSystem {
-    int[][] chr_soubi_wep_tbl;
+    // The weapon kinds each character can hold (0 sword), -1 none.
+    int[][] chr_soubi_wep_tbl = { new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 }, new int[] { 0, -1, -1 } };
     string[] e_hako_name_tbl;
     string[] hako_name_tbl;
     int[] KyukaTbl;

@@ -38,7 +38,7 @@ public partial class gameSystem
 		"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
 	};
-	static string[] e_zoku_name_tbl;
+	static string[] e_zoku_name_tbl = { "火", "水", "风", "土" };
 	static string[] item_nam_tbl = {
 		"薬草", "転移の翼", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
@@ -100,7 +100,7 @@ public partial class gameSystem
 		"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
 	};
-	static string[] zoku_name_tbl;
+	static string[] zoku_name_tbl = { "火", "水", "風", "土" };	// the elements
 	private int cock_wrt(gameSystem.GameLib app, int flg)
 	{
 		int result = 0;
@@ -112,7 +112,7 @@ public partial class gameSystem
 		}
 		if ((flg & 2) != 0)
 		{
-			if (shared_data.gamPha == 22 || shared_data.gamPha == 36 || shared_data.gamPha == 37)
+			if (shared_data.gamPha == KEY_DIR_22 || shared_data.gamPha == 36 || shared_data.gamPha == 37)
 			{
 				if (!app.btl_result_flg && app.btl_jump != 1 && !app.btl_end_flg && !app.btl_start_mov)
 				{

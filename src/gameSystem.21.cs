@@ -6,12 +6,12 @@ public partial class gameSystem
 	string[] anime_name_tbl = { "act00", "act01", "act02", "act03", "act04", "act05", "act06", "act07", "act08", "act09", "act10", "act11", "act12", "act13", "act14", "act15", "act16", "act17", "act18", "act19", "act20", "act21", "act22", "act23", "act24", "act25" };
 	// Party places by battle slot: x, y, z, rotation x, y, z.
 	float[,] btl_chr_pos_dat_sub = {
-		{ -1.5f, 0f, -2f, 0f, 0f, 0f },
-		{ -0.5f, 0f, -2f, 0f, 0f, 0f },
-		{ 0.5f, 0f, -2f, 0f, 0f, 0f },
-		{ 1.5f, 0f, -2f, 0f, 0f, 0f },
-		{ 2.5f, 0f, -2f, 0f, 0f, 0f },
-		{ 3.5f, 0f, -2f, 0f, 0f, 0f }
+		{ 1.8f, 0f, 2f, 0f, 180f, 0f },
+		{ 0.6f, 0f, 2f, 0f, 180f, 0f },
+		{ -0.6f, 0f, 2f, 0f, 180f, 0f },
+		{ -1.8f, 0f, 2f, 0f, 180f, 0f },
+		{ -3.0f, 0f, 2f, 0f, 180f, 0f },
+		{ -4.2f, 0f, 2f, 0f, 180f, 0f }
 	};
 	float[,] btl_chr_tag_rot_dat;
     void soubi_list_set_sub(GameLib app, int soubi_chr, int mode)

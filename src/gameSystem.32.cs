@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {
     short[] item_heal_hp_add_tbl2 = { 50, 100, 200, 500, 9999, 50, 100, 9999 };	// HP restored in battle by kinds 1 to 8
-    short[][] special_skill_lv;
+    short[][] special_skill_lv = new short[0][];	// the element levels a special skill needs (none in this world)
     private void btl_attack_dat_set(gameSystem.GameLib app)
     {
         // chr_no is the character number in this battle slot, which is not the slot itself.

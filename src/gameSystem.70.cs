@@ -48,7 +48,7 @@ public partial class gameSystem
 	sbyte pmx;
 	sbyte pmy;
 	short[] PtnDataCnt = new short[1];
-	int req_efe_idx;
+	internal int req_efe_idx;	// battle effects still playing (ParticleScript2 counts them down)
 	short[] RPtnDataCnt = new short[1];
 	short[] SiPtnDataCnt = new short[1];
 	short spr_turn_x;

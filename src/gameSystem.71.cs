@@ -9,8 +9,15 @@ public partial class gameSystem {
     static short[][] li_chk_buff = new short[90][];
     static short[][] li_other_data = new short[90][];
     static short[][] li_req_data = new short[100][];
-    float[,] pefe_dat_tbl;
-    string[] pefe_name_tbl;
+    // Particle effects by number (0..399): offset x, y, z, size x, y, z, speed; all one plain effect here.
+    float[,] pefe_dat_tbl = pefe_dat_tbl_make();
+    string[] pefe_name_tbl = new string[400];	// the effect's file under efe/ (none shipped)
+    static float[,] pefe_dat_tbl_make()
+    {
+        float[,] tbl = new float[400, 7];
+        for (int i = 0; i < 400; i++) { tbl[i, 3] = tbl[i, 4] = tbl[i, 5] = tbl[i, 6] = 1f; }
+        return tbl;
+    }
     static short[][] req_chk_buff = new short[100][];
     float req_efe_size;
     float req_efe_speed;

@@ -4,7 +4,7 @@ using System.Timers;
 public partial class gameSystem {
 	// By item id: effect, target kind, effect bits, amount, skill, probability.
 	int[][] item_effect_no_tbl = {
-		new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6],
+		new int[] { 8, 0, 1, 0, 0, 0 }, new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6],
 		new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6],
 		new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6],
 		new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6], new int[6],

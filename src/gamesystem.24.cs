@@ -413,6 +413,11 @@ public partial class gameSystem
             app.btl_pha = 4;
             break;
         case 2:
+            if (shared_data.mnuFlg != 0)
+            {
+                menu_ctrl(app);
+                break;
+            }
             if ((trg & (1L << 22)) != 0)
             {
                 // The ring turns to its other three commands.
@@ -486,7 +491,7 @@ public partial class gameSystem
             break;
         case KEY_DIR_20:
             // The damage shows, then it is settled.
-            if (++app.damage_wait < KEY_DIR_8 || app.btl_move_wait > 0 || app.dam_ani_time != 0)
+            if (++app.damage_wait < KEY_DIR_8 || app.btl_move_wait > 0)
             {
                 break;
             }
@@ -628,7 +633,7 @@ public partial class gameSystem
         }
         else if (app.btl_com_dat == 3)
         {
-            btl_item_use_dat_set(app, app.itemIdx, 0, tag);
+            btl_item_use_dat_set(app, app.itemIdx, item_dat_tbl[app.have_item_list[app.itemIdx]][2] == 27 ? 0 : 1, tag);
         }
         else
         {
