@@ -362,7 +362,7 @@ public partial class gameSystem
             app.btl_chr_flg[act] &= ~1;
             if (btl_wait_jyoken_chk(app, 0) != 0)
             {
-                shared_data.gamPha = 55;
+                btl_eve_start(app);
                 break;
             }
             if (act < shared_data.btl_ply_max)
@@ -384,7 +384,7 @@ public partial class gameSystem
                     app.btl_pha = 4;
                     if (btl_wait_jyoken_chk(app, 2) != 0)
                     {
-                        shared_data.gamPha = 55;
+                        btl_eve_start(app);
                     }
                 }
                 else
@@ -498,7 +498,7 @@ public partial class gameSystem
             btl_act_end(app, 0);
             if (btl_wait_jyoken_chk(app, 3) != 0)
             {
-                shared_data.gamPha = 55;
+                btl_eve_start(app);
             }
             break;
         case 5:
@@ -569,6 +569,15 @@ public partial class gameSystem
             break;
         }
     }
+    // A battle event is due: its message is looked for from where the script's message stopped (phase 55).
+    private void btl_eve_start(gameSystem.GameLib app)
+    {
+        if (app.scr_msg_idx == -1)
+        {
+            app.scr_msg_idx = app.scr_msg_idx_mem;
+        }
+        shared_data.gamPha = 55;
+    }
     // The party's HP and SP of the battle back into scr_hensu (equipment 274 is written back by phase 37).
     private void btl_hp_write_back(gameSystem.GameLib app)
     {
@@ -628,7 +637,7 @@ public partial class gameSystem
             nor_atk_act_set(app, shared_data.btl_act_que_tbl[0], 0);
             if (btl_wait_jyoken_chk(app, 1) != 0)
             {
-                shared_data.gamPha = 55;
+                btl_eve_start(app);
             }
         }
         else if (app.btl_com_dat == 3)
