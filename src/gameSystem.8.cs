@@ -2,8 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	int[][] btl_btbg_chg_tbl;
-	int[] btl_btbg_tbl;
+	// The battle background of each map after the field (scr_hensu[299] - 1): the town fights before background 3;
+	// no point of it changes that.
+	int[][] btl_btbg_chg_tbl = { new int[] { -1 } };
+	int[] btl_btbg_tbl = { 3 };
 	// Character patterns, six entries each (draw_chr, draw_chr_alpha): source x, source y, width, height and the
 	// offset of the drawing point (a 32 x 48 chip drawn by its feet; a row of four frames for each facing).
 	int[] chr_ptn = {

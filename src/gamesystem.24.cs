@@ -349,7 +349,11 @@ public partial class gameSystem
         switch (app.btl_pha)
         {
         case 0:
-            // The camera moves in; a tap cuts it short.
+            // The camera moves in; a tap cuts it short. The rewards' rates start at 1 (skills may raise them).
+            if (app.btl_start_mov_wait == 0)
+            {
+                app.get_exp_late = app.get_exp_late2 = app.get_gold_late = app.get_gold_late2 = 1;
+            }
             if (++app.btl_start_mov_wait < KEY_DIR_18 && (trg & 1L) == 0)
             {
                 break;

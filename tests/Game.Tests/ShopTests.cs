@@ -83,7 +83,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TheArenaRefusesTheFeeWithoutGoldThenTakesIt()
+	public void TheArenaRefusesTheFeeWithoutGoldThenTakesItAndAWonFightGivesThePrize()
 	{
 		using var p = InTown();
 		short[] hensu = (short[])p.Get("app.scr_hensu");
@@ -108,6 +108,13 @@ public class ShopTests
 		Assert.Equal(0, hensu[18]);
 		Assert.Equal(0, hensu[19]);
 		Assert.Equal(1, ((sbyte[])p.Get("app.scr_flg"))[137]);
+		int herbs = ((sbyte[])p.Get("app.scr_flg"))[590];
+		for (int i = 0; i < 5 && System.Convert.ToInt32(p.Get("sd.gamPha")) == 13; i++) p.Tap(480, 550, 30);
+		p.UntilPhase(34);
+		BattleTests.Win(p);
+		p.Until("獎品");
+		p.Tap(480, 550, 30);
+		Assert.Equal(herbs + 1, ((sbyte[])p.Get("app.scr_flg"))[590]);	// the prize
 	}
 
 	// From the field: the system menu's point-shop link, which the failed crack check hides; the test passes the check in its own call.
