@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem{
 	// Per character: level, the three element slots (872..874), the first weapon, armour and accessory (-1 none), seven first skills (-1 none).
 	short[][] ini_ply_data = {
-		new short[] { 1, 0, 1, 2, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1 },
+		new short[] { 1, 0, 1, 2, -1, -1, -1, 0, 1, -1, -1, -1, -1, -1 },
 		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
 		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
 		new short[] { 1, 0, 1, 2, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },

@@ -3,7 +3,8 @@ public partial class gameSystem
     // By skill id: [0] SP cost, [2] type (9 field heal), [3] target (0 one ally), [6] level needed, [7] percent, [8] effect (59 heal % of max HP), [11] cap (-1 none), [12] hit %.
     short[][] skill_data_tbl = {
         new short[] { 3, 0, 9, 0, 0, 0, 1, 30, 59, 0, 0, -1, 100, 0 },
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
+        new short[] { 4, 0, 2, 0, 0, 0, 1, 200, 0, 0, 0, -1, 100, 0 },
+        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
