@@ -475,10 +475,10 @@ public partial class gameSystem
                 }
                 else
                 {
-                    // The menu's list, in battle every skill the member may use in a fight (mode 1).
+                    // The menu's list, in battle every skill the member may use in a fight (mode 1); groups the
+                    // member lacks hold no uses, as with the 7 of the tactics menu.
                     menu_skill_init(app);
-                    i = app.scr_hensu[269 + act];
-                    use_skill_list_set(app, (1 << app.scr_hensu[872 + i * 3]) | (app.scr_hensu[873 + i * 3] != -1 ? 1 << app.scr_hensu[873 + i * 3] : 0) | (app.scr_hensu[874 + i * 3] != -1 ? 1 << app.scr_hensu[874 + i * 3] : 0), i, 1);
+                    use_skill_list_set(app, 7, app.scr_hensu[269 + act], 1);
                 }
             }
             else if (app.selBtl == 4)

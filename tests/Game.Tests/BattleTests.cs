@@ -79,11 +79,7 @@ public class BattleTests
 		p.NewGame();
 		p.Frames(20);
 		Hensu(p)[1094] = 1;	// no random encounter on the way
-		p.WalkTo(25, 13);
-		p.Host.Key("UpArrow");
-		p.Frames(6);
-		p.TapCharacter(4);
-		p.Until("我是原野的石像巨人");
+		p.Talk(4, 25, 12, "我是原野的石像巨人");
 		p.Frames(30);
 		p.Tap(480, 550, 30);
 		p.Tap(480, 550, 30);

@@ -3,16 +3,6 @@ using Xunit;
 
 public class EndingTests
 {
-	// Talks to field character n from the cell below it, then turns the pages until the text shows.
-	static void Talk(Play p, int n, int cx, int cy, string text)
-	{
-		p.WalkTo(cx, cy + 1);
-		p.Host.Key("UpArrow");
-		p.Frames(6);
-		p.TapCharacter(n);
-		p.Until(text);
-	}
-
 	// Turns message pages until the event is over.
 	static void CloseTalk(Play p)
 	{
@@ -22,7 +12,7 @@ public class EndingTests
 	// Asks the person at the end of the journey and answers on the choice row at y.
 	static void Ask(Play p, int y)
 	{
-		Talk(p, 3, 18, 12, "旅行辛苦了");
+		p.Talk(3, 18, 12, "旅行辛苦了");
 		p.Frames(30);
 		p.Tap(480, 550);
 		p.Until("要在此完成旅行");
@@ -41,7 +31,7 @@ public class EndingTests
 		p.ToTitle();
 		p.NewGame();
 		p.Frames(20);
-		Talk(p, 1, 22, 12, "送上50点数");
+		p.Talk(1, 22, 12, "送上50点数");
 		CloseTalk(p);
 		Ask(p, 485);
 		p.Until("故事的尾声");
@@ -81,10 +71,7 @@ public class EndingTests
 		p.ToTitle();
 		p.NewGame();
 		p.Frames(20);
-		p.Host.Menu();
-		p.Frames(20);
-		p.Tap(798, 318);
-		p.Tap(798, 318);
+		p.SystemMenu();
 		p.Tap(798, 192);
 		p.Hold(798, 192);
 		p.Until("要返回标题吗");

@@ -92,6 +92,25 @@ public sealed class Play : IDisposable
 		for (int i = 0; i < 300 && System.Convert.ToInt32(Get("sd.gamPha")) != pha; i++) Host.Frame();
 	}
 
+	// Talks to character n standing at (cx, cy), from the cell below it, until its first words show.
+	public void Talk(int n, int cx, int cy, string text)
+	{
+		WalkTo(cx, cy + 1);
+		Host.Key("UpArrow");
+		Frames(6);
+		TapCharacter(n);
+		Until(text);
+	}
+
+	// The system menu from the field: the menu key, then its entry (tapped twice: the first tap picks it).
+	public void SystemMenu()
+	{
+		Host.Menu();
+		Frames(20);
+		Tap(798, 318);
+		Tap(798, 318);
+	}
+
 	public void Tap(int x, int y, int wait = 10) { Host.Tap(x, y); Frames(wait); }
 
 	// A finger resting three frames: screens that open with not_flip_cnt read no touches for two frames, so a one-frame tap's release is lost.

@@ -77,10 +77,7 @@ public class SaveTests
 		p.NewGame();
 		p.Frames(20);
 		int x = ((short[])p.Get("app.gchr_x"))[0];
-		p.Host.Menu();
-		p.Frames(20);
-		p.Tap(798, 318);
-		p.Tap(798, 318);
+		p.SystemMenu();
 		p.Hold(78, 192);
 		p.Until("无数据");
 		p.Tap(480, 160);
@@ -92,10 +89,7 @@ public class SaveTests
 		for (int i = 0; i < 4; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
 		p.Frames(10);
 		Assert.NotEqual(x, ((short[])p.Get("app.gchr_x"))[0]);
-		p.Host.Menu();
-		p.Frames(20);
-		p.Tap(798, 318);
-		p.Tap(798, 318);
+		p.SystemMenu();
 		p.Tap(258, 192);
 		p.Hold(258, 192);
 		p.Tap(480, 160);
@@ -113,10 +107,7 @@ public class SaveTests
 		p.ToTitle();
 		p.NewGame();
 		p.Frames(20);
-		p.Host.Menu();
-		p.Frames(20);
-		p.Tap(798, 318);
-		p.Tap(798, 318);
+		p.SystemMenu();
 		p.Tap(438, 192);
 		p.Hold(438, 192);
 		p.Until("方向键位置");

@@ -3,26 +3,10 @@ using Xunit;
 
 public class ShopTests
 {
-	static Play InTown()
-	{
-		var p = new Play();
-		p.ToTitle();
-		p.NewGame();
-		p.Frames(20);
-		p.WalkTo(20, 10);
-		p.Until("map_01", 120);
-		p.Frames(20);
-		return p;
-	}
-
-	// Talks to the town's character n standing at (cx, cy), from the cell below it.
+	// Talks to the town's character n standing at (cx, cy), then lets the words settle.
 	static void Talk(Play p, int cx, int cy, int n, string text)
 	{
-		p.WalkTo(cx, cy + 1);
-		p.Host.Key("UpArrow");
-		p.Frames(6);
-		p.TapCharacter(n);
-		p.Until(text);
+		p.Talk(n, cx, cy, text);
 		p.Frames(30);
 	}
 
@@ -45,7 +29,7 @@ public class ShopTests
 	[Fact]
 	public void BuyingSpendsGoldAndGivesTheItemAndIsRefusedWithoutGold()
 	{
-		using var p = InTown();
+		using var p = TownTests.InTown();
 		Shop(p, 480);
 		p.Until("购买");
 		int herbs = Herbs(p);
@@ -65,7 +49,7 @@ public class ShopTests
 	[Fact]
 	public void SellingPaysHalfThePrice()
 	{
-		using var p = InTown();
+		using var p = TownTests.InTown();
 		Shop(p, 550);
 		p.Tap(480, 550);
 		p.Frames(20);
@@ -85,7 +69,7 @@ public class ShopTests
 	[Fact]
 	public void TheArenaRefusesTheFeeWithoutGoldThenTakesItAndAWonFightGivesThePrize()
 	{
-		using var p = InTown();
+		using var p = TownTests.InTown();
 		short[] hensu = (short[])p.Get("app.scr_hensu");
 		Talk(p, 19, 8, 5, "闘技場");
 		p.Tap(480, 550);
@@ -127,10 +111,7 @@ public class ShopTests
 		SetCrack(p, 0);
 		short[] kakin = (short[])p.Get("app.kakin_hensu");
 		kakin[0] = (short)points;
-		p.Host.Menu();
-		p.Frames(20);
-		p.Tap(798, 318);
-		p.Tap(798, 318);
+		p.SystemMenu();
 		p.Frames(20);
 		p.Tap(480, 380);
 		Decide(p);
@@ -213,10 +194,7 @@ public class ShopTests
 		p.NewGame();
 		p.Frames(20);
 		Assert.Equal(1, System.Convert.ToInt32(p.Get("sd.crack_flg")));
-		p.Host.Menu();
-		p.Frames(20);
-		p.Tap(798, 318);
-		p.Tap(798, 318);
+		p.SystemMenu();
 		p.Frames(20);
 		Assert.DoesNotContain("进入特殊商店", p.Screen);
 		p.Host.Back();

@@ -3,7 +3,7 @@ using Xunit;
 
 public class TownTests
 {
-	static Play InTown()
+	internal static Play InTown()
 	{
 		var p = new Play();
 		p.ToTitle();
