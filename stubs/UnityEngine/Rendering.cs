@@ -239,7 +239,8 @@ namespace UnityEngine
 
     // Every character has a fixed cell in one virtual atlas: cell index = char code, 256 x 256 cells of
     // 16 x 16 pixels in a 4096 x 4096 texture, row 0 at the top. A glyph's UV thus tells its character
-    // back (CharAtUV). Glyph boxes are 24 pixels high (the code's base size), 24 wide or 12 for half-width.
+    // back (CharAtUV). Glyph boxes are 24 pixels high (the code's base size), 24 wide or 12 for half-width;
+    // a space advances 6, as a proportional font's space (about a quarter of the line height).
     public sealed class Font : Object
     {
         public const int CellPixels = 16, Cells = 256, LineHeight = 24;
@@ -250,7 +251,7 @@ namespace UnityEngine
         public Material material { get; set; }
 
         public static float Advance(char ch) =>
-            ch < 0x80 || (ch >= 0xFF61 && ch <= 0xFF9F) ? LineHeight / 2 : LineHeight;
+            ch == ' ' ? LineHeight / 4 : ch < 0x80 || (ch >= 0xFF61 && ch <= 0xFF9F) ? LineHeight / 2 : LineHeight;
 
         // Unity-4 fields. uv: the glyph lies upside down in v (as Unity's font textures hold it), so
         // uv.y is the v of the glyph's bottom (the cell's upper v edge) and uv.height is negative;
