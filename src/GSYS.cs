@@ -12,7 +12,8 @@ public partial class gameSystem
 		public bool btl_release_tex_flg;
 		public bool btl_release_tex_flg2;
 
-		// Loads a model by path into slot obj_idx; the engine hands out a placeholder with its clips.
+		// Loads a model by path into slot obj_idx; no model ships (the engine stand-in hands out a blank
+		// texture for it), so an empty object with a renderer and an animation stands in.
 		public void fbx_data_read (int obj_idx, string path)
 		{
 			if (cobj_data_obj[obj_idx] != null) Object.Destroy(cobj_data_obj[obj_idx]);

@@ -55,15 +55,11 @@ namespace DataServer
         public string Dir { get; private set; }
         /// <summary>The port listened on, 0 when stopped.</summary>
         public int Port { get; private set; }
-        public bool Running => listener != null;
-        /// <summary>Base URL of the served files with the game's path: http://127.0.0.1:P/apk_files/AD00570000/</summary>
-        public string BaseUrl => "http://127.0.0.1:" + Port + GamePath;
         /// <summary>The value for UNITY_WWW_HOSTMAP / WWW.hostMap that sends the game's host here.</summary>
         public string HostMapTarget => "127.0.0.1:" + Port;
 
         /// <summary>A copy of the requests answered so far, in order.</summary>
         public IReadOnlyList<Request> Requests { get { lock (gate) return requests.ToArray(); } }
-        public void ClearRequests() { lock (gate) requests.Clear(); }
 
         /// <summary>Starts listening on 127.0.0.1:port (0 = a free port) serving the folder dir (null = DefaultDir). Returns the port.</summary>
         public int Start(string dir = null, int port = 0)

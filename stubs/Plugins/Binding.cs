@@ -2,7 +2,7 @@
 // web/contact/news views, the crack check and the point-billing SDK. No device, no network.
 // The storage folder is a setting: env GAME_STORAGE (default ./storage under the working directory).
 // The crack check always reports a failed check; the billing SDK answers unpaid (no points,
-// its dialog closes at once); only a test's own call to test_set_paid_answer may set a paid answer.
+// its dialog closes at once).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,8 +10,6 @@ using System.IO;
 public static class Binding
 {
 	public static List<string> calls = new List<string>();	// what the game asked of the plugin, in order
-	public static bool news_shown;
-	static int paid_answer;
 
 	static string storage ()
 	{
@@ -32,14 +30,13 @@ public static class Binding
 	public static int xplay_key_chk () { return 0; }
 	public static int jump_web_page2 (string url, string err_url) { calls.Add("jump_web_page2 " + url); return 0; }
 	public static void otoiawase_req (string app_id) { calls.Add("otoiawase_req " + app_id); }
-	public static void news_req (int x, int y) { news_shown = true; calls.Add("news_req " + x + " " + y); }
-	public static void news_release () { news_shown = false; calls.Add("news_release"); }
+	public static void news_req (int x, int y) { calls.Add("news_req " + x + " " + y); }
+	public static void news_release () { calls.Add("news_release"); }
 	public static void priritec_plugin_init () { calls.Add("priritec_plugin_init"); }
 	public static void priritec_plugin_reset () { }
 	public static void priritec_plugin_end () { }
 	public static void priritec_point_buy () { calls.Add("priritec_point_buy"); }
 	public static void priritec_point_chk () { calls.Add("priritec_point_chk"); }
 	public static int priritec_point_dialog () { return -1; }	// the dialog is closed at once
-	public static int user_priritec_point_add_get () { int p = paid_answer; paid_answer = 0; return p; }
-	public static void test_set_paid_answer (int points) { paid_answer = points; }	// tests only
+	public static int user_priritec_point_add_get () { return 0; }	// unpaid: no points
 }

@@ -25,8 +25,6 @@ namespace UnityEngine
             set { defaultClip = value; if (value != null) AddClip(value, value.name); }
         }
         public bool playAutomatically { get; set; } = true;
-        public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
-        public IEnumerable<AnimationState> allStates => states.Values;
 
         public void AddClip(AnimationClip clip, string newName)
         {

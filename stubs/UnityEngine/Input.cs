@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // The host queues changes (SetKey, SetMouseButton, SetTouches, Tap); Step(), run by Engine.Frame
+    // The host queues changes (SetKey, SetTouches, Tap); Step(), run by Engine.Frame
     // before Update, applies them: a key pressed in this step is "down" this frame and held until
     // released; a release is "up" for one frame. A press and release queued before the same frame
     // give down in that frame and up in the next.
@@ -22,14 +22,11 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => down.Contains(MouseBase + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(MouseBase + button);
         public static Vector3 mousePosition { get; private set; }               // pixels, origin bottom-left
-        public static Vector3 acceleration { get; set; } = new Vector3(0, 0, -1);
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => index >= 0 && index < touches.Length ? touches[index] : default;
 
         // ---- host side ----
         public static void SetKey(KeyCode key, bool pressed) => pending.Add(((int)key, pressed));
-        public static void SetMouseButton(int button, bool pressed) => pending.Add((MouseBase + button, pressed));
-        public static void SetMousePosition(float x, float y) => mousePosition = new Vector3(x, y, 0);
         // The touches of one coming frame (pixels, origin bottom-left); several calls fill several frames.
         public static void SetTouches(params Touch[] frameTouches) => touchQueue.Enqueue(frameTouches ?? new Touch[0]);
         // A finger down (Began) in the next frame and lifted (Ended) in the one after.

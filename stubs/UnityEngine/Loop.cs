@@ -19,9 +19,7 @@ namespace UnityEngine
 
         public static int frameCount { get; private set; }
         public static int exceptionCount { get; private set; }
-        public static Exception lastException { get; private set; }
         public static bool throwExceptions { get; set; }
-        public static int runningCoroutines => coroutines.Count;
         // Told of each exception in game code as it is logged: the exception and where ("Type.Method").
         public static event Action<Exception, string> exceptionLogged;
 
@@ -79,7 +77,6 @@ namespace UnityEngine
             Application.quitRequested = false;
             frameCount = 0;
             exceptionCount = 0;
-            lastException = null;
         }
 
         static bool Runs(MonoBehaviour mb) => !mb.destroyed && mb.enabled && mb.gameObject != null && mb.gameObject.activeInHierarchy;
@@ -101,7 +98,6 @@ namespace UnityEngine
         static void Report(Exception ex, string where)
         {
             exceptionCount++;
-            lastException = ex;
             Console.Error.WriteLine("[UnityEngine] exception in " + where + ": " + ex);
             exceptionLogged?.Invoke(ex, where);
             if (throwExceptions) throw new Exception("exception in " + where, ex);

@@ -64,7 +64,6 @@ namespace UnityEngine
     {
         // Runs the routine up to its first yield now; the frame loop resumes it (see Engine).
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public sealed class GameObject : Object
@@ -91,9 +90,7 @@ namespace UnityEngine
         public Animation animation => GetComponent<Animation>();            // Unity-4 shortcut
         public int layer { get; set; }
         public bool active { get => activeSelfFlag; set => activeSelfFlag = value; }   // Unity-4 legacy
-        public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public void SetActive(bool value) => activeSelfFlag = value;
         public void SetActiveRecursively(bool state)
         {
             activeSelfFlag = state;
@@ -177,8 +174,6 @@ namespace UnityEngine
                 position = p; rotation = r;
             }
         }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Vector3 position
         {

@@ -20,8 +20,7 @@ namespace UnityEngine
             try { return Math.Max(0, (DateTime.Now - Process.GetCurrentProcess().StartTime).TotalSeconds); } catch (Exception) { return 0; }
         }
         // Real seconds since the process started, unless the host fixes a value (null = real clock again).
-        public static float? realtimeOverride { get; set; }
-        public static float realtimeSinceStartup => realtimeOverride ?? (float)(startOffset + clock.Elapsed.TotalSeconds);
+        public static float realtimeSinceStartup => (float)(startOffset + clock.Elapsed.TotalSeconds);
         public static int frameCount => Engine.frameCount;
     }
 
@@ -41,26 +40,19 @@ namespace UnityEngine
     // The device only counts and logs.
     public sealed class Handheld
     {
-        public static int vibrateCount { get; set; }
         public static int movieCount { get; set; }
-        public static string lastMoviePath { get; private set; }
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
-            movieCount++; lastMoviePath = path;
+            movieCount++;
             Console.Error.WriteLine("[UnityEngine] Handheld.PlayFullScreenMovie " + path);
             return true;
         }
-        public static void Vibrate() { vibrateCount++; Console.Error.WriteLine("[UnityEngine] Handheld.Vibrate"); }
+        public static void Vibrate() { Console.Error.WriteLine("[UnityEngine] Handheld.Vibrate"); }
     }
     public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
     public enum FullScreenMovieScalingMode { None = 0, AspectFit = 1, AspectFill = 2, Fill = 3 }
 
-    public static class Debug
-    {
-        public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-    }
+    public static class Debug { }   // named by a using alias only
 
     public class TextAsset : Object
     {
@@ -135,7 +127,7 @@ namespace UnityEngine
             }
             return new TextAsset { name = name, bytes = data, isAsset = true };
         }
-        static Texture2D Placeholder(string path) => new Texture2D(64, 64) { name = path, isPlaceholder = true, isAsset = true };
+        static Texture2D Placeholder(string path) => new Texture2D(64, 64) { name = path, isAsset = true };
 
         // Art that is not there comes back as a blank 64x64 placeholder texture named after the path.
         public static Object Load(string path) => LoadFound(path) ?? Placeholder(path);

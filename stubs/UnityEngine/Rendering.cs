@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 960;
         public static int height { get; set; } = 640;
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     public sealed class Camera : Behaviour
@@ -48,7 +47,7 @@ namespace UnityEngine
             }
         }
 
-        // Unity convention: camera space looks down -z. Setting it fixes the view until ResetWorldToCameraMatrix.
+        // Unity convention: camera space looks down -z. Setting it fixes the view.
         public Matrix4x4 worldToCameraMatrix
         {
             get
@@ -64,7 +63,6 @@ namespace UnityEngine
             }
             set => explicitView = value;
         }
-        public void ResetWorldToCameraMatrix() => explicitView = null;
 
         // World point in camera space with +z forward.
         Vector3 ToLocal(Vector3 p)
@@ -126,7 +124,6 @@ namespace UnityEngine
             set => sharedMaterials = value;
         }
         public Material material { get => materials.Length > 0 ? mats[0] : null; set => sharedMaterials = new[] { value }; }
-        public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set => sharedMaterials = new[] { value }; }
     }
     public class MeshRenderer : Renderer { }
     public sealed class MeshFilter : Component { public Mesh mesh { get; set; } }
@@ -146,7 +143,6 @@ namespace UnityEngine
             get => subs.Count;
             set { while (subs.Count < value) subs.Add(new int[0]); if (value >= 0 && subs.Count > value) subs.RemoveRange(value, subs.Count - value); }
         }
-        public int vertexCount => verts.Length;
         public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
         public Color[] colors { get => (Color[])cols.Clone(); set => cols = value == null ? new Color[0] : (Color[])value.Clone(); }
@@ -162,12 +158,11 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material(string contents) { shaderText = contents ?? ""; }    // ShaderLab source, kept as text
+        public Material(string contents) { }    // ShaderLab source: no shaders here
         public Material(Material source)
         {
-            shaderText = source.shaderText; mainTexture = source.mainTexture; color = source.color; renderQueue = source.renderQueue; name = source.name;
+            mainTexture = source.mainTexture; color = source.color; renderQueue = source.renderQueue; name = source.name;
         }
-        public string shaderText { get; }
         public Texture mainTexture { get; set; }
         public Color color { get; set; } = Color.white;
         public int renderQueue { get; set; } = 2000;
@@ -187,20 +182,17 @@ namespace UnityEngine
         Color[] pixels;
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { w = Math.Max(0, width); h = Math.Max(0, height); }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, false) { }
-        public byte[] encodedBytes { get; private set; }    // the bytes given to LoadImage (or read by Resources.Load)
-        public bool isPlaceholder { get; internal set; }   // blank stand-in for art that is not there
 
         public void Apply() { }
         public void ReadPixels(Rect source, int destX, int destY) { EnsurePixels(); }   // no frame buffer: stays blank
         public Color[] GetPixels(int miplevel) { EnsurePixels(); return (Color[])pixels.Clone(); }
         public Color[] GetPixels() => GetPixels(0);
-        public void SetPixels(Color[] colors) { if (colors != null && colors.Length == w * h) pixels = (Color[])colors.Clone(); }
         void EnsurePixels() { if (pixels == null || pixels.Length != w * h) pixels = new Color[w * h]; }
 
         public bool LoadImage(byte[] data)
         {
             if (!ImageSize(data, out int iw, out int ih)) return false;
-            w = iw; h = ih; pixels = null; encodedBytes = data;
+            w = iw; h = ih; pixels = null;
             return true;
         }
         // PNG: IHDR right after the signature; JPEG: the first SOFn segment.

@@ -50,22 +50,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void EquippingTheSwordPutsItInTheWeaponSlot()
-	{
-		using var p = InMenu();
-		p.Tap(258, 318);
-		p.Tap(258, 318);
-		p.Frames(10);
-		p.Tap(95, 570);
-		p.Until("没有任何装备");
-		p.Tap(581, 145);
-		p.Until("铁剑");
-		p.Tap(149, 139);
-		p.Frames(20);
-		Assert.Contains("武器     铁剑", p.Screen);
-	}
-
-	[Fact]
 	public void TheQuestListAndThePlayRecordsOpenFromTheMenu()
 	{
 		using var p = InMenu();

@@ -10,7 +10,6 @@ public sealed class Play : IDisposable
 	public static readonly DataServer.Server Packs = StartPacks();
 	public readonly string Storage;
 	public Player.Host Host;
-	public bool ExceptionExpected;
 
 	static DataServer.Server StartPacks()
 	{
@@ -129,6 +128,6 @@ public sealed class Play : IDisposable
 
 	public void Dispose()
 	{
-		if (!ExceptionExpected) Assert.Null(Host.FirstException);
+		Assert.Null(Host.FirstException);
 	}
 }

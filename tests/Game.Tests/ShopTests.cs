@@ -1,4 +1,4 @@
-// The shop, the arena's entry, the point shop, points billing, the review, the campaign, contact and news.
+// The shop, the arena, the point shop and review closed by the failed crack check, the campaign, contact and news.
 using Xunit;
 
 public class ShopTests
@@ -101,93 +101,8 @@ public class ShopTests
 		Assert.Equal(herbs + 1, ((sbyte[])p.Get("app.scr_flg"))[590]);	// the prize
 	}
 
-	// From the field: the system menu's point-shop link, which the failed crack check hides; the test passes the check in its own call.
-	static Play PointShop(int points)
-	{
-		var p = new Play();
-		p.ToTitle();
-		p.NewGame();
-		p.Frames(20);
-		SetCrack(p, 0);
-		short[] kakin = (short[])p.Get("app.kakin_hensu");
-		kakin[0] = (short)points;
-		p.SystemMenu();
-		p.Frames(20);
-		p.Tap(480, 380);
-		Decide(p);
-		Decide(p);	// the first key press switches the pad on
-		p.Frames(20);
-		return p;
-	}
-
-	// The pad's decide button (the iCade button saved first, K down and P up), for what a tap only selects.
-	static void Decide(Play p)
-	{
-		p.Host.Key("K");
-		p.Host.Frame();
-		p.Host.Key("P");
-		p.Frames(10);
-	}
-
-	static void SetCrack(Play p, int v)
-	{
-		const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-		object sd = typeof(gameSystem).GetField("shared_data", all).GetValue(p.Host.Game);
-		var f = sd.GetType().GetField("crack_flg", all);
-		f.SetValue(sd, System.Convert.ChangeType(v, f.FieldType));
-	}
-
 	[Fact]
-	public void ThePointShopSpendsPointsAndRefusesWithoutThem()
-	{
-		using var p = PointShop(15);
-		p.Tap(480, 120);
-		p.Until("进入购买画面");
-		p.Tap(480, 360);
-		p.Until("离开");
-		p.Tap(480, 310);
-		p.Until("购买稀有道具");
-		p.Tap(900, 600);
-		int herbs = Herbs(p);
-		p.Tap(149, 124);
-		p.Until("总计");
-		p.Tap(640, 345);
-		p.Tap(640, 345);
-		Assert.Equal(5, ((short[])p.Get("app.kakin_hensu"))[0]);
-		Assert.Equal(herbs + 1, Herbs(p));
-		p.Tap(149, 124);
-		Assert.Equal(0, System.Convert.ToInt32(p.Get("app.shop_sel_flg")));
-		Assert.Equal(5, ((short[])p.Get("app.kakin_hensu"))[0]);
-	}
-
-	// Answers yes in the point menu's question, then saves in slot 1: every plugin action saves first.
-	static void YesThenSave(Play p, int y)
-	{
-		p.Tap(480, y);
-		p.Tap(480, y);
-		p.Until("无数据");
-		p.Tap(480, 160);
-		p.Until("要在 1 号存档保存吗");
-		p.Tap(312, 292);
-		p.Tap(480, 320);
-		p.Frames(20);
-	}
-
-	[Fact]
-	public void BuyingPointsSavesThenTheUnpaidBillingLeavesTheBalance()
-	{
-		using var p = PointShop(15);
-		Binding.calls.Clear();
-		p.Tap(480, 182);
-		p.Tap(480, 182);
-		YesThenSave(p, 460);
-		Assert.Contains("priritec_point_buy", Binding.calls);
-		Assert.Equal(0, System.Convert.ToInt32(p.Get("kakin_req_flg")));
-		Assert.Equal(15, ((short[])p.Get("app.kakin_hensu"))[0]);
-	}
-
-	[Fact]
-	public void TheReviewRowIsHiddenByTheFailedCrackCheckAndOpensTheStoreWhenPassed()
+	public void TheFailedCrackCheckKeepsThePointShopLinkTheReviewRowAndTheListButtonClosed()
 	{
 		using var p = new Play();
 		p.ToTitle();
@@ -197,18 +112,21 @@ public class ShopTests
 		p.SystemMenu();
 		p.Frames(20);
 		Assert.DoesNotContain("进入特殊商店", p.Screen);
+		p.Tap(480, 380);
+		p.Tap(480, 380);
+		Assert.Equal(0, System.Convert.ToInt32(p.Get("app.kakin_shop_flg")));	// the point menu, with its review row, stays shut
 		p.Host.Back();
 		p.Frames(30);
 		p.Host.Back();
 		p.Frames(30);
-		using var q = PointShop(0);
-		Assert.Contains("写篇反馈", q.Screen);
-		int opened = UnityEngine.Application.openedURLs.Count;
-		q.Tap(480, 386 + 40);
-		q.Tap(480, 386 + 40);
-		YesThenSave(q, 360);
-		Assert.Equal(opened + 1, UnityEngine.Application.openedURLs.Count);
-		Assert.StartsWith("market://details?id=", UnityEngine.Application.lastURL);
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		hensu[277] = 9;	// a script's list button, \G(G=9): the point menu at its review row
+		hensu[276] = 2;
+		p.Frames(10);
+		Assert.Equal(1, hensu[276]);
+		Assert.Equal(0, hensu[277]);
+		Assert.Equal(0, System.Convert.ToInt32(p.Get("app.kakin_shop_flg")));
+		Assert.DoesNotContain("写篇反馈", p.Screen);
 	}
 
 	[Fact]

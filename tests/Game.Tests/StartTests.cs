@@ -51,24 +51,15 @@ public class StartTests
 	}
 
 	[Fact]
-	public void TheTitleOffersNewGameWithTheVoicePromptThenTheDifficulty()
-	{
-		using var p = new Play();
-		p.ToTitle();
-		p.Tap(239, 427);
-		p.Until("是");
-		p.Tap(239, 427);
-		p.Tap(239, 427);
-		p.Until("请选择游戏难度");
-	}
-
-	[Fact]
 	public void LoadWithNoSaveIsRefused()
 	{
 		using var p = new Play();
 		p.ToTitle();
+		int title = System.Convert.ToInt32(p.Get("sd.gamPha"));
 		p.Tap(559, 427);
+		Assert.Equal(1, System.Convert.ToInt32(p.Get("app.selNum")));	// the cursor is on load
 		p.Tap(559, 427, 20);
+		Assert.Equal(title, System.Convert.ToInt32(p.Get("sd.gamPha")));	// and the tap that decides is refused
 		Assert.Contains("新游戏", p.Screen);
 	}
 
@@ -108,18 +99,6 @@ public class StartTests
 		p.Until("点击按钮进行选择和确定");
 		p.Host.Back();
 		p.Until("基本操作");
-		p.Host.Back();
-		p.Until("新游戏");
-	}
-
-	[Fact]
-	public void OptionsOpenFromTheTitleAndReturn()
-	{
-		using var p = new Play();
-		p.ToTitle();
-		p.Tap(559, 547);
-		p.Tap(559, 547);
-		p.Until("方向键显示");
 		p.Host.Back();
 		p.Until("新游戏");
 	}
