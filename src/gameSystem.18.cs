@@ -1,16 +1,18 @@
 public partial class gameSystem
 {
+    // A row with no skill (the elements' rows 2 to 65): level needed -1, so magic_master_chk never teaches it.
+    static readonly short[] skl_none = { 0, 0, 0, 0, 0, 0, -1, 0, 0, 0, 0, 0, 0, 0 };
     // By skill id: [0] SP cost, [2] type (9 field heal), [3] target (0 one ally), [6] level needed, [7] percent, [8] effect (59 heal % of max HP), [11] cap (-1 none), [12] hit %.
     short[][] skill_data_tbl = {
         new short[] { 3, 0, 9, 0, 0, 0, 1, 30, 59, 0, 0, -1, 100, 0 },
         new short[] { 4, 0, 2, 0, 0, 0, 1, 200, 0, 0, 0, -1, 100, 0 },
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
-        new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
+        skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none,
+        skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none,
+        skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none,
+        skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none,
+        skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none,
+        skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none, skl_none,
+        skl_none, skl_none, skl_none, skl_none, skl_none, new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],

@@ -1862,7 +1862,7 @@ public partial class gameSystem {
 		public int[] itemDspTch = new int[8];   // 8?
 		public short[][] jinkei_mov_add = new short[4][];   // 4 x 2
 		public short[][] jinkei_pos_buf = new short[4][];   // 4 x 2
-		public int[,] job_brain_tbl = new int[4, 14];   // 4? x 14
+		public int[,] job_brain_tbl = new int[8, 14];   // by character id (8) x 14
 		public short[] kabau_chr_idx = new short[4];   // 4
 		public int[] kabau_dam_draw_wait = new int[4];   // 4
 		public int[] kabau_target_idx = new int[4];   // 4

@@ -256,6 +256,11 @@ public partial class gameSystem
                 draw_ptn(app, 146, 382, 612);
             }
         }
+        // In auto battle a tap anywhere turns it off (btl_main).
+        if (app.btl_auto_flg)
+        {
+            sys_key_req(0, -screen_ofx, 0, screen_width, 640, 1, 2);
+        }
         // The cheer text also shows in phases 6 and 7. It needs the same player checks, plus a
         // formation, because btl_jinkei_type -1 is not a usable table index.
         if (app.btl_pha == 2 || app.btl_pha == 7 || app.btl_pha == 6)
@@ -346,6 +351,12 @@ public partial class gameSystem
         {
             app.btl_com_roll_time--;
         }
+        if (app.btl_auto_flg && trg != 0)
+        {
+            // A tap or a key ends auto battle; the action under way keeps its auto timing (btl_auto_flg_chg_chk_flg).
+            app.btl_auto_flg = false;
+            app.btl_auto_flg_chg_chk_flg = true;
+        }
         switch (app.btl_pha)
         {
         case 0:
@@ -390,6 +401,10 @@ public partial class gameSystem
                     {
                         btl_eve_start(app);
                     }
+                }
+                else if (app.btl_auto_flg && app.scr_btl_sakusen_lock == 0)
+                {
+                    btl_brain_act_set(app, act);
                 }
                 else
                 {
@@ -475,10 +490,9 @@ public partial class gameSystem
                 }
                 else
                 {
-                    // The menu's list, in battle every skill the member may use in a fight (mode 1); groups the
-                    // member lacks hold no uses, as with the 7 of the tactics menu.
+                    // The menu's list, in battle every skill of the member's own groups it may use in a fight (mode 1).
                     menu_skill_init(app);
-                    use_skill_list_set(app, 7, app.scr_hensu[269 + act], 1);
+                    use_skill_list_set(app, chr_zoku_bit_get(app, app.scr_hensu[269 + act]), app.scr_hensu[269 + act], 1);
                 }
             }
             else if (app.selBtl == 4)
@@ -487,6 +501,12 @@ public partial class gameSystem
                 app.btl_chr_flg[act] |= 1;
                 btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[269 + act]), japan ? "は身を守っている" : " 防御中", KEY_DIR_8);
                 app.btl_pha = 5;
+            }
+            else if (app.selBtl == 5 && app.scr_btl_sakusen_lock == 0)
+            {
+                // Auto battle: from this turn on each member's tactics choose its turns.
+                app.btl_auto_flg = true;
+                btl_brain_act_set(app, act);
             }
             break;
         case 3:

@@ -14,7 +14,7 @@ public class BattleTests
 		for (int i = 0; i < 600 && I(p, "sd.gamPha") == 34 && !(I(p, "app.btl_pha") == 2 && ((short[])p.Get("sd.btl_act_que_tbl"))[0] == 0); i++) p.Frames(1);
 	}
 
-	// Taps command c of the ring (0 attack, 1 skill, 3 item, 4 defend), turning the ring to its page first.
+	// Taps command c of the ring (0 attack, 1 skill, 3 item, 4 defend, 5 auto battle), turning the ring to its page first.
 	internal static void Command(Play p, int c)
 	{
 		if (I(p, "app.btl_com_roll") != c / 3) { p.Tap(165, 535); p.Frames(6); }
@@ -57,13 +57,29 @@ public class BattleTests
 		p.Until("重新开始战斗");
 	}
 
-	// A new game, walking the field until a random encounter reaches the hero's first command.
-	static Play Encounter()
+	// A new game (with tactics t for every member, from the field menu's 战斗策略), walking the field until a random
+	// encounter reaches the hero's first command.
+	static Play Encounter(int t = -1)
 	{
 		var p = new Play();
 		p.ToTitle();
 		p.NewGame();
 		p.Frames(20);
+		if (t >= 0)
+		{
+			p.Host.Menu();
+			p.Frames(20);
+			p.Tap(438, 138);
+			p.Tap(438, 138);
+			p.Tap(164, 136);
+			p.Tap(164, 136);
+			p.Tap(649, 179 + t * 100);
+			p.Tap(649, 179 + t * 100);
+			p.Host.Back();
+			p.Frames(20);
+			p.Host.Back();
+			p.Frames(20);
+		}
 		for (int i = 0; i < 400 && I(p, "sd.gamPha") == 13; i++) { p.Host.Key(i % 40 < 20 ? "DownArrow" : "UpArrow"); p.Frames(2); }
 		p.UntilPhase(34);
 		UntilCommand(p);
@@ -207,5 +223,38 @@ public class BattleTests
 		p.Host.Key("K");
 		p.UntilPhase(34);
 		Assert.Equal(34, I(p, "sd.gamPha"));
+	}
+
+	// Gives every enemy hp, so the fight lasts some turns.
+	static void Tough(Play p, int hp)
+	{
+		foreach (string a in new[] { "app.btl_chr_hp", "app.btl_chr_hp_write", "app.btl_chr_hp_max" })
+			for (int e = 1; e < I(p, "app.btl_chr_max"); e++) ((int[])p.Get(a))[e] = hp;
+	}
+
+	[Fact]
+	public void AutoBattleFightsByTheMembersTacticsUntilATapTurnsItOff()
+	{
+		// 只管打就好, the new party's tactics: attacks only, to the result without a command.
+		using (var p = Encounter())
+		{
+			Tough(p, 60);
+			Command(p, 5);
+			bool skill = false;
+			for (int i = 0; i < 1500 && I(p, "app.btl_pha") != 19; i++) { p.Frames(1); skill |= p.Screen.Contains("火焰"); }
+			Assert.Equal(19, I(p, "app.btl_pha"));
+			Assert.False(skill);
+		}
+		// 全力迎战 set in the menu: the hero's fire skill; a tap hands the next turn back to the ring.
+		using (var p = Encounter(0))
+		{
+			Tough(p, 200);
+			Command(p, 5);
+			p.Until("火焰", 1500);
+			p.Tap(480, 300);
+			UntilCommand(p);
+			Assert.False((bool)p.Get("app.btl_auto_flg"));
+			Assert.Equal(2, I(p, "app.btl_pha"));
+		}
 	}
 }

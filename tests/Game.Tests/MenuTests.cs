@@ -83,21 +83,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ChangingTacticsIsKept()
-	{
-		using var p = InMenu();
-		short[] hensu = (short[])p.Get("app.scr_hensu");
-		int before = hensu[1013];
-		p.Tap(438, 138);
-		p.Tap(438, 138);
-		p.Tap(164, 136);
-		p.Tap(164, 136);
-		p.Tap(649, 279);
-		p.Tap(649, 279);
-		Assert.NotEqual(before, hensu[1013]);
-	}
-
-	[Fact]
 	public void TheHealSkillRestoresThirtyPercentOfHp()
 	{
 		using var p = InMenu();
