@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	// Per kill quest: the quest number, its flag (1 = taken), the kills asked, the flag that counts them, the monster number.
-	int[,] sub_quest_mon_cnt = { { 84, 484, 3, 1999, 0 } };
+	int[,] sub_quest_mon_cnt = { { 84, 484, 3, 1999, 30 } };
 
 	private void btl_death_set(GameLib app,int idx,int mode){
 		int gold=0,exp=0,mons_skill_point=0, i;

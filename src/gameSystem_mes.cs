@@ -758,6 +758,7 @@ public partial class gameSystem : MonoBehaviour
 		app.scr_msg_wait = 0;
 		app.old_scr_msg_wait = 0;
 		msg_jmp_chk( app );		// a %j/%J/%R jump set on the closed page goes on at its target
+		mes_worp_chk( app );	// a %t warp set on the closed page moves the party
 	}
 
 	void scr_msg_clr( GameLib app ){

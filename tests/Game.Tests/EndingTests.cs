@@ -61,7 +61,7 @@ public class EndingTests
 		p.UntilPhase(13);
 		Assert.Equal(13, System.Convert.ToInt32(p.Get("sd.gamPha")));
 		Assert.Equal(1, ((short[])p.Get("app.scr_hensu"))[90]);
-		Assert.Equal(1, ((sbyte[])p.Get("app.scr_flg"))[450]);
+		Assert.Equal(1, ((sbyte[])p.Get("app.scr_flg"))[150]);
 	}
 
 	[Fact]
