@@ -100,8 +100,9 @@ public partial class gameSystem
     // Monsters by number (image, size kind, scale %); numbers under 30 are bosses with their HP in hundreds, none here.
     short[][] monster_dat_tbl2 = { null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
         new short[] { 0, 0, 100 }, new short[] { 1, 0, 100 }, new short[] { 2, 0, 100 }, new short[] { 3, 0, 130 } };
-    // Monster sets: four picks, least and most, a limited one and its cap.
-    short[][] monster_group_tbl = { new short[] { 30, 31, 30, 31, 1, 2, -1, -1 }, new short[] { 31, 32, 30, 32, 2, 3, -1, -1 }, new short[] { 33, 33, 33, 33, 1, 1, -1, -1 } };
+    // Monster sets: four picks, least and most, a limited one and its cap. 3..5 the arena's slimes, bats and wolves.
+    short[][] monster_group_tbl = { new short[] { 30, 31, 30, 31, 1, 2, -1, -1 }, new short[] { 31, 32, 30, 32, 2, 3, -1, -1 }, new short[] { 33, 33, 33, 33, 1, 1, -1, -1 },
+        new short[] { 30, 30, 30, 30, 2, 2, -1, -1 }, new short[] { 31, 31, 31, 31, 2, 2, -1, -1 }, new short[] { 32, 32, 32, 32, 2, 2, -1, -1 } };
     string[] monster_name_tbl = { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "スライム", "コウモリ", "オオカミ", "ゴーレム" };
     short[][] monster_skill_tbl;
     private bool key_code_event_now_chk(int code)

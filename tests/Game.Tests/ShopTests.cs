@@ -66,17 +66,23 @@ public class ShopTests
 		p.Until("謝謝");
 	}
 
-	[Fact]
-	public void TheArenaRefusesTheFeeWithoutGoldThenTakesItAndAWonFightGivesThePrize()
+	// The arena master's cups, the bronze cup picked and its normal level shown.
+	static void BronzeCup(Play p)
 	{
-		using var p = TownTests.InTown();
-		short[] hensu = (short[])p.Get("app.scr_hensu");
 		Talk(p, 19, 8, 5, "闘技場");
 		p.Tap(480, 550);
 		p.Until("确定要挑战该试炼吗");
 		p.Tap(900, 600);
 		p.Tap(150, 200);
 		p.Until("费用：   50 金币");
+	}
+
+	[Fact]
+	public void TheArenaRefusesTheFeeWithoutGoldThenTakesItAndRunsTheCupsRoundsInOrderBeforeThePrize()
+	{
+		using var p = TownTests.InTown();
+		short[] hensu = (short[])p.Get("app.scr_hensu");
+		BronzeCup(p);
 		hensu[308] = 10;
 		p.Tap(100, 470);
 		Assert.Equal(2, System.Convert.ToInt32(p.Get("app.selGrp")));	// the question: take up this cup and level?
@@ -92,13 +98,26 @@ public class ShopTests
 		Assert.Equal(0, hensu[18]);
 		Assert.Equal(0, hensu[19]);
 		Assert.Equal(1, ((sbyte[])p.Get("app.scr_flg"))[137]);
-		int herbs = ((sbyte[])p.Get("app.scr_flg"))[590];
-		for (int i = 0; i < 5 && System.Convert.ToInt32(p.Get("sd.gamPha")) == 13; i++) p.Tap(480, 550, 30);
-		p.UntilPhase(34);
-		BattleTests.Win(p);
-		p.Until("獎品");
+		int herbs = Herbs(p);
+		string[] rounds = { "第一回合　史莱姆队", "第二回合　蝙蝠群", "第三回合　狼群", "最終回合　魔物联军" };
+		short[] groups = { 3, 4, 5, 1 };
+		for (int r = 0; r < 4; r++)
+		{
+			for (int i = 0; i < 5 && !p.Screen.Contains(rounds[r]); i++) p.Tap(480, 550, 30);
+			Assert.Contains(rounds[r], p.Screen);
+			Assert.Equal(herbs, Herbs(p));
+			for (int i = 0; i < 5 && System.Convert.ToInt32(p.Get("sd.gamPha")) == 13; i++) p.Tap(480, 550, 30);
+			p.UntilPhase(34);
+			Assert.Equal(groups[r], hensu[317]);
+			BattleTests.Win(p);
+			p.UntilPhase(13);
+		}
+		p.Until("優勝");
+		p.Frames(30);
 		p.Tap(480, 550, 30);
-		Assert.Equal(herbs + 1, ((sbyte[])p.Get("app.scr_flg"))[590]);	// the prize
+		p.Until("獎品");
+		Assert.Equal(herbs + 1, Herbs(p));	// the prize
+		Assert.Equal(0, hensu[261]);
 	}
 
 	// From the field: the system menu's point-shop link, which the failed crack check hides; the test passes the check in its own call.
