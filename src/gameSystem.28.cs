@@ -536,6 +536,37 @@ public partial class gameSystem
         }
     }
 
+    // An enemy's target: the battle event's (TGT) while it stands, else by the way its roll chose at the start
+    // (btl_mst_tag_thk): 1 the living member with the least HP, 0 one at random.
+    private int btl_emy_tag_get(GameLib app, int emy)
+    {
+        int i, tag = -1;
+        if (app.btl_eve_target >= 0 && app.btl_eve_target < shared_data.btl_ply_max && app.btl_chr_hp[app.btl_eve_target] > 0)
+        {
+            return app.btl_eve_target;
+        }
+        if (app.btl_mst_tag_thk[emy] == 1)
+        {
+            for (i = 0; i < shared_data.btl_ply_max; i++)
+            {
+                if (app.btl_chr_hp[i] > 0 && (tag < 0 || app.btl_chr_hp[i] < app.btl_chr_hp[tag]))
+                {
+                    tag = i;
+                }
+            }
+            return tag;
+        }
+        tag = srnd(app) % living_chr_get(app, 0);
+        for (i = 0; i < shared_data.btl_ply_max; i++)
+        {
+            if (app.btl_chr_hp[i] > 0 && tag-- == 0)
+            {
+                break;
+            }
+        }
+        return i;
+    }
+
     /// <summary>
     /// Returns idx unchanged while it is alive. Otherwise it picks a living member of the same
     /// side.

@@ -103,7 +103,8 @@ public partial class gameSystem
     // Monster sets: four picks, least and most, a limited one and its cap.
     short[][] monster_group_tbl = { new short[] { 30, 31, 30, 31, 1, 2, -1, -1 }, new short[] { 31, 32, 30, 32, 2, 3, -1, -1 }, new short[] { 33, 33, 33, 33, 1, 1, -1, -1 } };
     string[] monster_name_tbl = { "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "スライム", "コウモリ", "オオカミ", "ゴーレム" };
-    short[][] monster_skill_tbl;
+    // Monster skill sets (monster column 16, from 1): five slots, one picked a turn; a 0 is the plain attack.
+    short[][] monster_skill_tbl = { new short[] { 172, 0, 0, 0, 0 }, new short[] { 173, 0, 0, 0, 0 } };
     private bool key_code_event_now_chk(int code)
     {
         bool flg = false;

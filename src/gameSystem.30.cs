@@ -475,6 +475,8 @@ public partial class gameSystem {
             }
         }
     }
+    // btl_statu_reset's pairs of a status bit and its turn counter: poison, paralysis, stone, confusion.
+    int[,] btl_stat_turn_tbl = { { 512, 1 }, { 1024, 2 }, { 2048, 4 }, { 8192, 5 } };
     /// <summary>
     /// Clears the given status bits, then resets the counters and stat modifiers tied to each bit.
     /// From damage it is called with 10240 (8192|2048), which resets counters 4 and 5.

@@ -213,6 +213,10 @@ public partial class gameSystem {
         if(ace_soubi_chk(app, idx, 277) != 0) {
             ret = 1;
         }
+        // A battle event's ND: this one doesn't fall.
+        if((app.btl_chr_no_death & 1 << idx) != 0) {
+            ret = 1;
+        }
         /*敵*/
         if(idx >= shared_data.btl_ply_max) {
             // Enemies follow the players in the index space, so the enemy slot is idx -

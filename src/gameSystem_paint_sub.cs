@@ -4,8 +4,8 @@ public partial class gameSystem
 {
     int back_draw_cnt;
     int[] btl_bgm_bos_tbl = { 2 };	// monster sets fought to the boss music
-    int[][] btl_mon_tag_thk_tbl = { new int[] { 100, 0 } };	// pairs of (chance %, target way)
-    int[][] btl_mon_thk_tbl = { new int[] { 0 } };	// think type -> row of btl_mon_tag_thk_tbl
+    int[][] btl_mon_tag_thk_tbl = { new int[] { 100, 0 }, new int[] { 50, 1, 100, 0 } };	// pairs of (chance %, target way: 0 a member at random, 1 the one with the least HP)
+    int[][] btl_mon_thk_tbl = { new int[] { 0 }, new int[] { 1 } };	// think type -> row of btl_mon_tag_thk_tbl
     int[] btl_ptn_start = { 0, 0, 0, 0, 0, 0, 0, 0 };
     int coroutine_make_flg;
     int coroutine_make_flg_req;
@@ -3596,6 +3596,8 @@ public partial class gameSystem
                 }
                 app.scr_hensu[276] = 1;
                 app.scr_msg_disp_up_flg = 0;
+                // The event's message is turned by touch as the field's: its window switch (key 10) is laid out.
+                shared_data.key_spr_not_draw = 0;
                 shared_data.gamPha = KEY_DIR_MAX;
                 goto case 56;
 
@@ -3615,7 +3617,18 @@ public partial class gameSystem
                     app.cptDrw |= 2;
                 }
                 cock_disp(app);
-                if (msg_game_ctrl(app) == 0)
+                if (app.scr_hensu[276] == 2 && app.scr_hensu[277] == 7 && app.scr_msg_cnt_max > 0)
+                {
+                    // \G(G=7) right after its text: the page shows whole and waits to be turned, as a \K page does.
+                    app.scr_msg_put_cnt = app.scr_msg_cnt_max;
+                    shared_data.sys_window_flg |= 1;
+                    if ((app.joyCnt & 0x04C0) != 0)
+                    {
+                        next_msg_set(app, 1);
+                        app.scr_msg_wait = 5;
+                    }
+                }
+                else if (msg_game_ctrl(app) == 0)
                 {
                     done = 1;
                 }
@@ -3630,6 +3643,7 @@ public partial class gameSystem
                         app.btl_dth_chr = -1;
                     }
                     btl_eve_reset(app);
+                    shared_data.key_spr_not_draw = 1;
                     shared_data.gamPha = KEY_DIR_22;
                     app.sftKeyChg = 0;
                     app.sftKeyChg2 = 6;

@@ -369,6 +369,24 @@ public partial class gameSystem
                 btl_eve_start(app);
                 break;
             }
+            // The statuses count their turns (btl_statu_reset's pairs: poison, paralysis, stone, confusion); a paralysed
+            // or stoned fighter loses the turn.
+            for (i = 0; i < 4; i++)
+            {
+                if ((app.btl_chr_stat[act] & btl_stat_turn_tbl[i, 0]) != 0)
+                {
+                    stat_counter_reset(app, act, btl_stat_turn_tbl[i, 1], btl_stat_turn_tbl[i, 0], 0);
+                }
+            }
+            if ((app.btl_chr_stat[act] & 3072) != 0)
+            {
+                if (act < shared_data.btl_ply_max)
+                {
+                    btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[269 + act]), japan ? "は動けない" : " 无法行动", KEY_DIR_8);
+                }
+                app.btl_pha = 5;
+                break;
+            }
             if (act < shared_data.btl_ply_max)
             {
                 if ((app.btl_chr_flg[act] & 4) != 0)
@@ -398,23 +416,31 @@ public partial class gameSystem
                 }
                 break;
             }
-            // An enemy hits a living member at random.
-            tag = srnd(app) % living_chr_get(app, 0);
-            for (i = 0; i < shared_data.btl_ply_max; i++)
+            // An enemy: the target its roll chose (btl_emy_tag_get); the skill in the slot of its five picked at random,
+            // where there is one and the SP for it, else the attack.
+            i = act - shared_data.btl_ply_max;
+            app.btl_emy_atk_tag[i] = btl_emy_tag_get(app, i);
+            app.btl_mst_skl_tbl_no[i] = app.btl_emy_skill[i][0] == -120 ? 0 : srnd(app) % 5;
+            app.skillIdxSta = app.btl_emy_skill[i][app.btl_mst_skl_tbl_no[i]];
+            app.btlaniTime = app.startbtlaniTime = 8;
+            app.btlemyTime = 4;
+            app.btl_pha = 4;
+            if (app.skillIdxSta > 0 && app.btl_chr_sp[act] >= btl_skl_sp_get(app, app.skillIdxSta))
             {
-                if (app.btl_chr_hp[i] > 0 && tag-- == 0)
-                {
-                    break;
-                }
+                app.btl_com_dat = 2;
+                app.btl_effect = 0;
+                btl_target_reset(app);
+                skl_target_set(app, app.btl_emy_atk_tag[i], skill_data_tbl[app.skillIdxSta][3]);
+                app.btl_chr_sp[act] -= (short)btl_skl_sp_get(app, app.skillIdxSta);
+                btl_msg_log_set(app, japan ? skill_name_tbl[app.skillIdxSta] : e_skill_name_tbl[app.skillIdxSta], string.Empty, -1);
+                btl_emy_animation_req(i, 3, 0.2f, 1);
+                break;
             }
             app.btl_com_dat = 1;
             app.skillIdxSta = 0;
             app.btl_effect = KEY_DIR_8;
-            app.btlaniTime = app.startbtlaniTime = 8;
-            app.btlemyTime = 4;
-            app.Attack_Target = (short)nor_atk_tag_set(app, act, i);
+            app.Attack_Target = (short)nor_atk_tag_set(app, act, app.btl_emy_atk_tag[i]);
             nor_atk_act_set(app, act, 0);
-            app.btl_pha = 4;
             break;
         case 2:
             if (shared_data.mnuFlg != 0)
@@ -471,7 +497,10 @@ public partial class gameSystem
                 app.itemIdx = app.itemIdxSta = 0;
                 if (app.selBtl == 3)
                 {
+                    // The battle's own list: the held items (scr_hensu[1117]) whose effect works in a fight (1 to 27).
                     menu_item_init(app);
+                    app.have_item_list_max = 0;
+                    btl_item_list_set(app, 70, 1, 27);
                 }
                 else
                 {
@@ -533,7 +562,15 @@ public partial class gameSystem
                 }
                 break;
             }
-            if (living_chr_get(app, 0) == 0)
+            for (tag = i = 0; i < shared_data.btl_ply_max; i++)
+            {
+                // A battle event's OD: this one's fall loses the fight.
+                if (app.btl_chr_hp[i] <= 0 && (app.btl_chr_one_death & 1 << i) != 0)
+                {
+                    tag = 1;
+                }
+            }
+            if (living_chr_get(app, 0) == 0 || tag != 0)
             {
                 // Lost: the game over question.
                 app.zenmetu_flg = true;

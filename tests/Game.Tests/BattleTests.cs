@@ -204,8 +204,54 @@ public class BattleTests
 		TapFighter(p, 1);
 		p.Until("石像巨人怒了");
 		Assert.Equal(56, I(p, "sd.gamPha"));
-		p.Host.Key("K");
+		p.Tap(480, 300);	// the page turns by touch
 		p.UntilPhase(34);
 		Assert.Equal(34, I(p, "sd.gamPha"));
+	}
+
+	[Fact]
+	public void TheGolemThrowsItsRockAtTheHero()
+	{
+		using var p = Golem();
+		int[] hp = (int[])p.Get("app.btl_chr_hp");
+		for (int i = 0; i < 3000 && (string)p.Get("app.btl_msg_log_tbl") != "投石"; i++)
+		{
+			if (I(p, "app.btl_pha") == 2 && ((short[])p.Get("sd.btl_act_que_tbl"))[0] == 0)
+			{
+				hp[0] = ((int[])p.Get("app.btl_chr_hp_max"))[0] = 999;
+				Command(p, 4);
+			}
+			p.Frames(1);
+		}
+		Assert.Equal(172, I(p, "app.skillIdxSta"));
+		UntilCommand(p);
+		Assert.True(hp[0] < 999);
+	}
+
+	[Fact]
+	public void AParalysedHeroLosesItsTurnsUntilTheStatusWearsOff()
+	{
+		using var p = Golem();
+		UntilCommand(p);
+		int[] hp = (int[])p.Get("app.btl_chr_hp"), stat = (int[])p.Get("app.btl_chr_stat");
+		hp[0] = ((int[])p.Get("app.btl_chr_hp_max"))[0] = 999;
+		stat[0] = 1024;	// paralysed, as an item or a skill leaves it: counter 2, cleared at its second turn
+		((sbyte[][])p.Get("app.btl_stat_chk_start_cnt"))[0][2] = 2;
+		((sbyte[][])p.Get("app.btl_stat_chk_max_cnt"))[0][2] = 2;
+		Command(p, 4);
+		p.Until("艾伦 无法行动");
+		Assert.Equal(1024, stat[0] & 1024);
+		UntilCommand(p);
+		Assert.Equal(0, stat[0] & 1024);
+		Assert.Equal(2, I(p, "app.btl_pha"));
+	}
+
+	[Fact]
+	public void TheItemsOfAFightOfferTheHerbAndNotTheWing()
+	{
+		using var p = Encounter();
+		Command(p, 3);
+		p.Until("药草");
+		Assert.DoesNotContain("传送之翼", p.Screen);
 	}
 }
