@@ -23,7 +23,7 @@ public partial class gameSystem
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14],
         new short[] { 0, 0, 3, 0, 0, 0, 1, 150, 0, 0, 0, -1, 100, 0 },	// 172: a blow at 150% of the attack (the golem's rock)
-        new short[] { 0, 0, 3, 0, 0, 0, 1, 50, 11, -1, 0, 50, 100, 0 },	// 173: a bite at 50%, status 11 (stone) at the chance of column 11
+        new short[] { 0, 0, 3, 0, 0, 0, 1, 50, 11, -1, 0, 30, 100, 0 },	// 173: a bite at 50%, status 11 (stone) at the chance of column 11
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
         new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14], new short[14],
