@@ -17,10 +17,10 @@ public class FieldTests
 		Assert.Contains("map_00", p.Screen);
 	}
 
-	[Fact]
-	public void TappingAPersonTalksAndTheirKpAddGrantsPointsOnce()
+	// A new game, then the traveller right of the start, tapped until his gift's words show.
+	internal static Play TravellersGift()
 	{
-		using var p = new Play();
+		var p = new Play();
 		p.ToTitle();
 		p.NewGame();
 		p.Frames(20);
@@ -28,10 +28,15 @@ public class FieldTests
 		p.Frames(10);
 		p.Host.Key("UpArrow");
 		p.Frames(6);
-		int x = ((short[])p.Get("app.gchr_x"))[1] + 30 - System.Convert.ToInt32(p.Get("app.scr_now_x"));
-		int y = ((short[])p.Get("app.gchr_y"))[1] + 30 - System.Convert.ToInt32(p.Get("app.scr_now_y"));
-		p.Tap(x, y);
+		p.TapCharacter(1);
 		p.Until("送上50点数", 300);
+		return p;
+	}
+
+	[Fact]
+	public void TappingAPersonTalksAndTheirKpAddGrantsPointsOnce()
+	{
+		using var p = TravellersGift();
 		Assert.Equal(50, ((short[])p.Get("app.kakin_hensu"))[0]);
 	}
 

@@ -114,16 +114,7 @@ public class WorldTests
 	[Fact]
 	public void TheStoryLogHoldsThePrologueAndNoBlankEntryAfterTheTravellersGift()
 	{
-		using var p = new Play();
-		p.ToTitle();
-		p.NewGame();
-		p.Frames(20);
-		for (int i = 0; i < 40 && ((short[])p.Get("app.gchr_x"))[0] < 1320; i++) { p.Host.Key("RightArrow"); p.Frames(2); }
-		p.Frames(10);
-		p.Host.Key("UpArrow");
-		p.Frames(6);
-		p.TapCharacter(1);
-		p.Until("送上50点数", 300);
+		using var p = FieldTests.TravellersGift();
 		p.Tap(480, 550, 30);
 		p.Tap(480, 550, 30);
 		Memo(p, 0);
