@@ -969,6 +969,8 @@ while(this.check_dim_key_csr_y >= this.check_key_dim_y)
 this.check_dim_key_csr_y = 0;
 while(this.check_dim_key_csr_x < 0)
 this.check_dim_key_csr_x += 10;
+while(this.check_dim_key_csr_x >= 10)
+this.check_dim_key_csr_x -= 10;
 over_x = over_y = 0;
 // Empty cells (-1) are skipped. Moving right jumps to column 0, otherwise the cursor steps left.
 // over_x and over_y record that the cursor ran off the end.
