@@ -764,7 +764,7 @@ public partial class gameSystem{
 	sb = get_sqrt(sb);
 	// Sine of the angle, scaled to 65535. The long arithmetic keeps the squared terms and this
 	// product from overflowing int.
-	int tsin_int =(int)( ( (long)y2-y1 )*65535/sb );
+	int tsin_int =(int)( System.Math.Abs( (long)y2-y1 )*65535/sb );
 	int k = tsin_int;
 	int i;
 	for(i=0;i<90;i++){
