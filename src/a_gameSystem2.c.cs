@@ -781,7 +781,7 @@ public partial class gameSystem {
                         // Slot 0 is tried 85 percent of the time. Skill column KEY_DIR_0 == 0
                         // always tries it, and == 2 always tries slot 1.
                         if ((((srnd(app) % 100) < 85) || (this.skill_data_tbl[app.skillIdxSta][KEY_DIR_0] == 0)) && (this.skill_data_tbl[app.skillIdxSta][KEY_DIR_0] != 2)) {
-                            if ((app.steal_end_chk[idx - this.shared_data.btl_ply_max][0] == false) && (app.monster_dat_tbl[app.Attack_Target - this.shared_data.btl_ply_max][KEY_DIR_1] != -1)) {
+                            if ((app.steal_end_chk[idx - this.shared_data.btl_ply_max][0] == false) && (app.monster_dat_tbl[idx - this.shared_data.btl_ply_max][KEY_DIR_1] != -1)) {
                                 app.steal_item_no[app.steal_msg_idx] = app.monster_dat_tbl[idx - this.shared_data.btl_ply_max][KEY_DIR_1];
                                 app.steal_end_chk[idx - this.shared_data.btl_ply_max][0] = true;
                             }
