@@ -1032,7 +1032,7 @@ public partial class gameSystem
         if (app.scr_flg[gameSystem.KEY_DIR_1] != 0)
         {
             if (x + si_x > app.scr_x - ofs - 60 &&
-                x < app.view_x + ofs + app.scr_put_dot_size_x + 60 &&
+                x < app.scr_x + ofs + app.scr_put_dot_size_x + 60 &&
                 y + si_y > app.scr_y - ofs - 60 &&
                 y < app.scr_y + ofs + app.scr_put_dot_size_y + 60)
             {
