@@ -14,6 +14,7 @@ public partial class gameSystem
         if (flg == 1 && num == 0)
         {
             num = app.scr_hensu[302];
+            item_no = num;
             app.scr_hensu[302] = 0;
         }
         // Numbers from 302 up are counted in the block from flag 530, the rest from 590; item 305
