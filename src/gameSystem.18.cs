@@ -2014,7 +2014,10 @@ public partial class gameSystem
                                         }
                                         app.btl_chr_sp_write[idx] -= val;//write
                                         app.btl_chr_sp[idx] = app.btl_chr_sp_write[idx];
-                                        app.scr_hensu[410 + app.scr_hensu[269 + idx]] = (short)app.btl_chr_sp[idx];	// 表示用SP設定
+                                        if (idx < shared_data.btl_ply_max)
+                                        {
+                                            app.scr_hensu[410 + app.scr_hensu[269 + idx]] = (short)app.btl_chr_sp[idx];	// 表示用SP設定
+                                        }
                                         dam_draw_req(app, shared_data.btl_act_que_tbl[0], val, 1, 14, end_tikan_set + z);
                                         hit_flag = 2;
                                     }
