@@ -318,7 +318,7 @@ public partial class gameSystem {
 							// only while icade_btn_on_cnt is positive. Action 1 also sets the
 							// trigger bits, while action 3 sets only the held bits. icade_joy_mem
 							// records the bit either way.
-							cn = (1 << (int)(sys_button_key[i , 11]));
+							cn = (1L << (int)(sys_button_key[i , 11]));
 							if(icade_btn_on_cnt > 0){
 								shared_data.joy |= cn;
 								shared_data.joyAdd |= cn;
@@ -533,7 +533,7 @@ public partial class gameSystem {
 			if(idx != -1){
 				int key_data = (int)sys_button_key[idx , 11];
 				if(key_data != 0){
-					ret = (1 << key_data);
+					ret = (1L << key_data);
 				}
 			}
 		}
