@@ -395,6 +395,8 @@ public partial class gameSystem
 				else if ((app.btl_chr_flg[num] & KEY_DIR_20) != 0)
 				{
 					num14 = (int)app.btldeathTime;
+					num5 = (int)app.btl_chr_ptn[num];
+					num4 = num3;
 					// While double_atk_death_time is non-negative it stands in for btldeathTime
 					// during the death draw. The saved value is put back when the counter is still
 					// non-negative after its decrement.
@@ -1037,7 +1039,10 @@ public partial class gameSystem
 				}
 			}
 			this.i3d_flush(app);
-			app.dam_ani_time = (sbyte)((int)app.dam_ani_time - 1);
+			if ((int)app.dam_ani_time != 0)
+			{
+				app.dam_ani_time = (sbyte)((int)app.dam_ani_time - 1);
+			}
 			if (app.btl_auto_flg)
 			{
 				app.dam_ani_time = 0;
