@@ -671,10 +671,10 @@ public partial class gameSystem
     int i2;
     int cnt;
 
-    short[] all_item = new short[218];
+    short[] all_item = new short[450];
 
     for(i2 = 0, i = 0; i < app.scr_hensu[1117]; i++){
-        if(app.scr_hensu[1118 + i] < 70)
+        if(app.scr_hensu[1118 + i] < 302)
             cnt = app.scr_flg[590 + app.scr_hensu[1118 + i]];
         else
             cnt = app.scr_flg[530 + (app.scr_hensu[1118 + i] - 302)];
