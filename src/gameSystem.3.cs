@@ -857,13 +857,13 @@ public partial class gameSystem
         if (move_y < 1){move_y = 1;}
         int red,gre,blu,y;
         y = 0;
-        for (;y1 < ii - move_y; y1 += move_y)
+        for (;y1 < ii; y1 += move_y)
         {
             red = rr + (((r2 - rr) * y) / (sy - 1));
             gre = gg + (((g2 - gg) * y) / (sy - 1));
             blu = bb + (((b2 - bb) * y) / (sy - 1));
             __setColor(app, ((red) << 16) + ((gre) << 8) + (blu));
-            _fillRect(x1, y1, sx, move_y);
+            _fillRect(x1, y1, sx, Math.Min(move_y, ii - y1));
             y += move_y;
         }
     }
