@@ -1166,7 +1166,7 @@ public partial class gameSystem
             for (i = 0; i < iwk1; i++)
             {
                 nameSub = name.Substring(i, 1);
-                if (nameSub == " & ")
+                if (nameSub == "&")
                 {
                     i++;
                     if (name[i] == 'P')
