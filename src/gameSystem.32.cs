@@ -327,7 +327,7 @@ public partial class gameSystem
         }
         for (i = start; i < end; i++)
         {
-            if ((int)app.btl_chr_hp[i] > 0 && (app.btl_chr_stat[i] & stat_mask) == 0 && i >= (int)shared_data.btl_ply_max)
+            if ((int)app.btl_chr_hp[i] > 0 && (app.btl_chr_stat[i] & stat_mask) == 0 && i < (int)shared_data.btl_ply_max)
             {
                 cnt++;
             }
