@@ -775,6 +775,9 @@ public partial class gameSystem
 			}
 			shared_data.btl_act_que_tbl[i] = shared_data.btl_act_que_tbl[i-1];
 		}
+		if ( i == 0 ) {
+			shared_data.btl_act_que_tbl[0] = (Int16)idx;
+		}
 	}
 	int heel_hp_damage_get( GameLib app, int use_chr_mnd, int skl_no ) {
 		int	hp = skill_data_tbl[skl_no][7] * use_chr_mnd/100;
