@@ -289,7 +289,7 @@ public partial class gameSystem {
 	/// </summary>
 	private void map_item_max_add(GameLib app, int tbox_pla_no, int tbox_idx) {
 		for (int i = 0; i < 4; i++) {
-			if (app.map_item_max_keep_tbl[i][0] == 0 || app.map_item_max_keep_tbl[i][0] == tbox_pla_no || tbox_pla_no == -1) {
+			if (app.map_item_max_keep_tbl[i][0] == 0 || app.map_item_max_keep_tbl[i][0] == tbox_pla_no || tbox_pla_no == -1 && app.map_item_max_keep_tbl[i][0] == app.scr_hensu[260]) {
 				if (tbox_pla_no == -1) {
 					tbox_pla_no = app.scr_hensu[260];
 				}
