@@ -146,7 +146,6 @@ public partial class gameSystem {
 					log_flg=0;
 				}
 
-				act_cnt=0;
 				
 				// メイクフラグが設定されていたらフラグにアドレスを入れる
 				if(makFlg==1 || (log_flg==0 && f_no!=0xFE)){
@@ -210,6 +209,8 @@ public partial class gameSystem {
 					continue;
 				}
 				
+				act_cnt=0;
+
 				// リセットだったら最終位置とバックアップをする
 				if(makFlg==2){
 					// Saves the next record's head so the following reset resumes after this
@@ -538,6 +539,7 @@ public partial class gameSystem {
 
 				i=1;
 				j=0;
+				str.Length=0;
 
 				do{
 					dat=get_scr_code(app, start+i, 0);
