@@ -214,9 +214,10 @@ public partial class gameSystem
 									// The three-digit value is divided by 10 and capped at 18, so
 									// "120" gives 12. The timed choice fires once kaiwa_time
 									// reaches 270.
-									app.kaiwa_time_add = (sbyte)(int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx+1, 3)));
-									app.kaiwa_time_add /= 10;
-									if(app.kaiwa_time_add > 18) app.kaiwa_time_add = 18;
+									f = int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx+1, 3));
+									f /= 10;
+									if(f > 18) f = 18;
+									app.kaiwa_time_add = (sbyte)f;
 									
 									app.scr_msg_idx += 4;
 								}
@@ -382,7 +383,7 @@ public partial class gameSystem
 						}
 					}
 				}
-				}while((app.scr_msg_idx != -1) && ((mode == 1) || ((app.scr_msg_spd == 0) && (app.scr_msg_wait == 0) && (app.scr_msg_wait_cnt == 0))));
+				}while((app.scr_msg_idx != -1) && (app.scr_msg_wait == 0) && ((mode == 1) || ((app.scr_msg_spd == 0) && (app.scr_msg_wait_cnt == 0))));
 				ret_ = 0;
 				// Wait 6 flushes the page and starts the next message within this same call.
 				if(app.scr_msg_wait == 6) {
