@@ -220,8 +220,8 @@ public partial class gameSystem {
 		// Note: we want the ability to rotate, so we must create this array prior to rotating
 		int[] points = new int[] { x + 0, y + 0, 		// left-top
 								   x + w, y + 0, 		// right-top
-								   x + w, y - h,		// right-bottom
-								   x + 0, y - h};		// left-bottom
+								   x + w, y + h,		// right-bottom
+								   x + 0, y + h};		// left-bottom
 		
 		if (ang != 0) {
 			// The angle is negated and then wrapped into 0..359 before rotating. For example, 30
@@ -237,27 +237,27 @@ public partial class gameSystem {
 			// for each x,y we will rotate as a unit
 			app.e_pos[0] = points[0];
 			app.e_pos[1] = points[1];
-			// The pivot is the rectangle's centre, (x + w/2, y - h/2). This matches the corner
-			// list, where the bottom edge sits at y - h.
-			this.spr_rotate2(ang, x + (w >> 1), y - (h >> 1), app.e_pos);
+			// The pivot is the rectangle's centre, (x + w/2, y + h/2). This matches the corner
+			// list, where the bottom edge sits at y + h.
+			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), app.e_pos);
 			points[0] = app.e_pos[0];
 			points[1] = app.e_pos[1];
 			
 			app.e_pos[0] = points[2];
 			app.e_pos[1] = points[3];
-			this.spr_rotate2(ang, x + (w >> 1), y - (h >> 1), app.e_pos);
+			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), app.e_pos);
 			points[2] = app.e_pos[0];
 			points[3] = app.e_pos[1];
 			
 			app.e_pos[0] = points[4];
 			app.e_pos[1] = points[5];
-			this.spr_rotate2(ang, x + (w >> 1), y - (h >> 1), app.e_pos);
+			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), app.e_pos);
 			points[4] = app.e_pos[0];
 			points[5] = app.e_pos[1];
 			
 			app.e_pos[0] = points[6];
 			app.e_pos[1] = points[7];
-			this.spr_rotate2(ang, x + (w >> 1), y - (h >> 1), app.e_pos);
+			this.spr_rotate2(ang, x + (w >> 1), y + (h >> 1), app.e_pos);
 			points[6] = app.e_pos[0];
 			points[7] = app.e_pos[1];
 		}
