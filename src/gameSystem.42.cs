@@ -101,7 +101,11 @@ public partial class gameSystem
                 if (app.selMnu != a)
                 {
                     app.selMnu = a;
-                    sel_ctrl_init(app, 1, app.selMnu, 3);
+                    for (a = 1; a < 3; ++a)
+                    {
+                        if (app.scr_flg[KEY_ALL_WORK_IDX + (app.selEqu * 3 + a - 1)] == 0) break;
+                    }
+                    sel_ctrl_init(app, 1, app.selMnu, a);
                     snd_req_sub(app, KEY_DIR_3, 1);
                 }
                 else i = 1;

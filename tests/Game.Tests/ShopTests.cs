@@ -121,6 +121,19 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AfterATouchOnADifficultyTheKeysStopBeforeALockedOne()
+	{
+		using var p = TownTests.InTown();
+		((sbyte[])p.Get("app.scr_flg"))[120] = 1;	// the bronze cup's second difficulty open, its third still locked
+		BronzeCup(p);
+		p.Tap(400, 470);
+		Assert.Equal(1, System.Convert.ToInt32(p.Get("app.selMnu")));
+		p.Host.Key("DownArrow");
+		p.Frames(10);
+		Assert.Equal(0, System.Convert.ToInt32(p.Get("app.selMnu")));	// past the last open one the cursor wraps to the first
+	}
+
+	[Fact]
 	public void TheFailedCrackCheckKeepsThePointShopLinkTheReviewRowAndTheListButtonClosed()
 	{
 		using var p = new Play();
