@@ -40,6 +40,7 @@ public partial class gameSystem{
 				speed = 0;
 			}
 			code = app.gchr_old_move[num];
+			local_code = code;
 		}
 		app.gchr_spd[num] = (short)( speed );
 		app.gchr_move_muki[num] = (sbyte)( code&KEY_DIR_3 );
