@@ -158,7 +158,7 @@ public partial class gameSystem {
                 if (footY < app.ply_act_mov_pos[posIdx + 1] - 8 || footY > app.ply_act_mov_pos[posIdx + 1] + 8) {
                     app.gchr_y[num] = app.gchr_object_y[num] += (short)(app.gchr_spd_y[num] / KEY_DIR_20);
                     if (app.gchr_spd_y[num] / KEY_DIR_20 == 0) {
-                        app.gchr_y[num] = (short)(app.ply_act_mov_pos[posIdx + 1] - app.gchr_atr_size_y[num] / 2);
+                        app.gchr_y[num] = (short)(app.ply_act_mov_pos[posIdx + 1] - (app.gchr_atr_size_y[num] - 1));
                     }
                     if (num < 2) {
                         app.ply_fmov_y[num] = app.gchr_y[num] * 65536;
