@@ -460,7 +460,7 @@ public partial class gameSystem
                 // worp_ret is reset before the search so that a value set by the search marks a
                 // warp character. hitTbl[idx][3] then becomes 2.
                 app.worp_ret = -1;
-                if (mode == 0 || (app.map_data[mapX][mapY] & 4095 & 8192) != 0)
+                if (mode == 0 || (app.map_data[mapX][mapY] & 8192) != 0)
                 {
                     hit = gctrl_chr_idx_search(app, num, (short)chkX, (short)chkY, 128 | mode);
                     if (hit != -1)
