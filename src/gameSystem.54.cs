@@ -876,11 +876,11 @@ public partial class gameSystem{
     /// </summary>
     private int bos_correc_pos(GameLib app, int num, int cod, int pos){
         int ret = 0;
-        if (cod == 0 && (app.gchr_move_muki[num] & 1) == 1){
+        if (cod == 0 && (app.gchr_move_muki[num] & 1) == 0){
             if (pos - app.gchr_x[num] > 0){
                 ret = pos - 60;
             }
-        }else if (cod == 1 && (app.gchr_move_muki[num] & 1) == 0){
+        }else if (cod == 1 && (app.gchr_move_muki[num] & 1) == 1){
             if (pos - app.gchr_y[num] > 0){
                 ret = pos - 60;
             }
