@@ -406,7 +406,7 @@ public partial class gameSystem {
 								app.old_scr_msg_wait = 0;
 								if (app.top_msg_flg != 2 && topMsgState != 2 && app.scr_msg_line < 3)
 								{
-									app.a_msg[app.scr_msg_line].Append(text);
+									app.scr_msg[app.scr_msg_line] += text;
 									app.scr_msg_cnt[app.scr_msg_line] += charCount;
 									app.scr_msg_cnt_max += charCount * 10;
 								}
@@ -414,7 +414,7 @@ public partial class gameSystem {
 						}
 					}
 				}
-				while (app.scr_msg_idx != -1 && (mode == 1 || (app.scr_msg_spd == 0 && app.scr_msg_wait == 0 && app.scr_msg_wait_cnt == 0)));
+				while (app.scr_msg_idx != -1 && ((mode == 1 && app.scr_msg_wait == 0) || (app.scr_msg_spd == 0 && app.scr_msg_wait == 0 && app.scr_msg_wait_cnt == 0)));
 				repeat = 0;
 				if (app.scr_msg_wait == 6)
 				{
@@ -446,16 +446,16 @@ public partial class gameSystem {
 							// or more markers, so 6 markers give 2. Fewer markers give 0.
 							if (app.sel_cnt >= 4)
 							{
-								app.sel_idx = (short)(app.sel_cnt / 2 - 1);
+								app.scr_sel_idx = (short)(app.sel_cnt / 2 - 1);
 							}
 							else
 							{
-								app.sel_idx = 0;
+								app.scr_sel_idx = 0;
 							}
 						}
 						else
 						{
-							app.sel_idx = (short)app.can_idx;
+							app.scr_sel_idx = (short)app.can_idx;
 						}
 						cancelled = true;
 					}
