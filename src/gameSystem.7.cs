@@ -829,7 +829,7 @@ public partial class gameSystem
         }
         else
         {
-            IdrawImageNumCut(app.all_idx[ptn], cx, cy, app.all_ptn[ptnp], app.all_ptn[ptnp + 1], cwh, cht);
+            IdrawImageNumCut(app.all_idx[ptn], cx, cy, app.all_ptn[ptnp] + (cx - x), app.all_ptn[ptnp + 1] + (cy - y), cwh, cht);
         }
     }
 
