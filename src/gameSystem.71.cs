@@ -118,7 +118,7 @@ public partial class gameSystem {
                }
                this.fillRect(x + this.shared_data.sys_2d_ofs_x, y + this.shared_data.sys_2d_ofs_y, w, h);
            } else {
-               this.fillRectPolyAng(x, y, z, w, h, color, 0, ang);
+               this.fillRectRGB(x, y, w, h, (color & 16777215) | unchecked((int) 0xff000000), 0, 1);
                this.shared_data.draw_3d_flg = 1;
            }
        }
