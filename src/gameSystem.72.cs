@@ -1132,6 +1132,7 @@ public partial class gameSystem : MonoBehaviour
             }
             int readsize;
             tex_tbl[ no ].LoadImage(sysFile.fread_buff( name ,out readsize ));
+            cobj_tex_del_flg[ no ] = false;
             ret = no;
 
         }
