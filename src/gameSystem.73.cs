@@ -371,16 +371,16 @@ public partial class gameSystem
 		// Rotated sprites are not clipped.
 		if (clip_enable_flg && roll == 0) {
 			if (x < clip_x) {
-				w -= (clip_x - x);
+				w -= (clip_x - x) / sx;
 				// When mirrored, a left clip trims the far end of the source, so u stays put.
 				if (hanten == 0) {
-					u += (clip_x - x);
+					u += (clip_x - x) / sx;
 				}
 				x = clip_x;
 			}
 			if (y < clip_y) {
-				h -= (clip_y - y);
-				v += (clip_y - y);
+				h -= (clip_y - y) / sy;
+				v += (clip_y - y) / sy;
 				y = clip_y;
 			}
 			if (x + w * sx > clip_x + clip_w) {
