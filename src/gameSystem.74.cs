@@ -685,7 +685,7 @@ public partial class gameSystem
                                     {
                                         if (old_mv_x[key_newidx[j]] != -1)
                                         {
-                                            onTouchEventSub(key_newidx[j], old_mv_x[j], old_mv_y[j], 1);
+                                            onTouchEventSub(key_newidx[j], old_mv_x[key_newidx[j]], old_mv_y[key_newidx[j]], 1);
                                             // The count drops per up sent and is saved into
                                             // sys_key_old_cnt below, then put back so the move
                                             // pass still sees every touch.
@@ -703,7 +703,7 @@ public partial class gameSystem
                             {
                                 if (old_mv_x[c] != -1)
                                 {
-                                    onTouchEventSub(c, old_mv_x[t_idx2], old_mv_y[t_idx2], 1);
+                                    onTouchEventSub(c, old_mv_x[c], old_mv_y[c], 1);
                                 }
                             }
                         }
