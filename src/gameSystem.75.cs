@@ -673,7 +673,7 @@ public partial class gameSystem {
 
         set_draw_ofs ( 0 , 0 );
 
-        float drtio = Glb.Wk.main_camear.pixelWidth / Glb.Wk.main_camear.pixelHeight;
+        float drtio = (float)Glb.Wk.main_camear.pixelWidth / Glb.Wk.main_camear.pixelHeight;
         if ( 1.5f >= drtio ) {
             //画角が1.5:1ならデフォ
         }
