@@ -871,7 +871,7 @@ public partial class gameSystem
                                             // its parts. On success, data_download_max-- cancels
                                             // the ++ below and i-- runs this pack's check again on
                                             // the next pass.
-                                            if (sub_download_file_make(pathStr, data_download_tbl[data_download_idx]) != 0)
+                                            if (sub_download_file_make(pathStr, data_download_tbl[data_download_max]) != 0)
                                             {
                                                 app.gamMod = KEY_DIR_18;
                                                 data_download_end_flg = 3;
