@@ -72,5 +72,7 @@ public class TownTests
 		p.Host.Back();
 		for (int i = 0; i < 60 && System.Convert.ToInt32(p.Get("sd.gamPha")) != 13; i++) p.Frames(1);
 		Assert.Equal(13, System.Convert.ToInt32(p.Get("sd.gamPha")));
+		p.Frames(5);
+		Assert.DoesNotContain("返回", p.Screen);	// the map's back button went with it
 	}
 }
