@@ -470,9 +470,9 @@ public partial class gameSystem{
                     }
                     if (app.selAsk == 0)
                     {
-                        // On the purchase or review path (not from the shop), scr_hensu 7, 0x114
-                        // and 0x115 are zeroed for the write and restored from keep_msg_game
-                        // afterwards, so game_save runs with them at 0.
+                        // On the purchase or review path (not from the shop), scr_hensu 0x114 and
+                        // 0x115 are zeroed and scr_hensu 7 is 1, as a save from the menu has it, for
+                        // the write; all three are restored from keep_msg_game afterwards.
                         if (((app.kakin_jump_flg != 0) || (app.review_flg != 0)) && (app.kakin_shop_flg == 0))
                         {
                             app.scr_hensu[7] = 1;

@@ -945,7 +945,7 @@ public partial class gameSystem
 					{
 						// In battle, items of type 25 or 26 are refused while every party member
 						// is alive. Items with effect bit 2048 are refused for the listed
-						// scr_hensu[317] values unless scr_flg[137] is set.
+						// scr_hensu[317] values and while scr_flg[137] is set, as the list dims them.
 						if ((item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] != 25 && item_dat_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] != 26) || living_chr_get(app, 0) != (int)this.shared_data.btl_ply_max)
 						{
 							if ((this.item_effect_no_tbl[(int)app.have_item_list[(int)app.itemIdx]][2] & 2048) == 0 || (app.scr_hensu[317] != 89 && app.scr_hensu[317] != 92 && app.scr_hensu[317] != 90 && app.scr_hensu[317] != 78 && app.scr_flg[137] == 0))
