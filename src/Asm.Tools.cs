@@ -1,2 +1,2 @@
-// Namespace Asm.Tools, imported by gameSystem.75.cs; nothing in it is called.
+// Namespace Asm.Tools, imported by gameSystem_unity_main_loop.cs; nothing in it is called.
 namespace Asm.Tools { }

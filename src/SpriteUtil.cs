@@ -1,2 +1,2 @@
-// Sprite utilities of the game; gameSystem.46.cs names ASprInfo through an alias only.
+// Sprite utilities of the game; gameSystem_map_scroll_draw.cs names ASprInfo through an alias only.
 public class SpriteUtil { public class ASprInfo { } }

@@ -1,2 +1,2 @@
-// Utility functions of the game; GameSystem.29.cs names the class through an alias only.
+// Utility functions of the game; gameSystem_battle_damage_draw.cs names the class through an alias only.
 public class UtilFunc { }
