@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Asm.Tools;
 
 public partial class gameSystem {
     bool[] cam_flush_flg = new bool[3];
