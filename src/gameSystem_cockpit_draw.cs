@@ -142,7 +142,7 @@ public partial class gameSystem
 		{
 			shared_data.alpha_mode = (sbyte)(0 + (app.scr_flg[22] - 1));
 			int fadeColor = this.sint_get(app, app.scr_hensu, 262);
-			this.fillRectRGB(0, 0, 960, 640, (fadeColor & 255 & 255) | ((fadeColor >> 8 & 255 & 255) << 8) | ((fadeColor >> 16 & 255 & 255) << 16) | -2147483648, 0, 1);
+			this.fillRectRGB(0, 0, 960, 640, (fadeColor & 255) | ((fadeColor >> 8 & 255) << 8) | ((fadeColor >> 16 & 255) << 16) | -2147483648, 0, 1);
 			shared_data.alpha_mode = 0;
 			this.i3d_flush(app);
 		}

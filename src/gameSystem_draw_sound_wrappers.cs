@@ -910,20 +910,20 @@ public partial class gameSystem {
  private void fillRectPolyAng(int x, int y, int z, int wh, int ht, int color, int flg, int ang)
  {
    if (flg == 1) {
-       this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255 | ((color >> 8 & 255 & 255) << 8)) | ((color >> 16 & 255 & 255) << 16)) | unchecked((int) 0x80000000), 0, 1);
+       this.fillRectRGB(x, y, wh, ht, ((color & 255 | ((color >> 8 & 255) << 8)) | ((color >> 16 & 255) << 16)) | unchecked((int) 0x80000000), 0, 1);
    }else if (flg == 2) {
        this.shared_data.alpha_mode = 1;
-       this.fillRectRGB(x, y, wh, ht, ((color & 255 & 255 | ((color >> 8 & 255 & 255) << 8)) | ((color >> 16 & 255 & 255) << 16)) | unchecked((int) 0xff000000), 0, 1);
+       this.fillRectRGB(x, y, wh, ht, ((color & 255 | ((color >> 8 & 255) << 8)) | ((color >> 16 & 255) << 16)) | unchecked((int) 0xff000000), 0, 1);
        this.shared_data.alpha_mode = 0;
    }
  }
  private void drawPoly_col(int x, int y, int szx, int szy, int deg, int[] col, int col_cnt, int blend_mode)
  {
    if (blend_mode == 1) {
-       this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255 | ((col[0] >> 8 & 255 & 255) << 8)) | ((col[0] >> 16 & 255 & 255) << 16)) | unchecked((int) 0x80000000), 0, 1);
+       this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 | ((col[0] >> 8 & 255) << 8)) | ((col[0] >> 16 & 255) << 16)) | unchecked((int) 0x80000000), 0, 1);
    }else if (blend_mode == 2) {
        this.shared_data.alpha_mode = 1;
-       this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 & 255 | ((col[0] >> 8 & 255 & 255) << 8)) | ((col[0] >> 16 & 255 & 255) << 16)) | unchecked((int) 0xff000000), 0, 1);
+       this.fillRectRGB(x, y, szx, szy, ((col[0] & 255 | ((col[0] >> 8 & 255) << 8)) | ((col[0] >> 16 & 255) << 16)) | unchecked((int) 0xff000000), 0, 1);
        this.shared_data.alpha_mode = 0;
    }
  }
