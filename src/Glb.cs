@@ -9,7 +9,7 @@ namespace Glb
 	public static class Wk
 	{
 		public static gameSystem game_system;		// the running gameSystem
-		public static UnityEngine.Camera main_camear;	// the main camera
+		public static UnityEngine.Camera main_camera;	// the main camera
 		public static int mv_req_flg;			// 1 while a movie is requested
 	}
 }

@@ -588,7 +588,7 @@ public partial class gameSystem {
     // The engine's entry points: start once, then a frame each Update, the text in OnGUI.
     void Start () {
         Glb.Wk.game_system = this;
-        Glb.Wk.main_camear = camera;
+        Glb.Wk.main_camera = camera;
         set_screen_size();
         game_sys_init();
     }
@@ -672,7 +672,7 @@ public partial class gameSystem {
 
         set_draw_ofs ( 0 , 0 );
 
-        float drtio = (float)Glb.Wk.main_camear.pixelWidth / Glb.Wk.main_camear.pixelHeight;
+        float drtio = (float)Glb.Wk.main_camera.pixelWidth / Glb.Wk.main_camera.pixelHeight;
         if ( 1.5f >= drtio ) {
             //画角が1.5:1ならデフォ
         }
