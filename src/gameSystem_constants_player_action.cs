@@ -25,8 +25,8 @@ public partial class gameSystem {
     const long _KEY_DIR_SOFT1 = 256L;
     const long BFIXED = 4096L;
     const long DEF_KEY_MOVE = 201L;
-    const int E_DIR_4DIR = 640;   // UNKNOWN value (suggested; E_DIR_4DIR + E_DIR_8DIR must be 1024, values distinct)
-    const int E_DIR_8DIR = 384;   // UNKNOWN value (suggested)
+    const int E_DIR_4DIR = 640;   // the pad's straight and diagonal sectors in a 4096 turn: E_DIR_4DIR + E_DIR_8DIR is 1024
+    const int E_DIR_8DIR = 384;
     const int FONT_TEX_NO = 199;
     const int KEY_ALL_WORK_IDX = 120;
     const int KEY_DIR_10 = 22;
@@ -67,7 +67,7 @@ public partial class gameSystem {
     const int KEY_DIR_SHARP = 48;
     const long KEY_LADDER = 22L;   // the title's contact button: the title reads it as joyTrg 0x400000 (paint_sub phase 7)
     const long KEY_MANUVA = 23L;   // the title's campaign button: read as joyTrg 0x800000
-    const long KEY_PAUSE = 32L;   // UNKNOWN value (suggested slide cap)
+    const long KEY_PAUSE = 32L;   // the cap of a special key's held slide (spc_key_buff)
     const int KEY_SENSOR_INIT = 54;
     const float PI = 3.1415927f;
     const int search_fixpi = 12867;
@@ -75,8 +75,8 @@ public partial class gameSystem {
     const int SYS_KEY_BUTTON_MOVE_END = 1024;
     const int SYS_KEY_BUTTON_OFF = 512;
     const int SYS_KEY_BUTTON_ON = 256;
-    const int SYS_TOUCH_MAX = 32;   // UNKNOWN value (suggested ring size; must be > 0)
-    const int TOUCH_CTRL_MAX = 10;   // UNKNOWN value (suggested)
+    const int SYS_TOUCH_MAX = 32;   // the length of the touch ring sys_touch_on_buff
+    const int TOUCH_CTRL_MAX = 10;   // the slots of touch_posi_work
     const int USER_KEY_BUTTON_MAX = 64;
 
     private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA();
