@@ -556,10 +556,17 @@ public partial class gameSystem
             }
             return tag;
         }
-        tag = srnd(app) % living_chr_get(app, 0);
-        for (i = 0; i < shared_data.btl_ply_max; i++)
+        return living_chr_rnd_get(app, 0);
+    }
+
+    // A living fighter at random: mode 0 of the party, 1 of the enemies (as living_chr_get counts them).
+    private int living_chr_rnd_get(GameLib app, int mode)
+    {
+        int i = mode == 1 ? shared_data.btl_ply_max : 0;
+        int n = srnd(app) % living_chr_get(app, mode);
+        for (; i < app.btl_chr_max; i++)
         {
-            if (app.btl_chr_hp[i] > 0 && tag-- == 0)
+            if (app.btl_chr_hp[i] > 0 && n-- == 0)
             {
                 break;
             }

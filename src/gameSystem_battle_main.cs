@@ -526,10 +526,7 @@ public partial class gameSystem
             }
             else if (app.selBtl == 4)
             {
-                // Defend: half damage until this member's next turn.
-                app.btl_chr_flg[act] |= 1;
-                btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[269 + act]), japan ? "は身を守っている" : " 防御中", KEY_DIR_8);
-                app.btl_pha = 5;
+                btl_defend_set(app, act);
             }
             else if (app.selBtl == 5 && app.scr_btl_sakusen_lock == 0)
             {
@@ -641,6 +638,13 @@ public partial class gameSystem
             app.scr_msg_idx = app.scr_msg_idx_mem;
         }
         shared_data.gamPha = 55;
+    }
+    // Defend: party slot act takes half damage until its next turn.
+    private void btl_defend_set(gameSystem.GameLib app, int act)
+    {
+        app.btl_chr_flg[act] |= 1;
+        btl_msg_log_set(app, get_chr_name(app, app.scr_hensu[269 + act]), japan ? "は身を守っている" : " 防御中", KEY_DIR_8);
+        app.btl_pha = 5;
     }
     // The party's HP and SP of the battle back into scr_hensu (equipment 274 is written back by phase 37).
     private void btl_hp_write_back(gameSystem.GameLib app)
