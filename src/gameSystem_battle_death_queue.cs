@@ -15,7 +15,7 @@ public partial class gameSystem
 		bool death_end_flg=false;
 		bool sblade_end_flg=false, area_cover_flg=false;
 		// These flags are read now because btl_chr_clear wipes them. They are written back after
-		// the clear, as single bits rather than merged, so only that bit remains set.
+		// the clear.
 		if(idx>=shared_data.btl_ply_max && (app.btl_chr_flg2[idx]&4) != 0)death_end_flg=true;
 		if((app.btl_chr_flg2[idx]&0x02000000)!=0)area_cover_flg=true;
 		// This is checked before the queue delete, while the dying fighter may still be at the
@@ -314,7 +314,7 @@ public partial class gameSystem
 		shared_data.btl_chr_move_x[idx] = 0;
 		shared_data.btl_chr_move_y[idx] = 0;
 		if(idx<shared_data.btl_ply_max)app.scr_hensu[394+app.scr_hensu[269+idx]]=(short)app.btl_chr_hp[idx];
-		if(sblade_end_flg)app.btl_chr_flg[idx]=0x02000000;
+		if(sblade_end_flg)app.btl_chr_flg[idx]|=0x02000000;
 		if(mist_flg)app.btl_chr_flg3[idx]=0x00000080;
 		if(death_end_flg){
 			app.btl_chr_flg2[idx]|=0x00000004;

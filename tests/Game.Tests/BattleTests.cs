@@ -303,4 +303,23 @@ public class BattleTests
 		p.Until("药草");
 		Assert.DoesNotContain("传送之翼", p.Screen);
 	}
+
+	[Fact]
+	public void AFoeThatFallsWithTheBladeEndMarkKeepsItsDeathDraw()
+	{
+		using var p = Encounter();
+		int[] flg = (int[])p.Get("app.btl_chr_flg");
+		for (int turn = 0; turn < 20 && Hp(p, 1) > 0 && I(p, "sd.gamPha") == 34; turn++)
+		{
+			UntilCommand(p);
+			if (I(p, "app.btl_pha") != 2) break;
+			flg[1] |= 0x02000000;	// as a skill of effect 60 leaves it
+			Command(p, 0);
+			TapFighter(p, 1);
+			for (int i = 0; i < 60 && Hp(p, 1) > 0; i++) p.Frames(1);
+		}
+		Assert.Equal(0, Hp(p, 1));
+		Assert.Equal(0x20, flg[1] & 0x20);	// the death draw runs while bit 0x20 stands
+		Assert.NotEqual(0, flg[1] & 0x02000000);
+	}
 }
