@@ -694,7 +694,7 @@ public partial class gameSystem {
 								ptn = pp[y].ptntyp;
 							}
 							pt = pp[y].tcb[h * pp[y].cntX + x];
-							pt.ptn = pt.ptn_mem =(sbyte) ptn;
+							pt.ptn = pt.ptn_mem =(short) ptn;
 							// ini 1 starts the tile hidden, while ptn_mem keeps the pattern so
 							// that cobweb_reset can restore it.
 							if(pp[y].ini == 1) {

@@ -64,8 +64,8 @@ public partial class gameSystem {
     }
     class COBWEB_TCB {
         public SByte act;
-        public SByte ptn;
-        public SByte ptn_mem;
+        public Int16 ptn;
+        public Int16 ptn_mem;
         public SByte par;
         public Int16  timer;
     }
