@@ -86,9 +86,8 @@ public partial class gameSystem
 			{
 				drawTex_cut( app, idx, x-ofs_x, y-ofs_y, alpha, 0, 1, src );
 
-				app.trans_mode = 0;
-
 			}
+			app.trans_mode = 0;
 				
 		}
 		shared_data.sprite_hanten_flg = 0;
