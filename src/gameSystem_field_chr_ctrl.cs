@@ -531,6 +531,12 @@ public partial class gameSystem
                 sped = (short)( ( sped * uw + 99 ) / 100);
             }
             app.tama_spd[ret] = sped;
+            // The bullet starts one velocity step beyond the parent's centre. Because of that, the
+            // speed must be set before this line, and the homing search below reads the position.
+            app.tama_x[ret] = ( app.gchr_x[oyaIdx] + 
+                ( app.gchr_atr_size_x[oyaIdx] - app.tama_size_x[ret] ) / 2 ) * 32 + app.tama_spd_x[ret];
+            app.tama_y[ret] = ( app.gchr_y[oyaIdx] + 
+                ( app.gchr_atr_size_x[oyaIdx] - app.tama_size_y[ret] ) / 2 ) * 32 + app.tama_spd_y[ret];
             if ( ( flg & 0x00000080 ) != 0 )   // ホーミング
             {
                 if ( ( flg & 0x00000040 ) != 0 )
@@ -546,12 +552,6 @@ public partial class gameSystem
                 }
                 app.tama_cnt[ret] = 2;
             }
-            // The bullet starts one velocity step beyond the parent's centre. Because of that, the
-            // speed must be set before this line.
-            app.tama_x[ret] = ( app.gchr_x[oyaIdx] + 
-                ( app.gchr_atr_size_x[oyaIdx] - app.tama_size_x[ret] ) / 2 ) * 32 + app.tama_spd_x[ret];
-            app.tama_y[ret] = ( app.gchr_y[oyaIdx] + 
-                ( app.gchr_atr_size_x[oyaIdx] - app.tama_size_y[ret] ) / 2 ) * 32 + app.tama_spd_y[ret];
             app.tama_flg[ret] |= flg;
         }
         return ( ret );
